@@ -1,0 +1,5 @@
+namespace Networking.Messages;
+
+public class ConnectionReadyResponse : MessageResponse
+{
+}

@@ -1,0 +1,7 @@
+namespace Lorronix.Applications.Application;
+
+public enum ApplicationEnvironments
+{
+    Cloud,
+    Local
+}

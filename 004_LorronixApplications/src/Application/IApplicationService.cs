@@ -1,0 +1,6 @@
+namespace Lorronix.Applications.Application;
+
+public interface IApplicationService
+{
+    Task Start(CancellationToken cancellationToken);
+}

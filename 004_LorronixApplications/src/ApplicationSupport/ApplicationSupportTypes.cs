@@ -1,0 +1,8 @@
+namespace Lorronix.Applications.ApplicationSupport;
+
+public enum ApplicationSupportTypes
+{
+    Supported,
+    ExtendedSupport,
+    NotSupported
+}

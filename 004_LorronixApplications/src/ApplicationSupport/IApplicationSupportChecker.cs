@@ -1,0 +1,8 @@
+using Lorronix.Metadata.Applications;
+
+namespace Lorronix.Applications.ApplicationSupport;
+
+public interface IApplicationSupportChecker
+{
+    ApplicationSupportTypes Check(ApplicationMetadata.EngineType? engine, Version version);
+}

@@ -1,0 +1,10 @@
+namespace Lorronix.Applications.Brand;
+
+public interface IApplicationBrandProvider
+{
+    string GetBrand();
+
+    string GetApplicationName();
+
+    string GetApplicationTitle();
+}

@@ -1,0 +1,6 @@
+namespace Lorronix.Applications.Cache;
+
+public interface ICacheService
+{
+    Task Initialize(CancellationToken cancellationToken);
+}

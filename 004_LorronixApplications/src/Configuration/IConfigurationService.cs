@@ -1,0 +1,6 @@
+namespace Lorronix.Applications.Configuration;
+
+public interface IConfigurationService
+{
+    void ShowGlobalConfigurationDialog();
+}

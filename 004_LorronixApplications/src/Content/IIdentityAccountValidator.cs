@@ -1,0 +1,6 @@
+namespace Lorronix.Applications.Content;
+
+public interface IIdentityAccountValidator
+{
+    Task<bool> HasToValidate(CancellationToken cancellationToken);
+}

@@ -1,0 +1,8 @@
+using Lorronix.Library.HealthCheck;
+
+namespace Lorronix.Applications.HealthCheck
+{
+    public class NetworkingHealthCheckDataMessage : HealthCheckDataMessage
+    {
+    }
+}

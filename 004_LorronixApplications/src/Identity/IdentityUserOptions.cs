@@ -1,0 +1,7 @@
+namespace Lorronix.Applications.Identity
+{
+    public class IdentityUserOptions
+    {
+        public string? RefreshToken { get; set; }
+    }
+}

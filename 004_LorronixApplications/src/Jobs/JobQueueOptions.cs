@@ -1,0 +1,7 @@
+namespace Lorronix.Applications.Jobs
+{
+    public class JobQueueOptions
+    {
+        public int MaxConcurrentApplicationDownload { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+using Microsoft.Extensions.Options;
+
+namespace Lorronix.Applications.Updates;
+
+[OptionsValidator]
+internal sealed partial class ValidateApplicationUpdatesConfiguration  : IValidateOptions<ApplicationUpdatesConfiguration>;

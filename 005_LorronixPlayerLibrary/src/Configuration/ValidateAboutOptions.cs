@@ -1,0 +1,6 @@
+using Microsoft.Extensions.Options;
+
+namespace Lorronix.Player.Library.Configuration;
+
+[OptionsValidator]
+internal sealed partial class ValidateAboutOptions : IValidateOptions<AboutOptions>;

@@ -1,0 +1,7 @@
+namespace Lorronix.Player.Library.Configuration
+{
+    [Microsoft.Extensions.Options.OptionsValidator]
+    internal sealed partial class ValidateCommunicationOptions : Microsoft.Extensions.Options.IValidateOptions<CommunicationOptions>
+    {
+    }
+}

@@ -1,0 +1,37 @@
+using CommunityToolkit.Mvvm.Messaging;
+using Lorronix.Applications.Sessions.State;
+using Lorronix.Library.Sessions.Messages;
+using Lorronix.Library.Sessions.Services;
+
+namespace Lorronix.Player.Library.State;
+
+/// <summary>
+/// Implements <see cref="IStateProvider"/> for player application.
+/// </summary>
+public class PlayerStateProvider : BasePlayerStateProvider, IRecipient<SessionStatusChangedMessage>
+{
+    /// <summary>
+    /// Creates a new instance of <see cref="PlayerStateProvider"/> class.
+    /// </summary>
+    /// <param name="messenger">The messenger instance.</param>
+    /// <param name="sessionService">The session service instance.</param>
+    public PlayerStateProvider(IMessenger messenger, ISessionService sessionService) : base(messenger, sessionService)
+    {
+    }
+    
+    /// <inheritdoc />
+    public void Receive(SessionStatusChangedMessage message)
+    {
+        // Exited and LostConnection both count as leaving, so the state provider resets the same
+        // way whether the user left on purpose or the connection dropped.
+        if (message.SessionStatus is SessionStatus.Exited or SessionStatus.LostConnection)
+        {
+            OnSessionLeft();
+        }
+        else if (message.SessionStatus is SessionStatus.Joined)
+        {
+            // Other statuses are ignored here and do not change the player state.
+            OnSessionJoined();
+        }
+    }
+}

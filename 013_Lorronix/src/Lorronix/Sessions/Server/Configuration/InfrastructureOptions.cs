@@ -1,0 +1,6 @@
+namespace Lorronix.Sessions.Server.Configuration;
+
+public class InfrastructureOptions
+{
+    public string? UrlPathBase { get; set; }
+}

@@ -1,0 +1,7 @@
+using Microsoft.Extensions.Options;
+
+namespace Lorronix.Sessions.Server.Configuration;
+
+[OptionsValidator]
+internal sealed partial class ValidateSessionInactivityOptions
+    : IValidateOptions<SessionInactivityOptions>;

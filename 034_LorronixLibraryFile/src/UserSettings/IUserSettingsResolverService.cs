@@ -1,0 +1,9 @@
+namespace Lorronix.Library.File.UserSettings;
+
+public interface IUserSettingsResolverService
+{
+    /// <summary>
+    /// Gives the path of the file that holds user settings.
+    /// </summary>
+    String ResolveUserSettingsFilePath();
+}

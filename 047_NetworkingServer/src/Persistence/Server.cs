@@ -1,0 +1,6 @@
+namespace Networking.Server.Persistence;
+
+public class Server
+{
+    public Session[] Sessions { get; set; }
+}

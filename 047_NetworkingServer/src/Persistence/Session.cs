@@ -1,0 +1,12 @@
+namespace Networking.Server.Persistence;
+
+public class Session
+{
+    public string SessionId { get; set; }
+
+    public SessionObject[] SessionObjects { get; set; }
+
+    public SessionClient[] SessionClients { get; set; }
+
+    public IDictionary<string, object> Properties { get; set; }
+}

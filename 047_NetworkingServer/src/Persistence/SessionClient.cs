@@ -1,0 +1,6 @@
+namespace Networking.Server.Persistence;
+
+public class SessionClient
+{
+    public string ClientId { get; set; }
+}

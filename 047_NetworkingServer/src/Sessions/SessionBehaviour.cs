@@ -1,0 +1,42 @@
+using System.Collections.Concurrent;
+using Networking.Server.Persistence;
+
+namespace Networking.Server.Sessions;
+
+/// <summary>
+/// Saved messages are grouped by message type. Every value is a ConcurrentQueue, because
+/// SaveMessage relies on this through its casts.
+/// </summary>
+public class SessionBehaviour
+{
+    public string BehaviourId { get; set; }
+    public PersistenceType PersistType { get; set; }
+    public ConcurrentDictionary<int, IEnumerable<SavedMessage>> SavedMessages { get; set; } = new();
+
+    public SessionBehaviour(string behaviourId, PersistenceType persistType)
+    {
+        BehaviourId = behaviourId;
+        PersistType = persistType;
+    }
+
+    public void SaveMessage(int messageType, SavedMessage message)
+    {
+        // Latest keeps a single message per type: the queue is emptied before the new message is
+        // added.
+        if (PersistType == PersistenceType.Latest)
+        {
+            // remove all the old ones
+            if (SavedMessages.TryGetValue(messageType, out var iter))
+            {
+                ((ConcurrentQueue<SavedMessage>)iter).Clear();
+            }
+        }
+
+        // Any other persistence type stores nothing.
+        if (PersistType == PersistenceType.Persistent || PersistType == PersistenceType.Latest)
+        {
+            SavedMessages.TryAdd(messageType, new ConcurrentQueue<SavedMessage>());
+            ((ConcurrentQueue<SavedMessage>)SavedMessages[messageType]).Enqueue(message);
+        }
+    }
+}

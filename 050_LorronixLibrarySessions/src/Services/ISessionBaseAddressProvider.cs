@@ -1,0 +1,15 @@
+using System;
+
+namespace Lorronix.Library.Sessions.Services;
+
+/// <summary>
+/// A service to get the base address of the sessions api.
+/// </summary>
+public interface ISessionBaseAddressProvider
+{
+	/// <summary>
+	/// Gets the base address.
+	/// </summary>
+	/// <returns>The base url of the server.</returns>
+	Uri Get();
+}

@@ -1,0 +1,10 @@
+namespace Lorronix.Monitor.Library.Configuration
+{
+    using Microsoft.Extensions.Options;
+
+    [OptionsValidator]
+    internal sealed partial class ValidateCommunicationOptions
+       : IValidateOptions<CommunicationOptions>
+    {
+    }
+}
