@@ -12,6 +12,7 @@ using Lorronix.Library.Identity.Keycloak;
 using WebDav;
 using static Lorronix.Library.Core.Utilities.UrlTools;
 using IFileSystem = System.IO.Abstractions.IFileSystem;
+using WebDavProperty = Lorronix.Library.Content.WebDav.WebDavProperty;
 
 namespace Lorronix.Library.Content;
 
@@ -96,7 +97,7 @@ internal partial class CloudContentService : ICloudContentService
         {
             // Connection errors count as unauthorized, but cancellation still propagates to the
             // caller.
-            authorized = await _nextcloudClient.IsAuthorized(cancellationToken);
+            authorized = (await _nextcloudClient.IsAuthorized(cancellationToken)).IsSuccess;
         }
         catch (Exception ex) when (ex is not OperationCanceledException)
         {
@@ -161,13 +162,13 @@ internal partial class CloudContentService : ICloudContentService
     /// </summary>
     private async Task<(string? loginName, string? appPassword)> LoadWebDavCredentials(CancellationToken cancellationToken)
     {
-        IDictionary<string, string?> attributes = await _keycloakClient.ReadAttributes(
+        IDictionary<string, string?> attributes = (await _keycloakClient.ReadAttributes(
             attributeNames: new List<string>
             {
                 "webdav_loginName",
                 "webdav_password",
             },
-            cancellationToken);
+            cancellationToken)).ValueOrDefault ?? new Dictionary<string, string?>();
 
         attributes.TryGetValue("webdav_loginName", out string? loginName);
         attributes.TryGetValue("webdav_password", out string? appPassword);
@@ -184,8 +185,7 @@ internal partial class CloudContentService : ICloudContentService
                 { "webdav_password", appPassword },
             };
 
-            await _keycloakClient.WriteAttributes(attributes, cancellationToken);
-            return true;
+            return (await _keycloakClient.WriteAttributes(attributes, cancellationToken)).IsSuccess;
         }
 
         return false;
@@ -210,7 +210,7 @@ internal partial class CloudContentService : ICloudContentService
     /// The ETag is read before the body is fetched, so the file could change between the two
     /// requests. On any failure the returned ETag is empty, so callers must not store it.
     /// </summary>
-    public async Task<(bool success, string etag)> Download(string filePath, string localFilePath, IProgress<float>? progress, CancellationToken cancellationToken)
+    public async Task<(bool Downloaded, string ETag)> Download(string filePath, string localFilePath, IProgress<float>? progress, CancellationToken cancellationToken)
     {
         bool success = false;
 

@@ -48,7 +48,7 @@ public static class WebDavServiceExtensions
             stringBuilder.Append(folder);
 
             string folderPath = stringBuilder.ToString();
-            Result<bool> folderExistsResult = await webDavService.ResourceExists(
+            ResultBase folderExistsResult = await webDavService.ResourceExists(
                 folderPath,
                 cancellationToken);
 

@@ -7,4 +7,6 @@ public static class Constants
 {
     // HttpClient
     public const String FileDownloaderHttpClientName = "FileDownloaderHttpClient";
+
+    public const String UserSettingsFileName = "usersettings.json";
 }

@@ -44,7 +44,7 @@ public class SceneMetadata
     /// returns null so nothing leaks on serialization.
     /// </summary>
     [YamlIncludeAttribute]
-    [YamlIgnoreAttribute(Condition = SharpYaml.YamlIgnoreCondition.OnSerializing)]
+    [YamlIgnoreAttribute(Condition = SharpYaml.YamlIgnoreCondition.WhenWriting)]
     private string UnityVersion
     {
         get => null;

@@ -66,7 +66,7 @@ internal sealed class ScenesValidationService : IScenesValidationService
     {
         var rootPath = _scenesFileService.GetRootPath(false);
         var duplicatedScenes = _sceneMetadataReaderService.ReadAll(rootPath)
-            .Select(s => (s.filePath, s.sceneMetadata, fileInfo: _fileSystem.FileInfo.New(s.filePath)))
+            .Select(s => (filePath: s.Path, sceneMetadata: s.Metadata, fileInfo: _fileSystem.FileInfo.New(s.Path)))
             .ToArray()
             .GroupBy(s => (s.sceneMetadata.Identifier, s.sceneMetadata.GetLorronixShortVersion()))
             .Where(g => g.Count() > 1)
@@ -109,12 +109,12 @@ internal sealed class ScenesValidationService : IScenesValidationService
     {
         var rootPath = _scenesFileService.GetRootPath(false);
         var duplicatedScenes = _sceneMetadataReaderService.ReadAll(rootPath)
-            .Where(s => !string.IsNullOrEmpty(s.sceneMetadata?.Identifier))
+            .Where(s => !string.IsNullOrEmpty(s.Metadata?.Identifier))
             .ToArray()
             .Where(s =>
-                !string.IsNullOrEmpty(s.sceneMetadata.Identifier)
-                && s.sceneMetadata.Identifier.Equals(sceneIdentifier, StringComparison.Ordinal))
-            .Select(s => new DuplicatedScenesValidationResult.DuplicatedSceneItem(s.filePath, s.sceneMetadata))
+                !string.IsNullOrEmpty(s.Metadata.Identifier)
+                && s.Metadata.Identifier.Equals(sceneIdentifier, StringComparison.Ordinal))
+            .Select(s => new DuplicatedScenesValidationResult.DuplicatedSceneItem(s.Path, s.Metadata))
             .ToArray();
 
         return duplicatedScenes;

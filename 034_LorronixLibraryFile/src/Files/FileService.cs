@@ -35,6 +35,9 @@ internal sealed class FileService(IOptions<FileOptions> fileOptionsAccessor) : I
         );
     }
 
+    public Boolean HasFreeSpaceToDownload(Int64 size) =>
+        new DriveInfo(Path.GetPathRoot(Path.GetTempPath())!).AvailableFreeSpace > size;
+
     public async Task<FluentResults.ResultBase> ExtractFileFromZip(Stream sourceStream, Boolean leaveOpen, String fileName, Stream destinationStream, CancellationToken cancellationToken)
     {
         ZipArchive zipArchive = new ZipArchive(sourceStream, ZipArchiveMode.Read, leaveOpen);

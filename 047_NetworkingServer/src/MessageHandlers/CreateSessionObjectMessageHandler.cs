@@ -101,7 +101,7 @@ namespace Networking.Server.MessageHandlers
 					Id = message.Id,
 					CreateSessionObjectsData = otherClientsCreatedObjects
 				};
-				session.SendMessageExcept(m, connection);
+				session.SendMessageExcept(m, [connection]);
 			}
 
 			if (ownObjects.Count > 0)

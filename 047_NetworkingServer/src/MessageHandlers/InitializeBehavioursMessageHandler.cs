@@ -5,7 +5,6 @@ using System.Linq;
 using Networking.Connection;
 using Networking.Messages;
 using Networking.Messages.Senders;
-using Networking.Server.Persistence;
 using Networking.Server.Sessions;
 
 

@@ -74,7 +74,7 @@ internal sealed class JoinSessionMessageHandler : ServerMessageHandler<JoinSessi
             selfClient[0].IsSelf = false;
             joinSessionResponse.Clients = selfClient;
 
-            joinSession.SendMessageExcept(joinSessionResponse, connection);
+            joinSession.SendMessageExcept(joinSessionResponse, [connection]);
         }
     }
 

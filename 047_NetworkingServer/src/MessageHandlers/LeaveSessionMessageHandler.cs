@@ -76,7 +76,7 @@ namespace Networking.Server.MessageHandlers
                 leaveSessionResponse = new LeaveSessionResponse
                 {
                     Success = false,
-                    ErrorCode = (int)LeaveSessionResponse.ErrorCodes.SessionDoesntExist
+                    ErrorCode = (int)LeaveSessionResponse.ErrorType.SessionDoesNotExist
                 };
             }
 
@@ -90,7 +90,7 @@ namespace Networking.Server.MessageHandlers
         {
             if(status == ServerMessageHandlerStatus.NotInSession)
             {
-                SendErrorResponseMessage<LeaveSessionResponse>(connection, (int) LeaveSessionResponse.ErrorCodes.NotInSession);
+                SendErrorResponseMessage<LeaveSessionResponse>(connection, (int) LeaveSessionResponse.ErrorType.NotInSession);
             }
             else
             {

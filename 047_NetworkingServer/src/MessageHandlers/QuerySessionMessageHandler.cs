@@ -28,6 +28,7 @@ namespace Networking.Server.MessageHandlers
 
             SendResponseMessage(connection, new QuerySessionResponse
             {
+                Success = true,
                 SessionId = message.SessionId,
                 Exists = session != null
             });

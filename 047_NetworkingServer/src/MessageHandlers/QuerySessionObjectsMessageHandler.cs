@@ -31,7 +31,7 @@ namespace Networking.Server.MessageHandlers
                 SendResponseMessage(connection, new QuerySessionObjectsResponse
                 {
                     Success = false,
-                    ErrorCode = (int) QuerySessionObjectsResponse.ErrorCodes.SessionDoesntExist
+                    ErrorCode = (int) QuerySessionObjectsResponse.ErrorType.SessionDoesNotExist
                 });
                 return;
             }

@@ -99,7 +99,7 @@ internal sealed class RequestSessionObjectAuthorityMessageHandler : ServerMessag
                 SessionObjectsAuthorityData = accepted
             };
 
-            session.SendMessageExcept(acceptedSessionObjects, connection);
+            session.SendMessageExcept(acceptedSessionObjects, [connection]);
         }
 
         if (authorized.Count > 0)

@@ -109,7 +109,7 @@ namespace Networking.Server.MessageHandlers
             return new SessionPropertyOperationResponseData
             {
                 Success = false,
-                ErrorCode = (int)SessionPropertyOperationResponseData.ErrorCodes.PropertyDoesntExist,
+                ErrorCode = (int)SessionPropertyOperationResponseData.ErrorType.KeyDoesNotExist,
                 Operation = SessionPropertyOperation.Query,
                 PropertyKey = data.PropertyKey
             };
@@ -142,7 +142,7 @@ namespace Networking.Server.MessageHandlers
                     Success = false,
                     Operation = SessionPropertyOperation.Delete,
                     PropertyKey = data.PropertyKey,
-                    ErrorCode = (int)SessionPropertyOperationResponseData.ErrorCodes.PropertyDoesntExist
+                    ErrorCode = (int)SessionPropertyOperationResponseData.ErrorType.KeyDoesNotExist
                 };
             }
 
@@ -160,7 +160,7 @@ namespace Networking.Server.MessageHandlers
         {
             if (status == ServerMessageHandlerStatus.NotInSession)
             {
-                SendErrorResponseMessage<SessionPropertyOperationResponse>(connection, (int) SessionPropertyOperationResponse.ErrorCodes.NotInSession);
+                SendErrorResponseMessage<SessionPropertyOperationResponse>(connection, (int) SessionPropertyOperationResponse.ErrorType.NotInSession);
             }
             else
             {

@@ -23,7 +23,7 @@ public class SessionBehaviour
     {
         // Latest keeps a single message per type: the queue is emptied before the new message is
         // added.
-        if (PersistType == PersistenceType.Latest)
+        if (PersistType == PersistenceType.Last)
         {
             // remove all the old ones
             if (SavedMessages.TryGetValue(messageType, out var iter))
@@ -33,7 +33,7 @@ public class SessionBehaviour
         }
 
         // Any other persistence type stores nothing.
-        if (PersistType == PersistenceType.Persistent || PersistType == PersistenceType.Latest)
+        if (PersistType == PersistenceType.All || PersistType == PersistenceType.Last)
         {
             SavedMessages.TryAdd(messageType, new ConcurrentQueue<SavedMessage>());
             ((ConcurrentQueue<SavedMessage>)SavedMessages[messageType]).Enqueue(message);

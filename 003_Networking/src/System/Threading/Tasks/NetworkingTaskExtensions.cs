@@ -8,7 +8,7 @@ namespace System.Threading.Tasks;
 /// </summary>
 public static class NetworkingTaskExtensions
 {
-    public static void Forget(this Task task, ILogger? logger, Action<Exception>? exceptionCallback)
+    public static void Forget(this Task task, ILogger? logger, Action<Exception>? exceptionCallback = null)
     {
         // The wrapper task is discarded; failures are reported only through the logger and
         // callback.

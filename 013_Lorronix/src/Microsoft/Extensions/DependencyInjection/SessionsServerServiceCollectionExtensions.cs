@@ -42,6 +42,7 @@ using Lorronix.Sessions.Server.Persistence;
 using Lorronix.Sessions.Server.Sessions.Services.Admin;
 using Lorronix.Sessions.Server.Telemetry.Enrichers;
 using Lorronix.Library.Services.Communication.SignalR;
+using Lorronix.Library.Core.Extensions;
 
 namespace Microsoft.Extensions.DependencyInjection;
 

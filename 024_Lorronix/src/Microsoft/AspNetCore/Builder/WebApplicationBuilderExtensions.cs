@@ -38,7 +38,7 @@ public static class WebApplicationBuilderExtensions
             options.ThreadId = true;
         });
 
-        webApplicationBuilder.Services.AddApplicationLogEnricher(static options =>
+        webApplicationBuilder.Services.AddServiceLogEnricher(static options =>
         {
             options.BuildVersion = true;
         });

@@ -23,6 +23,10 @@ public static class HttpRequestExtensions
     {
         return httpRequest.GetHeader("X-Lorronix-Version");
     }
+    public static string? GetLorronixSessionId(this HttpRequest httpRequest)
+    {
+        return httpRequest.GetHeader("X-Lorronix-SessionId");
+    }
 
     /// <summary>
     /// Returns null when the header is missing; several values for one header are joined by commas

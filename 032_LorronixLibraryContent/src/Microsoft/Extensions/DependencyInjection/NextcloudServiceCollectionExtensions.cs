@@ -13,6 +13,11 @@ using Lorronix.Library.Content.Nextcloud.Core;
 using Lorronix.Library.Content.Nextcloud.ProvisioningApi;
 using Lorronix.Library.Content.Serialization;
 using Lorronix.Library.Content.WebDav;
+using Lorronix.Library.Content.ETag;
+using Lorronix.Library.Content.Browser;
+using Lorronix.Library.Core.Extensions;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using System.IO.Abstractions;
 
 namespace Microsoft.Extensions.DependencyInjection;
 
@@ -25,11 +30,12 @@ public static class NextcloudServiceCollectionExtensions
     /// Options are registered first so the startup validator and the clients below can resolve
     /// NextcloudOptions.
     /// </summary>
-    internal static void AddNextcloud(
+    public static void AddNextcloud(
         this IServiceCollection services,
         IConfiguration configuration)
     {
         services.AddNextcloudOptions(configuration);
+        services.AddCloudContent(configuration);
 
         services.AddSingleton<INextcloudService, NextcloudService>();
         // Registers NextcloudContext with no configured values; its login and password are
@@ -40,6 +46,18 @@ public static class NextcloudServiceCollectionExtensions
         services.AddWebDavClient();
         services.AddSingleton<IWebDavClientFactory, WebDavClientFactory>();
         services.AddSingleton<IWebDavService, WebDavService>();
+    }
+
+    internal static void AddCloudContent(this IServiceCollection services, IConfiguration configuration)
+    {
+        // "Content:Url" is the Content API; the cloud content root is the Nextcloud server.
+        services.Configure<CloudContentOptions>(configuration.GetSection("Content"));
+        services.Configure<CloudContentOptions>(options => options.Url = configuration.GetValue<Uri>("Content:Nextcloud:Url") ?? options.Url);
+        services.AddOptionsWithValidateOnStart<CloudContentOptions, ValidateCloudContentOptions>();
+        services.TryAddSingleton<IFileSystem, FileSystem>();
+        services.AddSingleton<IETagService, ETagService>();
+        services.AddSingleton<ICloudContentService, CloudContentService>();
+        services.AddSingleton<IBrowserProcessLauncher, BrowserProcessLauncher>();
     }
 
     internal static void AddNextCloudClient(this IServiceCollection services)

@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Options;
+using Lorronix.Library.Core.Extensions;
 using System.IO.Abstractions;
 using Lorronix.Content.Applications.Services;
 using Lorronix.Content.Encryption;

@@ -5,7 +5,7 @@ namespace Microsoft.Extensions.DependencyInjection;
 
 public static class ServiceCollectionExtensions
 {
-    public static void AddGrpcServerListener(this IServiceCollection services)
+    public static void AddGrpcServerProtocol(this IServiceCollection services)
     {
         services.AddSingleton<GrpcServerListener>();
         services.AddSingleton<IServerListener>(provider => provider.GetRequiredService<GrpcServerListener>());

@@ -6,11 +6,21 @@ namespace Lorronix.Library.HealthCheck;
 public enum ServiceHealth
 {
   /// <summary>
+  /// No health report yet.
+  /// </summary>
+  Unknown = -1,
+
+  /// <summary>
   /// Ordered from worst to best, so comparisons follow the numeric order.
   /// </summary>
   Bad,
 
   Regular,
+
+  /// <summary>
+  /// The name the views use for <see cref="Regular" />.
+  /// </summary>
+  Warning = Regular,
 
   Good,
 

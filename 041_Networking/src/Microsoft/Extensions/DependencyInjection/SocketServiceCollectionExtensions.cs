@@ -43,7 +43,7 @@ public static class SocketServiceCollectionExtensions
                 });
         });
 
-        services.AddSingleton<Connection.INetworkConnectionFactory>(provider => provider.GetRequiredService<TcpConnectionFactory>());
+        services.AddSingleton<Networking.Connection.INetworkConnectionFactory>(provider => provider.GetRequiredService<TcpConnectionFactory>());
 
         services.ConfigureMessageTypeProvider(typeof(KeepAliveMessage).Assembly);
     }

@@ -17,9 +17,9 @@ internal static class TokenResponseExtensions
 
         // Only successful responses reach here and are copied field by field.
         return Result.Ok(new Lorronix.Library.Identity.TokenResponse(
-            AccessToken: tokenResponse.AccessToken,
-            IdentityToken: tokenResponse.IdentityToken,
-            RefreshToken: tokenResponse.RefreshToken,
-            ExpiresIn: tokenResponse.ExpiresIn));
+            accessToken: tokenResponse.AccessToken,
+            identityToken: tokenResponse.IdentityToken,
+            refreshToken: tokenResponse.RefreshToken,
+            expiresIn: tokenResponse.ExpiresIn));
     }
 }

@@ -9,12 +9,12 @@ namespace Lorronix.Library.Identity;
 internal sealed class IdentityAttributeProvider : IIdentityAttributeProvider, IIdentityAttributeServiceProvider
 {
     private JwtSecurityToken? _jwtSecurityToken;
-    private readonly Core.Utilities.ICultureInfoProvider _cultureInfoProvider;
+    private readonly global::Lorronix.Library.Core.Utilities.ICultureInfoProvider _cultureInfoProvider;
 
     public IServiceProvider ServiceProvider { get; }
 
     public IdentityAttributeProvider(IServiceProvider serviceProvider,
-        Core.Utilities.ICultureInfoProvider cultureInfoProvider)
+        global::Lorronix.Library.Core.Utilities.ICultureInfoProvider cultureInfoProvider)
     {
         ServiceProvider = serviceProvider;
 

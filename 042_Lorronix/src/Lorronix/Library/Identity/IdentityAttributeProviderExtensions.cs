@@ -87,6 +87,12 @@ public static class IdentityAttributeProviderExtensions
     }
 
     /// <summary>
+    /// A missing "create_session" attribute allows a session; when present, its boolean value
+    /// decides.
+    /// </summary>
+    public static bool CanCreateSession(this IIdentityAttributeProvider identityAttributeProvider) => !identityAttributeProvider.HasAttribute("create_session") || identityAttributeProvider.GetAttribute<bool>("create_session");
+
+    /// <summary>
     /// Shape of the "realm_access" claim payload; only the roles list is read.
     /// </summary>
     public class RealmAccessData

@@ -1,6 +1,7 @@
 using Duende.IdentityModel.Client;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using System;
@@ -9,6 +10,7 @@ using System.Net.Http.Headers;
 using Lorronix.Library.Identity;
 using Lorronix.Library.Identity.Identity;
 using Lorronix.Library.Identity.Keycloak;
+using Lorronix.Library.Core.Extensions;
 
 // ReSharper disable once CheckNamespace
 namespace Microsoft.Extensions.DependencyInjection;
@@ -32,6 +34,7 @@ public static class ServiceCollectionExtensions
         services.AddIdentityContext();
         services.AddIdentityService();
         services.AddSingleton<IRefreshAccessTokenService, RefreshAccessTokenService>();
+        services.TryAddSingleton(TimeProvider.System);
         services.AddIdentityClient(configuration);
         services.AddIdentityBrowserClient(configuration);
         services.AddKeycloakClient(configuration);

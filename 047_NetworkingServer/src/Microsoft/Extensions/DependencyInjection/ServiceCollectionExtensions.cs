@@ -1,15 +1,18 @@
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Networking.ConnectionLoops;
 using Networking.MessageHandlers;
 using Networking.Messages;
 using Networking.Serialization;
 using Networking.Server;
 using Networking.Server.Analytics;
-using Networking.Server.ConnectionProviders;
 using Networking.Server.Messages;
 using Networking.Server.Sessions;
+using Networking.Server.Configuration;
+using Networking.Server.MessageHandlers;
+using Networking.Server.Persistence;
+using System.Reflection;
+using Networking;
 
 // ReSharper disable once CheckNamespace
 namespace Microsoft.Extensions.DependencyInjection;
@@ -38,10 +41,10 @@ public static class ServiceCollectionExtensions
          .AddSessions()
          .AddHandlerNumberSelection()
          .AddAllMessageHandlersInAssemblies(typeof(ServiceCollectionExtensions).Assembly)
-         .AddNetworkObjectBehaviours()
          .AddSingleton<IServerConnectedClientsProvider>(provider => provider.GetRequiredService<ServerBackgroundService>())
          .AddSingleton<IClientConnectionProvider>(provider => provider.GetRequiredService<ServerBackgroundService>())
-         .AddSingleton(provider => provider.GetRequiredService<ServerBackgroundService>())
+         .AddSingleton<ServerBackgroundService>()
+         .AddHostedService(provider => provider.GetRequiredService<ServerBackgroundService>())
          .AddSingleton<ISessionManager>(provider => provider.GetRequiredService<SessionManager>())
          .Configure<MessageHandlerDispatcherOptions>(options => { options.NoMessageHandlerProcessor = null; })
          .AddSingleton(provider =>
@@ -59,6 +62,45 @@ public static class ServiceCollectionExtensions
             );
             return handler;
          });
+      return services;
+   }
+
+   private static IServiceCollection AddNetworking(this IServiceCollection services)
+   {
+      services.AddClientConnectionFactory();
+      services.AddDefaultMessageProcessor();
+      return services.AddSingleton<IDispatcher, Dispatcher>();
+   }
+
+   // Transient: every session gets its own translation, so int ids start at 0 per session.
+   private static IServiceCollection AddIntSelection(this IServiceCollection services) =>
+      services.AddTransient<GuidToIntTranslation>();
+
+   private static IServiceCollection AddAnalytics(this IServiceCollection services) =>
+      services.AddSingleton<IAnalyticsService, AnalyticsService>();
+
+   private static IServiceCollection AddSessions(this IServiceCollection services)
+   {
+      services.AddOptions<SessionsConfiguration>();
+      return services.AddSingleton<SessionManager>()
+         .AddSingleton<ISessionFactory, SessionFactory>()
+         .AddTransient<SessionClients>()
+         .AddSingleton<SessionMapper>()
+         .AddSingleton<ISessionsPersistenceService, JsonSessionsPersistenceService>();
+   }
+
+   private static IServiceCollection AddHandlerNumberSelection(this IServiceCollection services)
+   {
+      services.AddMessageTypeProvider();
+      services.AddMessageAttributeTypeProvider();
+      services.ConfigureMessageTypeProvider(typeof(Message).Assembly);
+      services.ConfigureMessageAttributeTypeProvider(typeof(Message).Assembly);
+      return services;
+   }
+
+   private static IServiceCollection AddAllMessageHandlersInAssemblies(this IServiceCollection services, Assembly assembly)
+   {
+      services.AddMessageHandlers<ServerMessageHandler>(assembly);
       return services;
    }
 }

@@ -9,6 +9,9 @@ public class ConnectionData
     public string ConnectionId { get; }
     public HttpContext Context { get; }
     public string SessionId { get; }
+    public string OrganizationId => Claims.GetOrganizationId();
+    public string UserId => Claims.GetUserId();
+    public string? ClientId => Context.Request.GetLorronixClientId();
 
     public ConnectionData(
         string connectionId,

@@ -21,7 +21,7 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 
 	public async Task<FluentResults.Result<Model.Session>> Create(Model.Session session)
 	{
-		var sessionEntry = await dbContext.Sessions.AddAsync(new Persistence.Model.Session
+		var sessionEntry = await dbContext.Sessions.AddAsync(new global::Lorronix.Sessions.Persistence.Model.Session
 		{
 			SessionId = session.SessionId,
 			Date = session.Date,
@@ -39,7 +39,7 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 		// that point to it are built.
 		await dbContext.SaveChangesAsync();
 
-		await dbContext.Applications.AddAsync(new Persistence.Model.Application
+		await dbContext.Applications.AddAsync(new global::Lorronix.Sessions.Persistence.Model.Application
 		{
 			SessionId = sessionEntry.Entity.Id,
 			Identifier = session.Application?.Identifier,
@@ -51,7 +51,7 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 		{
 			foreach (var scene in session.Scenes)
 			{
-				await dbContext.Scenes.AddAsync(new Persistence.Model.Scene
+				await dbContext.Scenes.AddAsync(new global::Lorronix.Sessions.Persistence.Model.Scene
 				{
 					SessionId = sessionEntry.Entity.Id,
 					Identifier = scene.Identifier,
@@ -87,6 +87,15 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 		await dbContext.SaveChangesAsync();
 
 		return await Create(session);
+	}
+
+	public async Task<FluentResults.ResultBase> DeleteAll(IEnumerable<int> ids)
+	{
+		var dbSessions = await dbContext.Sessions.Where(s => ids.Contains(s.Id)).ToArrayAsync();
+		dbContext.Sessions.RemoveRange(dbSessions);
+		await dbContext.SaveChangesAsync();
+
+		return FluentResults.Result.Ok();
 	}
 
 	public async Task<FluentResults.ResultBase> Delete(string id)
@@ -142,14 +151,14 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 		return sessions;
 	}
 
-	private async Task<Model.Session> ReadSession(Persistence.Model.Session dbSession)
+	private async Task<Model.Session> ReadSession(global::Lorronix.Sessions.Persistence.Model.Session dbSession)
 	{
 		var dbApplication = await dbContext.Applications.FirstAsync(a => a.SessionId == dbSession.Id);
 		var dbScenes = await dbContext.Scenes.Where(a => a.SessionId == dbSession.Id).ToArrayAsync();
 		return ReadSession(dbSession, dbApplication, dbScenes);
 	}
 
-	private static Model.Session ReadSession(Persistence.Model.Session dbSession, Persistence.Model.Application dbApplication, Persistence.Model.Scene[] dbScenes)
+	private static Model.Session ReadSession(global::Lorronix.Sessions.Persistence.Model.Session dbSession, global::Lorronix.Sessions.Persistence.Model.Application dbApplication, global::Lorronix.Sessions.Persistence.Model.Scene[] dbScenes)
 	{
 		var session = new Model.Session
 		{

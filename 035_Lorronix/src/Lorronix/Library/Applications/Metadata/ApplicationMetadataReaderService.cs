@@ -8,7 +8,7 @@ namespace Lorronix.Library.Applications.Metadata;
 
 public interface IApplicationMetadataReaderService
 {
-    Result<IEnumerable<(string, ApplicationMetadata?)>> ReadAll(string applicationsDirectoryPath);
+    Result<IEnumerable<(string FilePath, ApplicationMetadata? ApplicationMetadata)>> ReadAll(string applicationsDirectoryPath);
 
     Result<ApplicationMetadata> Read(string applicationFilePath, string metadataFilePath);
 
@@ -31,7 +31,7 @@ internal sealed class ApplicationMetadataReaderService : IApplicationMetadataRea
         _metadataSerializer = metadataSerializer;
     }
 
-    public Result<IEnumerable<(string, ApplicationMetadata?)>> ReadAll(string applicationsDirectoryPath)
+    public Result<IEnumerable<(string FilePath, ApplicationMetadata? ApplicationMetadata)>> ReadAll(string applicationsDirectoryPath)
     {
         var applications = new List<(string, ApplicationMetadata?)>();
 

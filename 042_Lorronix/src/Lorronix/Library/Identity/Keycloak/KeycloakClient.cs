@@ -6,7 +6,6 @@ using System.Text.Json.Serialization.Metadata;
 using FluentResults;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Lorronix.Library.Identity.DataModel;
 using Lorronix.Library.Identity.Keycloak.DataModel;
 using Lorronix.Library.Identity.Serialization;
 using Lorronix.Library.Serialization.Json;

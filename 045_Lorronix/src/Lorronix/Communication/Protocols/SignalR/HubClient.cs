@@ -151,6 +151,9 @@ public class HubClient(
         return Task.CompletedTask;
     }
 
+    public IDisposable On(string method, Type[] parameterTypes, Func<object?[], Task> handler)
+        => _hubConnection!.On(method, parameterTypes, handler);
+
     public void Remove(string function)
     {
         if (_hubConnection is not null)

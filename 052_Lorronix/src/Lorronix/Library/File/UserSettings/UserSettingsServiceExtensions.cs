@@ -22,8 +22,8 @@ public static class UserSettingsServiceExtensions
         // Section and key must match the section bound in AddIdentityUserConfiguration and the
         // IdentityUserOptions property name, or the saved name will not bind back into the
         // options.
-        await userSettingsWriterService.WriteUserSetting(Constants.IdentityUserConfigurationSectionName,
-            Constants.UserName, userName, cancellationToken);
+        await userSettingsWriterService.WriteUserSetting(Lorronix.Library.Identity.UserSettings.Constants.IdentityUserConfigurationSectionName,
+            Lorronix.Library.Identity.UserSettings.Constants.UserName, userName, cancellationToken);
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ public static class UserSettingsServiceExtensions
     {
         // The flag binds to the nullable RememberUserName, which stays null, not false, until this
         // value has been saved.
-        await userSettingsWriterService.WriteUserSetting(Constants.IdentityUserConfigurationSectionName,
-            Constants.RememberUserName, rememberUserName, cancellationToken);
+        await userSettingsWriterService.WriteUserSetting(Lorronix.Library.Identity.UserSettings.Constants.IdentityUserConfigurationSectionName,
+            Lorronix.Library.Identity.UserSettings.Constants.RememberUserName, rememberUserName, cancellationToken);
     }
 }

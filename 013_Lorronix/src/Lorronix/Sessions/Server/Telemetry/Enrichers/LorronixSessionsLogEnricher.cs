@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
 using Microsoft.Extensions.Diagnostics.Enrichment;
+using Lorronix.Sessions.Server.Extensions;
 
 namespace Lorronix.Sessions.Server.Telemetry.Enrichers;
 

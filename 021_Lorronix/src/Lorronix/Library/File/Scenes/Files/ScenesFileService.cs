@@ -10,6 +10,7 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Lorronix.Library.File.Files;
+using FileOptions = Lorronix.Library.File.Files.FileOptions;
 using Lorronix.Library.Scenes.Metadata;
 using Lorronix.Metadata.Scenes;
 using Lorronix.Library.File.Scenes.Messages;

@@ -15,6 +15,6 @@ namespace Lorronix.Sessions.Server.Sessions.Services.Admin
         /// Gets the <see cref="Entities.Application"/>s.
         /// </summary>
         /// <param name="cancellationToken">A cancellation token to cancel the operation if needed.</param>
-        Task<IEnumerable<Entities.Application>> GetAll(IEnumerable<int> sessionIds, CancellationToken cancellationToken);
+        Task<IEnumerable<Entities.Admin.Application>> GetAll(IEnumerable<int> sessionIds, CancellationToken cancellationToken);
     }
 }

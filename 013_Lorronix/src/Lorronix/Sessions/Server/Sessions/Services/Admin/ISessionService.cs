@@ -15,6 +15,6 @@ namespace Lorronix.Sessions.Server.Sessions.Services.Admin
         /// Gets the <see cref="Entities.Session"/>s.
         /// </summary>
         /// <param name="cancellationToken">A cancellation token to cancel the operation if needed.</param>
-        Task<(IEnumerable<Entities.Session> sessions, IEnumerable<string> sessionIds)> GetAll(string[] sessionIds, CancellationToken cancellationToken);
+        Task<(IEnumerable<Entities.Admin.Session> Sessions, IEnumerable<string> NotFoundSessionIds)> GetAll(string[] sessionIds, CancellationToken cancellationToken);
     }
 }

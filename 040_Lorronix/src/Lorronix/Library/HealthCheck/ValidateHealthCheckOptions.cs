@@ -1,0 +1,6 @@
+using Microsoft.Extensions.Options;
+
+namespace Lorronix.Library.HealthCheck;
+
+[OptionsValidator]
+internal sealed partial class ValidateHealthCheckOptions : IValidateOptions<HealthCheckOptions>;

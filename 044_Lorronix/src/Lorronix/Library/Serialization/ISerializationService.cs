@@ -1,0 +1,6 @@
+namespace Lorronix.Library.Serialization;
+
+public interface ISerializationService
+{
+    ISerializer GetJsonSerializer();
+}

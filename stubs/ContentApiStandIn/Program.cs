@@ -1,0 +1,3 @@
+// Stand-in for the Content API (can't be had here): start with
+// `dotnet run --project stubs/ContentApiStandIn -- --urls http://127.0.0.1:8082 --ContentApi:DataPath=/path/to/data`.
+await ContentApiStandIn.ContentApiServer.Create(args).RunAsync();
