@@ -142,7 +142,7 @@ internal sealed class ServerBackgroundService : BackgroundService, IAsyncDisposa
     {
         // Each disposal failure is logged and contained, so one faulty connection does not stop
         // the others.
-        Parallel.ForEach(_clientConnections, (connection) =>
+        Parallel.ForEach(_clientConnections.ToArray(), (connection) =>
         {
             try
             {

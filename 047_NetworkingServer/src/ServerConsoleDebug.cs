@@ -91,7 +91,7 @@ public class ServerConsoleDebug : BackgroundService
         _logger.LogDebug(" SAVING Session Objects");
         _logger.LogDebug("========================");
 
-        await using var stream = _fileSystem.FileStream.New(JsonFile, FileMode.OpenOrCreate, FileAccess.Write);
+        await using var stream = _fileSystem.FileStream.New(JsonFile, FileMode.Create, FileAccess.Write);
         await _sessionManager.Save(stream);
     }
 

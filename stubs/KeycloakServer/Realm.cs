@@ -18,9 +18,11 @@ public sealed class RealmUser
     public Dictionary<string, Dictionary<string, string>> Organizations { get; set; } = new();
     /// <summary>Further token claims, e.g. max_concurrent_connections.</summary>
     public Dictionary<string, string> Claims { get; set; } = new();
+    /// <summary>Actions still owed by the user (e.g. UPDATE_PASSWORD): while any is left, sign-in is refused.</summary>
+    public string[] RequiredActions { get; set; } = [];
 }
 
-public sealed class Realm
+public sealed partial class Realm
 {
     private readonly JsonWebTokenHandler _handler = new();
     private readonly RsaSecurityKey _key = new(RSA.Create(2048)) { KeyId = Guid.NewGuid().ToString("N") };
@@ -45,9 +47,16 @@ public sealed class Realm
         return Results.Json(new Dictionary<string, object>
         {
             ["issuer"] = issuer,
+            ["authorization_endpoint"] = $"{endpoints}/auth",
             ["token_endpoint"] = $"{endpoints}/token",
             ["jwks_uri"] = $"{endpoints}/certs",
-            ["grant_types_supported"] = new[] { "password" },
+            ["userinfo_endpoint"] = $"{endpoints}/userinfo",
+            ["revocation_endpoint"] = $"{endpoints}/revoke",
+            ["introspection_endpoint"] = $"{endpoints}/token/introspect",
+            ["end_session_endpoint"] = $"{endpoints}/logout",
+            ["grant_types_supported"] = new[] { "password", "refresh_token", "authorization_code" },
+            ["response_types_supported"] = new[] { "code" },
+            ["code_challenge_methods_supported"] = new[] { "S256" },
             ["subject_types_supported"] = new[] { "public" },
             ["id_token_signing_alg_values_supported"] = new[] { SecurityAlgorithms.RsaSha256 },
         });
@@ -62,19 +71,15 @@ public sealed class Realm
     public IResult Token(HttpRequest request, IFormCollection form)
     {
         if (form["grant_type"] != "password")
-            return Error("unsupported_grant_type", "Unsupported grant_type", StatusCodes.Status400BadRequest);
+            return OtherGrant(request, form);
 
         string userName = form["username"].ToString();
         if (!_users.TryGetValue(userName, out var user) || user.Password != form["password"])
             return Error("invalid_grant", "Invalid user credentials", StatusCodes.Status401Unauthorized);
+        if (user.RequiredActions.Length > 0)
+            return Error("invalid_grant", "Account is not fully set up", StatusCodes.Status400BadRequest);
 
-        return Results.Json(new Dictionary<string, object>
-        {
-            ["access_token"] = CreateAccessToken(request, userName, user, form["client_id"].ToString()),
-            ["expires_in"] = _tokenLifetime,
-            ["token_type"] = "Bearer",
-            ["scope"] = "openid profile email",
-        });
+        return Issue(request, userName, form["client_id"].ToString(), null);
     }
 
     private string CreateAccessToken(HttpRequest request, string userName, RealmUser user, string clientId)
@@ -83,6 +88,7 @@ public sealed class Realm
         {
             ["sub"] = user.Id,
             ["typ"] = "Bearer",
+            ["scope"] = "openid profile email",
             ["azp"] = clientId,
             ["preferred_username"] = userName,
             ["realm_access"] = new Dictionary<string, object> { ["roles"] = user.Roles },

@@ -48,7 +48,7 @@ public sealed class NextcloudServer
         return app;
     }
 
-    public string UserFolder(string user) => Directory.CreateDirectory(Path.Combine(_dataPath, user)).FullName;
+    private string UserFolder(string user) => Directory.CreateDirectory(Path.Combine(_dataPath, user)).FullName;
 
     private IResult StartLoginFlow(HttpRequest request)
     {

@@ -124,10 +124,14 @@ public class WebDavClient(HttpClient httpClient) : IWebDavClient
                 .ToArray();
             string? Value(string name) => properties.FirstOrDefault(p => p.Name == Dav + name)?.Value;
 
+            var href = (string?)response.Element(Dav + "href") ?? string.Empty;
+
+            // Collections are told by their resource type, or, when it wasn't asked for, by the
+            // trailing slash of their address.
             return new WebDavResource
             {
-                Uri = (string?)response.Element(Dav + "href") ?? string.Empty,
-                IsCollection = properties.Any(p => p.Name == Dav + "resourcetype" && p.Element(Dav + "collection") is not null),
+                Uri = href,
+                IsCollection = href.EndsWith('/') || properties.Any(p => p.Name == Dav + "resourcetype" && p.Element(Dav + "collection") is not null),
                 ETag = Value("getetag"),
                 ContentLength = long.TryParse(Value("getcontentlength"), NumberStyles.Integer, CultureInfo.InvariantCulture, out var length) ? length : null,
                 Properties = properties.Select(p => new WebDavProperty(p.Name, p.Value)).ToArray(),

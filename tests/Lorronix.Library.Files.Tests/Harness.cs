@@ -52,6 +52,8 @@ internal static class Harness
             ["FileService:UserDataPath"] = dataDirectory,
             ["FileService:ApplicationDataPath"] = dataDirectory,
             ["FileService:MaximumCompressionRatio"] = "50",
+            ["FileService:ApplicationsPath"] = Path.Combine(dataDirectory, "applications"),
+            ["FileService:ScenesPath"] = Path.Combine(dataDirectory, "scenes"),
         });
         var services = builder.Services;
         services.AddLogging();

@@ -63,7 +63,7 @@ public class HostTests : IDisposable
     public async Task NetworkingServers_AreLoggedAtStartAndOnChange()
     {
         _factory.CreateClient();
-        Assert.Contains(_factory.Logs, e => e.RenderMessage().Contains("http://localhost:5090/"));
+        Assert.Contains(_factory.Logs, e => e.RenderMessage().Contains("http://127.0.0.1:5080/"));
 
         var configuration = (IConfigurationRoot)_factory.Services.GetRequiredService<IConfiguration>();
         configuration["Services:NetworkingHost:Versions:0:Servers:0:Urls:0"] = "http://changed.test/";
@@ -110,9 +110,9 @@ public class HostTests : IDisposable
         var sessions = await client.GetStringAsync("/openapi/sessions.json");
         var admin = await client.GetStringAsync("/openapi/sessions_admin.json");
 
-        Assert.Contains("\"/api/sessions/{sessionId}\"", sessions);
+        Assert.Contains("\"/api/Sessions/{sessionId}\"", sessions);
         Assert.DoesNotContain("/admin/sessions", sessions);
         Assert.Contains("\"/admin/sessions\"", admin);
-        Assert.DoesNotContain("/api/sessions", admin);
+        Assert.DoesNotContain("/api/Sessions", admin);
     }
 }

@@ -1,3 +1,5 @@
+using Networking.Messages;
+
 namespace Networking.Server.Persistence;
 
 public class Session
@@ -8,5 +10,5 @@ public class Session
 
     public SessionClient[] SessionClients { get; set; }
 
-    public IDictionary<string, object> Properties { get; set; }
+    public IDictionary<string, MessageParam> Properties { get; set; }
 }

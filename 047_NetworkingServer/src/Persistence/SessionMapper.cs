@@ -1,3 +1,5 @@
+using System.Collections.Concurrent;
+using Networking.Messages;
 using Networking.Server.Sessions;
 
 namespace Networking.Server.Persistence;
@@ -27,7 +29,8 @@ public class SessionMapper
                 foreach (SessionBehaviour sessionBehaviour in sessionObject.Behaviours.Values)
                 {
                     deserializedSession.AddBehaviourToObject(sessionObject.ObjectId, sessionBehaviour.BehaviourId, sessionBehaviour.PersistType);
-                    deserializedSessionObject.GetSessionBehaviour(sessionBehaviour.BehaviourId).SavedMessages = sessionBehaviour.SavedMessages;
+                    deserializedSessionObject.GetSessionBehaviour(sessionBehaviour.BehaviourId).SavedMessages = new(sessionBehaviour.SavedMessages.Select(
+                        saved => KeyValuePair.Create(saved.Key, (IEnumerable<SavedMessage>)new ConcurrentQueue<SavedMessage>(saved.Value))));
                 }
             }
 
@@ -37,7 +40,7 @@ public class SessionMapper
                 deserializedSession.SessionClients.Add(sessionClient.ClientId, null);
             }
 
-            foreach (KeyValuePair<string, object> property in session.Properties)
+            foreach (KeyValuePair<string, MessageParam> property in session.Properties)
             {
                 deserializedSession.Properties.TryAdd(property.Key, property.Value);
             }
@@ -99,12 +102,12 @@ public class SessionMapper
                 SessionId = session.SessionId,
                 SessionObjects = sessionObjects.ToArray(),
                 SessionClients = sessionClients.ToArray(),
-                Properties = new Dictionary<string, object>(StringComparer.Ordinal)
+                Properties = new Dictionary<string, MessageParam>(StringComparer.Ordinal)
             };
 
             foreach (KeyValuePair<string, object> property in session.Properties)
             {
-                savedSession.Properties.Add(property.Key, property.Value);
+                savedSession.Properties.Add(property.Key, (MessageParam)property.Value);
             }
 
             savedSessions.Add(savedSession);

@@ -16,6 +16,7 @@ using System;
 using System.Net.Http;
 using Lorronix.Networking.Server;
 using Lorronix.Networking.Server.Auth;
+using Lorronix.Library.Core.Extensions;
 
 namespace Microsoft.Extensions.DependencyInjection
 {
@@ -66,19 +67,6 @@ namespace Microsoft.Extensions.DependencyInjection
             });
 
             services.AddSignalRServerProtocol(configuration);
-        }
-
-        /// <summary>
-        /// Adds the Lorronix network authentication to the <see cref="IServiceCollection"/>.
-        /// </summary>
-        /// <param name="services">The <see cref="IServiceCollection"/> to check.</param>
-        public static void AddLorronixNoIdentityAuthentication(this IServiceCollection services)
-        {
-            // The scheme is registered under the handler's type name, and that name becomes the
-            // identity's authentication type.
-            services
-                .AddAuthentication()
-                .AddScheme<NoIdentityAuthenticationOptions, NoIdentityAuthenticationHandler>(nameof(NoIdentityAuthenticationHandler), options => { });
         }
 
         /// <summary>

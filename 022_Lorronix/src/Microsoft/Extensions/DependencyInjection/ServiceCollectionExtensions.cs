@@ -8,6 +8,7 @@ using Networking.Protocols.SignalR.Server;
 using Lorronix.Networking.Server.Auth;
 using Keycloak.AuthServices.Authentication;
 using Keycloak.AuthServices.Authorization;
+using Keycloak.AuthServices.Common;
 
 namespace Microsoft.Extensions.DependencyInjection;
 
@@ -55,5 +56,16 @@ public static class ServiceCollectionExtensions
         // Authorization reads the same "Keycloak" configuration section as authentication, so both
         // stay bound to one provider.
         services.AddAuthorization().AddKeycloakAuthorization(configuration, "Keycloak");
+    }
+
+    /// <summary>
+    /// Adds the named HTTP client for the Keycloak admin API of the configured realm.
+    /// </summary>
+    public static void AddLorronixKeycloakAdminClient(this IServiceCollection services, IConfiguration configuration)
+    {
+        var options = new KeycloakAuthenticationOptions();
+        configuration.BindKeycloakOptions(options, "Keycloak");
+        services.AddHttpClient("KeycloakAdminClient",
+            client => client.BaseAddress = new Uri($"{options.AuthServerUrl.TrimEnd('/')}/admin/realms/{options.Realm}/"));
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Abstractions;
 
 using Microsoft.Extensions.Configuration;
 
@@ -59,7 +60,7 @@ public static class LorronixConfigurationBuilder
         string applicationDataPath, string? userConfigurationPath, ISerializer serializer)
     {
         string userConfigurationFilePath = configurationBuilder
-            .TryToCreateUserConfigurationFile(Environment.ExpandEnvironmentVariables(applicationDataPath), serializer);
+            .TryToCreateUserConfigurationFile(new FileSystem(), Environment.ExpandEnvironmentVariables(applicationDataPath));
 
         // Added after the command line, so the user configuration files override command-line
         // arguments.

@@ -30,7 +30,7 @@ public static class ResxParser
                 }
 
                 ResourceManager resourceManager = new(string.Join('.', nameParts), assembly);
-                using ResourceSet? neutralSet = resourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, false);
+                ResourceSet? neutralSet = resourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, false);
                 foreach (DictionaryEntry entry in neutralSet?.Cast<DictionaryEntry>() ?? [])
                 {
                     if (entry.Value is string && resourceManager.GetString((string)entry.Key, cultureInfo) is { } value)

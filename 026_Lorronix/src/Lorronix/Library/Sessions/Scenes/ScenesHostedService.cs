@@ -65,7 +65,7 @@ internal sealed class ScenesHostedService
         // Sync runs whether or not duplicates were found; a null scene list skips it.
         if (message.Scenes != null)
         {
-            await _scenesService.Sync(message.Scenes.Select(s => s.Identifier).ToArray());
+            await _scenesService.Sync(message.Scenes.Select(s => s.Identifier).ToArray(), CancellationToken.None);
         }
     }
 

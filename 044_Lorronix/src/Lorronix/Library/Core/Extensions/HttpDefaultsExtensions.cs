@@ -18,9 +18,9 @@ public static class HttpDefaultsExtensions
     {
         var communicationConfiguration = serviceProvider.GetRequiredService<IOptions<CommunicationConfiguration>>().Value;
 
-        headers.Add(HeaderNames.AcceptLanguage, serviceProvider.GetRequiredService<ICultureInfoProvider>().CurrentUICulture.Name);
-        headers.Add(HeaderNames.LorronixClientId, communicationConfiguration.ClientId);
-        headers.Add(HeaderNames.LorronixVersion, serviceProvider.GetRequiredService<IVersionProvider>().GetVersion().ToString());
+        headers.TryAddWithoutValidation(HeaderNames.AcceptLanguage, serviceProvider.GetRequiredService<ICultureInfoProvider>().CurrentUICulture.Name);
+        headers.TryAddWithoutValidation(HeaderNames.LorronixClientId, communicationConfiguration.ClientId);
+        headers.TryAddWithoutValidation(HeaderNames.LorronixVersion, serviceProvider.GetRequiredService<IVersionProvider>().GetVersion().ToString());
     }
 
     public static void AddDefaultHttpMessageHandlerConfiguration(this HttpMessageHandler messageHandler, string clientName, IServiceProvider serviceProvider)
