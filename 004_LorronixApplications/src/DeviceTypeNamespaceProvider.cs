@@ -1,5 +1,6 @@
 using System.Text;
 using Microsoft.Extensions.Hosting;
+using Lorronix.Applications.Discovery;
 
 namespace Lorronix.Applications;
 

@@ -36,7 +36,7 @@ public class PlayerApplicationDownloaderService(
             // Only the first two version parts are compared, so "1.2.0" to "1.2.5" keeps the old
             // file while "1.2" to "1.3" deletes it.
             if (!oldVersion.ToString(2).Equals(newVersion.ToString(2), StringComparison.Ordinal))
-                applicationsFileService.DeleteFile(applicationData.Identifier, applicationData.LocalData!.LorronixVersion);
+                applicationsFileService.DeleteFile(applicationData.Identifier, applicationData.LocalData!.LorronixVersion, false);
         }
 
         // Subclasses can pass false to refresh the provider themselves later.

@@ -113,7 +113,7 @@ internal sealed class LoadableImage : ILoadableImage
 
             await using MemoryStream imageStream = new();
 
-            FluentResults.Result result = await _fileDownloader.Start(Uri!, imageStream,
+            FluentResults.ResultBase result = await _fileDownloader.Start(Uri!, imageStream,
                 null, _cancellationTokenSource.Token);
 
             if (result.IsSuccess)

@@ -9,9 +9,7 @@ using Microsoft.Extensions.Options;
 using Microsoft.IdentityModel.JsonWebTokens;
 using Microsoft.IdentityModel.Tokens;
 using Lorronix.Applications.Storage;
-using Lorronix.Library.Logging;
 using Lorronix.Library.Machine;
-using Lorronix.Library.Manager;
 using LorronixLicenseServer.Security;
 
 namespace Lorronix.Applications.License

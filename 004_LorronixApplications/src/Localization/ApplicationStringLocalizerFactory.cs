@@ -7,7 +7,7 @@ using Lorronix.Library.Localization;
 
 namespace Lorronix.Applications.Localization;
 
-internal sealed class ApplicationStringLocalizerFactory : IApplicationStringLocalizerFactory
+internal sealed class ApplicationStringLocalizerFactory : IApplicationStringLocalizerFactory, IStringLocalizerFactory, ILorronixStringLocalizerFactory
 {
     private readonly ICultureInfoProvider _cultureInfoProvider;
 

@@ -149,8 +149,8 @@ public sealed class ApplicationThumbnailService : IApplicationThumbnailService
         // null.
         image = _loadableImageRegistry.Get(identifier)!;
 
-        // Only an image in the Unloading state is loaded here; other states are left as they are.
-        if (image.State == LoadableImageState.Unloading)
+        // Only an image that is not loaded is loaded here; other states are left as they are.
+        if (image.State == LoadableImageState.NotLoaded)
         {
             await image.Load(cancellationToken); 
         }

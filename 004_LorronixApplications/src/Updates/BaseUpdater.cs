@@ -22,6 +22,7 @@ namespace Lorronix.Applications.Updates
     {
         private readonly ICertificateValidator _certificateValidator;
         protected readonly IFileService _fileService;
+        private readonly IFileDownloader _fileDownloader;
         private readonly IProcessFactory _processFactory;
         protected readonly ISerializer serializer;
         protected readonly ILogger<BaseUpdater> logger;
@@ -30,12 +31,14 @@ namespace Lorronix.Applications.Updates
         protected BaseUpdater(ILogger<BaseUpdater> logger,
             ICertificateValidator certificateValidator,
             IFileService fileService,
+            IFileDownloader fileDownloader,
             IProcessFactory processFactory,
             ISerializationService serializationService)
         {
             this.logger = logger;
             _certificateValidator = certificateValidator;
             _fileService = fileService;
+            _fileDownloader = fileDownloader;
             _processFactory = processFactory;
             serializer = serializationService.GetJsonSerializer();
         }
@@ -54,7 +57,7 @@ namespace Lorronix.Applications.Updates
                 // closed.
                 await using (var stream = File.Create(tempFilePath))
                 {
-                    await FileDownloader.Start(applicationData.Url, stream, progress, cancellationToken);
+                    await _fileDownloader.Start(applicationData.Url, stream, progress, cancellationToken);
                 }
 
                 // Ordinal comparison means ".ZIP" is not treated as an archive and is returned as

@@ -21,13 +21,14 @@ namespace Lorronix.Applications.Updates
 
         public Updater(ICertificateValidator certificateValidator,
             IFileService fileService,
+            IFileDownloader fileDownloader,
             IHttpClientFactory httpClientFactory,
             ILogger<Updater> logger,
             IProcessFactory processFactory,
             ISerializationService serializationService,
             IOptions<UpdatesConfiguration> updateConfigurationAccessor,
             IVersionProvider versionProvider)
-            : base(logger, certificateValidator, fileService, processFactory, serializationService)
+            : base(logger, certificateValidator, fileService, fileDownloader, processFactory, serializationService)
         {
             _httpClientFactory = httpClientFactory;
             _updatesConfiguration = updateConfigurationAccessor.Value;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using Lorronix.Library.Core.Configuration;
 
 namespace Lorronix.Applications.Updates
 {

@@ -4,17 +4,15 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Networking.Connection;
 using Networking.Messages;
+using Networking.Messages.Attributes;
 using Networking.Messages.Senders;
 using Networking.Server.Sessions;
 
 
 namespace Networking.Server.MessageHandlers;
 
-/// <summary>
-/// This handler has no RequiresSession attribute, but HandleValid still assumes that
-/// GetSessionForClient returns a session.
-/// </summary>
 [DynamicallyAccessedMembers(DynamicallyAccessedMemberTypes.All)]
+[RequiresSession]
 sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<InitializeBehavioursMessage>
 {
 	private readonly ISessionManager _sessionManager;
@@ -153,7 +151,7 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 	{
 		if (status == ServerMessageHandlerStatus.NotInSession)
 		{
-			SendErrorResponseMessage<InitializeBehavioursResponse>(connection, 2);
+			SendResponseMessage(connection, new InitializeBehavioursResponse { Success = false, ErrorCode = 2, Id = message.Id });
 		}
 		else
 		{

@@ -160,7 +160,10 @@ namespace Networking.Server.MessageHandlers
         {
             if (status == ServerMessageHandlerStatus.NotInSession)
             {
-                SendErrorResponseMessage<SessionPropertyOperationResponse>(connection, (int) SessionPropertyOperationResponse.ErrorType.NotInSession);
+                SendResponseMessage(connection, new SessionPropertyOperationResponse
+                {
+                    Success = false, ErrorCode = (int)SessionPropertyOperationResponse.ErrorType.NotInSession, Id = message.Id
+                });
             }
             else
             {

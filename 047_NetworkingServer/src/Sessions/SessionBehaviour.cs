@@ -21,7 +21,7 @@ public class SessionBehaviour
 
     public void SaveMessage(int messageType, SavedMessage message)
     {
-        // Latest keeps a single message per type: the queue is emptied before the new message is
+        // Last keeps a single message per type: the queue is emptied before the new message is
         // added.
         if (PersistType == PersistenceType.Last)
         {

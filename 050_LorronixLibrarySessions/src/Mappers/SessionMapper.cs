@@ -41,5 +41,7 @@ public sealed partial class SessionMapper
         return _sessionModeService.Get(sessionId) ?? SessionMode.Cloud;
     }
 
-    private partial List<S> MapToListOfSceneSessionData(ICollection<Scene> source);
+    private partial List<S>? MapToListOfSceneSessionData(ICollection<Scene>? source);
+
+    private static DateTime MapDate(DateTimeOffset date) => date.DateTime;
 }

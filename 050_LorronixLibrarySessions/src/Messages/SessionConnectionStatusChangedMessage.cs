@@ -16,14 +16,14 @@ internal sealed class SessionConnectionStatusChangedMessage
     /// <summary>
     /// Use for status changes that carry no exception.
     /// </summary>
-    public SessionConnectionStatusChangedMessage(string transport, SessionConnectionStatus sessionConnectionStatus) : this(transport, sessionConnectionStatus, null)
+    public SessionConnectionStatusChangedMessage(string transport, SessionConnectionStatus status) : this(transport, status, null)
     {
     }
 
-    public SessionConnectionStatusChangedMessage(string transport, SessionConnectionStatus sessionConnectionStatus, Exception exception)
+    public SessionConnectionStatusChangedMessage(string transport, SessionConnectionStatus status, Exception exception)
     {
         Transport = transport;
-        Status = sessionConnectionStatus;
+        Status = status;
         Exception = exception;
     }
 }

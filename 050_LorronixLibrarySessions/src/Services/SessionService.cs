@@ -79,7 +79,7 @@ public class SessionService : ISessionService,
 
     public async Task<Result<IndexSessionData>> Get(string sessionId, CancellationToken cancellationToken)
     {
-        var tryResult = await Result.Try(async () =>
+        var tryResult = await Result.Try((Func<Task<Result<IndexSessionData>>>)(async () =>
         {
             // The client is resolved on each call instead of injected once.
             var sessionsClient = _serviceProvider.GetRequiredService<ISessionsClient>();
@@ -94,7 +94,7 @@ public class SessionService : ISessionService,
             }
 
             return Result.Ok(sessionData);
-        },
+        }),
         exception =>
         {
             LogUnhandledError(exception);
@@ -112,7 +112,7 @@ public class SessionService : ISessionService,
 
     public async Task<Result<IEnumerable<IndexSessionData>>> GetAllSessions(bool onlyCreatedByCurrentUser, CancellationToken cancellationToken)
     {
-        var tryResult = await Result.Try(async () =>
+        var tryResult = await Result.Try((Func<Task<Result<IEnumerable<IndexSessionData>>>>)(async () =>
         {
             var sessionsClient = _serviceProvider.GetRequiredService<ISessionsClient>();
             var sessionsModel = await sessionsClient.GetAllAsync(cancellationToken);
@@ -143,7 +143,7 @@ public class SessionService : ISessionService,
             await _sessionModeService.RemoveIfNotInCollection(sessionIds, cancellationToken);
 
             return Result.Ok(sessions);
-        },
+        }),
         exception =>
         {
             LogUnhandledError(exception);
@@ -191,7 +191,7 @@ public class SessionService : ISessionService,
 
     public async Task<ResultBase> Delete(string sessionId, CancellationToken cancellationToken)
     {
-        var tryResult = await Result.Try(async () =>
+        var tryResult = await Result.Try((Func<Task<Result>>)(async () =>
         {
             var deleteResult = await _sessionConsumerService.Delete(sessionId, cancellationToken);
 
@@ -204,7 +204,7 @@ public class SessionService : ISessionService,
 
             // Merge wraps the delete result so its errors are returned through the Try result.
             return Result.Merge(deleteResult);
-        },
+        }),
         exception =>
         {
             LogUnhandledError(exception);

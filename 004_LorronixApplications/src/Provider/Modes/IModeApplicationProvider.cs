@@ -14,6 +14,8 @@ public interface IModeApplicationProvider
     Task Update(CancellationToken cancellationToken);
 
     Task<ApplicationData?> Update(string identifier, CancellationToken cancellationToken);
+
+    ApplicationData? Get(string identifier);
 }
 
 /// <summary>

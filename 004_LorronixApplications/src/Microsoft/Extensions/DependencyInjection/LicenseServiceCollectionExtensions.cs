@@ -64,6 +64,9 @@ namespace Microsoft.Extensions.DependencyInjection
                 // token present at that moment and is not refreshed later.
                 return new ActivateClient(httpClientFactory.CreateClient(LicenseActivationHttpClientName), serializationOptions) { ReadResponseAsString = true };
             });
+            services.AddSingleton<ILicenseServerConnection, LicenseServerConnection>();
+            services.AddSingleton<ILicenseExpirationService, LicenseExpirationService>();
+            services.AddSingleton<IActivationService, ActivationService>();
         }
     }
 }

@@ -11,7 +11,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using Lorronix.Communication.Constants;
-using Lorronix.Communication.Core.Notifications;
+using Lorronix.Library.Core.Extensions;
 using Lorronix.Library.Identity.Identity;
 using Lorronix.Library.Sessions;
 using Lorronix.Library.Sessions.Clients;
@@ -217,6 +217,8 @@ namespace Microsoft.Extensions.DependencyInjection
 
         internal static void AddSessionNotificationsClient(this IServiceCollection services)
         {
+            services.AddHubConnectionFactory();
+            services.AddHubClientFactory();
             services.AddSingleton<ISessionNotificationClient, SessionNotificationClient>();
         }
 
