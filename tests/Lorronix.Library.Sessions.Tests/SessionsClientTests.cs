@@ -78,6 +78,7 @@ public sealed class SessionsClientTests : IDisposable
         services.AddUserSettings();
         services.AddIdentity(configuration);
         services.Configure<HubClientOptions>(o => o.ConnectionTimeout = 10);
+        services.AddLorronixLocalization(configuration);
         services.AddSessions(configuration);
         services.AddSessionModeService(configuration, "SessionsConfiguration");
         _client = services.BuildServiceProvider();
@@ -156,6 +157,17 @@ public sealed class SessionsClientTests : IDisposable
         Assert.True((await consumer.Join("missing", default)).IsFailed);
         Assert.False(consumer.IsInSession);
         Assert.True((await sessions.Delete("missing", default)).IsFailed);
+    }
+
+    [Fact]
+    public void SessionContent_WithScenesSharingAnIdentifier_IsRefused_WithTheirFileNames()
+    {
+        var validation = _client.GetRequiredService<ISessionContentValidationService>();
+
+        Assert.False(validation.ValidateSessionContent([new("lobby", "a.lorronix", "A", "1"), new("hall", "h.lorronix", "H", "1"), new("lobby", "b.lorronix", "B", "2")], out var error));
+        Assert.Equal($"The following scenes contain duplicate identifiers:{Environment.NewLine} - a.lorronix, b.lorronix{Environment.NewLine}", error);
+        Assert.True(validation.ValidateSessionContent([new("lobby", "a.lorronix", "A", "1"), new("Lobby", "b.lorronix", "B", "1")], out error));
+        Assert.Empty(error);
     }
 }
 

@@ -57,7 +57,12 @@ namespace Lorronix.Applications.Updates
                 // closed.
                 await using (var stream = File.Create(tempFilePath))
                 {
-                    await _fileDownloader.Start(applicationData.Url, stream, progress, cancellationToken);
+                    var downloadResult = await _fileDownloader.Start(applicationData.Url, stream, progress, cancellationToken);
+                    if (downloadResult.IsFailed)
+                    {
+                        logger.LogCritical("Error trying to download an update: {Errors}", downloadResult.Errors);
+                        return null;
+                    }
                 }
 
                 // Ordinal comparison means ".ZIP" is not treated as an archive and is returned as

@@ -2,7 +2,7 @@ using Microsoft.Extensions.Logging;
 using Lorronix.Communication.Constants;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
-using Lorronix.Library.Services.Constants;
+using static Lorronix.Library.Services.Constants;
 
 namespace Lorronix.Applications.Server.Communication;
 

@@ -165,8 +165,30 @@ public abstract class LorronixPrismApplication : PrismApplicationBase
     {
         // The extension is kept in a field because ConfigureHostServices later copies its services
         // into the host collection.
-        _lorronixContainerExtension = new LorronixContainerExtension(new ServiceCollection());
+        _lorronixContainerExtension = new LorronixContainerExtension(new ServiceCollection()) { Finalizing = StartHost };
         return _lorronixContainerExtension;
+    }
+
+    /// <summary>
+    /// Builds the host from the Prism registrations and the configuration, logging and service hooks,
+    /// hands its provider to the container and starts it. The dispatcher keeps running while the
+    /// hosted services start, so those that continue on the UI thread can finish.
+    /// </summary>
+    private void StartHost()
+    {
+        _host = Microsoft.Extensions.Hosting.Host.CreateDefaultBuilder(_args)
+            .UseEnvironment(_environmentName)
+            .ConfigureAppConfiguration(ConfigureAppConfiguration)
+            .ConfigureLogging(ConfigureLogging)
+            .ConfigureServices(ConfigureHostServices)
+            .Build();
+        _lorronixContainerExtension!.ServiceProvider = _host.Services;
+
+        var started = _host.StartAsync();
+        var frame = new DispatcherFrame();
+        started.ContinueWith(_ => frame.Continue = false, TaskScheduler.Default);
+        Dispatcher.PushFrame(frame);
+        started.GetAwaiter().GetResult();
     }
 
     /// <summary>
@@ -255,6 +277,11 @@ public abstract class LorronixPrismApplication : PrismApplicationBase
         // this it falls back to a plain message box.
         _isInitialized = true;
         base.OnInitialized();
+
+        if (DXSplashScreen.IsActive)
+        {
+            DXSplashScreen.Close();
+        }
     }
 
     [ExcludeFromCodeCoverage]

@@ -30,8 +30,14 @@ internal sealed class LorronixContainerExtension
         return CurrentScope;
     }
 
+    /// <summary>
+    /// Run by FinalizeExtension, once Prism's registrations are done: it builds the provider.
+    /// </summary>
+    internal Action? Finalizing { get; init; }
+
     public void FinalizeExtension()
     {
+        Finalizing?.Invoke();
     }
 
     public bool IsRegistered(Type type)

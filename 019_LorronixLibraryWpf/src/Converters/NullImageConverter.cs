@@ -21,9 +21,9 @@ public partial class NullImageConverter : IValueConverter
             var uriPath = (string)value;
 
             // A local file is decoded first, and OnLoad allows the file to be closed at once.
-            if (File.Exists(uriPath))
+            if (System.IO.File.Exists(uriPath))
             {
-                using (var strm = File.OpenRead(uriPath))
+                using (var strm = System.IO.File.OpenRead(uriPath))
                 {
                     return BitmapFrame.Create(strm, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 }
@@ -51,7 +51,7 @@ public partial class NullImageConverter : IValueConverter
     {
         return value is string resource
             && !string.IsNullOrEmpty(resource)
-            && (resource.StartsWith("pack", StringComparison.OrdinalIgnoreCase) || File.Exists(resource));
+            && (resource.StartsWith("pack", StringComparison.OrdinalIgnoreCase) || System.IO.File.Exists(resource));
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Mvvm.ComponentModel;
+using Microsoft.Extensions.Logging;
 using Quartz;
 using Lorronix.Applications.Jobs;
 
@@ -21,6 +22,22 @@ public partial class DownloadsMenuViewModel : ObservableObject
     /// </summary>
     [ObservableProperty]
     public partial int DownloadsCount { get; set; }
+
+    /// <summary>
+    /// Starts listening to the scheduler at once; a failure to do so is logged. The design-time
+    /// subclass passes no scheduler factory and listens to nothing.
+    /// </summary>
+    public DownloadsMenuViewModel(ISchedulerFactory schedulerFactory, ILogger<DownloadsMenuViewModel> logger)
+    {
+        _schedulerFactory = schedulerFactory;
+        _jobs = [];
+
+        if (schedulerFactory is not null)
+        {
+            _ = Initialize().ContinueWith(t => logger.LogError(t.Exception, "The downloads menu could not listen to the scheduler"),
+                TaskContinuationOptions.OnlyOnFaulted);
+        }
+    }
 
     /// <summary>
     /// Initializes this instance.

@@ -25,11 +25,20 @@ public partial class LorronixWebView : IRecipient<BrowserGetCookiesMessage>, IRe
     public static readonly DependencyProperty DefaultBackgroundColorProperty =
         DependencyProperty.Register(nameof(DefaultBackgroundColor), typeof(Color), typeof(LorronixWebView));
     public static readonly DependencyProperty UriProperty =
-        DependencyProperty.Register(nameof(Uri), typeof(Uri), typeof(LorronixWebView));
+        DependencyProperty.Register(nameof(Uri), typeof(Uri), typeof(LorronixWebView), new PropertyMetadata(null, UriChanged));
 
     private CoreWebView2Environment? _coreWebView2Environment;
 
     private readonly IContainerProvider _containerProvider;
+
+    public LorronixWebView()
+    {
+        InitializeComponent();
+
+        this._containerProvider = ContainerLocator.Container;
+        this._containerProvider.Resolve<IMessenger>().RegisterAll(this);
+        this._containerProvider.Resolve<WebViewHostedService>().Register(this.WebView);
+    }
 
     public Color DefaultBackgroundColor
     {
@@ -41,6 +50,16 @@ public partial class LorronixWebView : IRecipient<BrowserGetCookiesMessage>, IRe
     {
         get => (Uri)GetValue(UriProperty);
         set => SetValue(UriProperty, value);
+    }
+
+    /// <summary>
+    /// The browser is set up with its own environment before the first navigation.
+    /// </summary>
+    private static async void UriChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        var view = (LorronixWebView)d;
+        await view.EnsureWebView();
+        view.WebView.Source = (Uri?)e.NewValue;
     }
 
     /// <summary>

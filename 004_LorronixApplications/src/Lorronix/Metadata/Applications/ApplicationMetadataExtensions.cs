@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Lorronix.Metadata.Applications;
 
-public static class ApplicationMetadataExtensions
+public static partial class ApplicationMetadataExtensions
 {
     extension(ApplicationMetadata applicationMetadata)
     {

@@ -28,6 +28,7 @@ using Lorronix.Applications.Images;
 using Lorronix.Applications.Identity;
 using Lorronix.Applications.Jobs;
 using Lorronix.Applications.Localization;
+using Lorronix.Applications.Provider;
 using Lorronix.Applications.Provider.Modes;
 using Lorronix.Applications.Storage;
 using Lorronix.Applications.Updates;
@@ -254,7 +255,7 @@ public static class ServiceCollectionExtensions
         services.AddSingleton<IApplicationHistoryService, ApplicationHistoryService>();
     }
 
-    private static void AddNetworkingHealthCheckService(this IServiceCollection services, IConfiguration configuration)
+    public static void AddNetworkingHealthCheckService(this IServiceCollection services, IConfiguration configuration)
     {
         services.Configure<NetworkingHealthCheckOptions>(configuration.GetSection("HealthCheck"));
         services.AddSingleton<IValidateOptions<NetworkingHealthCheckOptions>, ValidateNetworkingHealthCheckOptions>();
@@ -293,6 +294,7 @@ public static class ServiceCollectionExtensions
         services.AddSingleton<ApplicationDataMapper>();
         services.AddSingleton<LocalApplicationProvider>();
         services.AddSingleton<CloudApplicationProvider>();
+        services.AddSingleton<IApplicationThumbnailService, ApplicationThumbnailService>();
     }
 
     public static void AddApplicationCache(this IServiceCollection services)
@@ -322,6 +324,8 @@ public static class ServiceCollectionExtensions
             var localOptions = serviceProvider.GetRequiredService<IOptions<ApplicationLocaleOptions>>();
             return factory.Create(localOptions.Value.AvailableLocales);
         });
+        services.Configure<StringLocalizerOptions>(configuration.GetSection("Configuration"));
+        services.AddSingleton<ILocalizationService, LocalizationService>();
     }
 
     public static void AddLoadableImageServices(this IServiceCollection services)

@@ -11,6 +11,7 @@ using Lorronix.Applications.Server.Communication.Local;
 using Lorronix.Applications.Server.Communication.SignalR;
 using Lorronix.Applications.Server.Communication.WebSockets;
 using Lorronix.Applications.Server.Connections;
+using IConnectionAbortService = Lorronix.Applications.Server.Connections.IConnectionAbortService;
 using Lorronix.Applications.Server.Tokens;
 using Lorronix.Library.Services.Communication;
 

@@ -15,5 +15,15 @@ namespace Microsoft.Extensions.DependencyInjection
             // 0, backlog 0.
             services.Configure<SocketServerListener.ServerOptions>(configuration.GetSection("Sockets"));
         }
+
+        /// <summary>
+        /// Listeners added at run time through <see cref="IServerSocketListeners"/> instead of the one from "Sockets".
+        /// </summary>
+        public static void AddSocketServerListeners(this IServiceCollection services)
+        {
+            services.AddSingleton<ServerSocketListeners>();
+            services.AddSingleton<IServerListener>(provider => provider.GetRequiredService<ServerSocketListeners>());
+            services.AddSingleton<IServerSocketListeners>(provider => provider.GetRequiredService<ServerSocketListeners>());
+        }
     }
 }

@@ -14,6 +14,7 @@ using Lorronix.Library.Services.OpenApi;
 using Lorronix.Player.Server.Authentication;
 using Lorronix.Sessions.Server.Configuration;
 using FileOptions = Lorronix.Library.File.Files.FileOptions;
+using TokenConfiguration = Lorronix.Applications.Server.Tokens.TokenConfiguration;
 
 namespace Microsoft.Extensions.DependencyInjection;
 

@@ -206,9 +206,7 @@ namespace Microsoft.Extensions.DependencyInjection
                     serviceProvider.GetRequiredService<Microsoft.Extensions.Options.IOptions<JsonSerializerOptions>>()
                         .Value;
 
-                // Note the client is built from "SessionsHttpClient", so this ITokenClient gets
-                // the bearer-authenticated client, not "SessionsTokenHttpClient".
-                return new TokenClient(httpClientFactory.CreateClient("SessionsHttpClient"), jsonSerializerOptions)
+                return new TokenClient(httpClientFactory.CreateClient("SessionsTokenHttpClient"), jsonSerializerOptions)
                 {
                     ReadResponseAsString = true
                 };

@@ -8,8 +8,14 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.EventLog;
+using Networking.Messages;
+using Networking.Protocols.Socket.Messages;
+using Networking.Protocols.Socket.Protocol;
 using Networking.Protocols.Socket.Server;
+using Networking.Serialization;
+using Networking.Serialization.Protobuf.Server;
 using Networking.Server;
+using Networking.Server.Abstractions.Serialization;
 using Networking.Server.Configuration;
 using Lorronix.Applications.Server;
 using Lorronix.Library.Core.Environments;
@@ -92,6 +98,21 @@ internal sealed class NetworkingServer(
             options.ClientPlainPassword = "<CLIENT_PASSWORD>";
         });
 
+        // The networking server's own chain, as its standalone start registers it for sockets; the
+        // socket listeners are added on demand below.
+        _ = builder.Services.AddSingleton<ProtobufServerMessageSerializationProvider>();
+        _ = builder.Services.AddSingleton<IMessageSerializationProvider>(p => p.GetRequiredService<ProtobufServerMessageSerializationProvider>());
+        _ = builder.Services.AddSingleton<IServerMessageSerializationProvider>(p => p.GetRequiredService<ProtobufServerMessageSerializationProvider>());
+        builder.Services.AddProtobufSerialization();
+        builder.Services.ConfigureProtobufMessagesSerialization(typeof(Message).Assembly);
+        builder.Services.ConfigureDefaultProtobufMessagesSerialization();
+        _ = builder.Services.Configure<SessionsConfiguration>(builder.Configuration.GetSection("Sessions"));
+        _ = builder.Services.AddNetworkingServer();
+        builder.Services.AddSocketProtocol();
+        _ = builder.Services.Configure<KeepAliveOptions>(builder.Configuration.GetSection("KeepAlive"));
+        builder.Services.ConfigureProtobufMessagesSerialization(typeof(KeepAliveMessage).Assembly);
+        builder.Services.AddSocketServerListeners();
+
         _app = builder.Build();
         await _app.StartAsync(cancellationToken);
 
@@ -119,7 +140,7 @@ internal sealed class NetworkingServer(
         var clientsProvider = _app.Services.GetRequiredService<IServerConnectedClientsProvider>();
         await clientConnectionChecker.WaitForClientsToDisconnect(
             () => clientsProvider.ConnectedCount,
-            shutdownDelay: 10,
+            maxRetries: 10,
             cancellationToken);
 
         Disposed = false;

@@ -12,7 +12,7 @@ public static class ServiceCollectionExtensions
     /// Adds the networking server.
     /// </summary>
     /// <param name="services">The services to add to.</param>
-    public static void AddNetworkingServer(this IServiceCollection services)
+    public static void AddMonitorNetworkingServer(this IServiceCollection services)
     {
         // Registered as a singleton, so every consumer shares one instance and its running host
         // and pending-dispose state.
