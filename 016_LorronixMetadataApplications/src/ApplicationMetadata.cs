@@ -88,6 +88,7 @@ namespace Lorronix.Metadata.Applications
         {
             Android,
             Windows,
+            Player,
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace Lorronix.Metadata.Applications
 {
-    public static class ApplicationMetadataExtensions
+    public static partial class ApplicationMetadataExtensions
     {
         /// <summary>
         /// アプリケーション名＋識別子＋バージョンのひとまとまりを作成する。

@@ -1,7 +1,7 @@
 // Stand-in for the Content API (can't be had here): the calls that the applications clients make.
 // "ContentApi:DataPath" is a folder holding applications.json (the catalogue: applications with
 // their files and per-application encryption keys) and the files it names, served under files/.
-// Every call needs a bearer token.
+// Every call but the file downloads (storage links) needs a bearer token.
 using System.Text.Json.Nodes;
 
 namespace ContentApiStandIn;
@@ -15,7 +15,7 @@ public static class ContentApiServer
 
         app.Use(async (context, next) =>
         {
-            if (!context.Request.Headers.Authorization.ToString().StartsWith("Bearer ", StringComparison.Ordinal))
+            if (!context.Request.Path.StartsWithSegments("/files") && !context.Request.Headers.Authorization.ToString().StartsWith("Bearer ", StringComparison.Ordinal))
             {
                 context.Response.StatusCode = StatusCodes.Status401Unauthorized;
                 return;

@@ -21,9 +21,24 @@ public sealed partial class Realm
     private readonly ConcurrentDictionary<string, AuthorizationCode> _codes = new(StringComparer.Ordinal);
     private readonly ConcurrentDictionary<string, JsonObject> _attributes = new(StringComparer.Ordinal);
 
-    private string NewRefreshToken(string userName, string clientId)
+    /// <summary>A signed refresh token, as Keycloak's (typ "Refresh", the granted scopes, a session lifetime).</summary>
+    private string NewRefreshToken(HttpRequest request, string userName, string clientId)
     {
-        var refreshToken = Base64UrlEncoder.Encode(RandomNumberGenerator.GetBytes(32));
+        var now = DateTime.UtcNow;
+        var refreshToken = _handler.CreateToken(new SecurityTokenDescriptor
+        {
+            Issuer = Issuer(request),
+            Audience = Issuer(request),
+            IssuedAt = now,
+            NotBefore = now,
+            Expires = now.AddMinutes(30),
+            Claims = new Dictionary<string, object>(StringComparer.Ordinal)
+            {
+                ["sub"] = _users[userName].Id, ["typ"] = "Refresh", ["azp"] = clientId, ["scope"] = "openid profile email",
+                ["jti"] = Base64UrlEncoder.Encode(RandomNumberGenerator.GetBytes(16)),
+            },
+            SigningCredentials = new SigningCredentials(_key, SecurityAlgorithms.RsaSha256),
+        });
         _refreshTokens[refreshToken] = new Session(userName, clientId);
         return refreshToken;
     }
@@ -49,7 +64,7 @@ public sealed partial class Realm
     {
         ["access_token"] = CreateAccessToken(request, userName, _users[userName], clientId),
         ["id_token"] = CreateIdToken(request, userName, _users[userName], clientId, nonce),
-        ["refresh_token"] = NewRefreshToken(userName, clientId),
+        ["refresh_token"] = NewRefreshToken(request, userName, clientId),
         ["expires_in"] = _tokenLifetime,
         ["token_type"] = "Bearer",
         ["scope"] = "openid profile email",

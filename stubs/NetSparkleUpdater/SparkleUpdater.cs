@@ -1,5 +1,5 @@
 // Stand-in for NetSparkleUpdater (not served): reads the appcast (Sparkle RSS), compares its item versions with the
-// reference assembly's, downloads an update, checks its signature and starts it as the installer.
+// reference assembly's, downloads an update, checks its signature and starts it as the installer (a .sh one through /bin/sh).
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
@@ -98,7 +98,10 @@ public class SparkleUpdater(string appcast, ISignatureVerifier signatureVerifier
         {
             try
             {
-                Process.Start(new ProcessStartInfo(path, CustomInstallerArguments ?? string.Empty) { UseShellExecute = false })?.Dispose();
+                var startInfo = Path.GetExtension(path) == ".sh"
+                    ? new ProcessStartInfo("/bin/sh", $"\"{path}\" {CustomInstallerArguments}")
+                    : new ProcessStartInfo(path, CustomInstallerArguments ?? string.Empty);
+                Process.Start(startInfo)?.Dispose();
             }
             catch (Exception exception) when (exception is System.ComponentModel.Win32Exception or InvalidOperationException)
             {

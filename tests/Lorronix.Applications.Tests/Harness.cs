@@ -68,7 +68,7 @@ public sealed class StandIns : IAsyncLifetime
     /// <summary>
     /// Starts a host with the libraries registered as the Player registers them, its data under a new temp folder.
     /// </summary>
-    public async Task<IHost> Player(Dictionary<string, string?>? settings = null, Action<IServiceCollection>? configure = null)
+    public async Task<IHost> Player(Dictionary<string, string?>? settings = null, Action<IServiceCollection, IConfiguration>? configure = null)
     {
         var data = Directory.CreateTempSubdirectory("lx-apps-").FullName;
         var builder = Host.CreateApplicationBuilder(new HostApplicationBuilderSettings { DisableDefaults = true, ContentRootPath = data });
@@ -91,6 +91,7 @@ public sealed class StandIns : IAsyncLifetime
             ["FileService:UserDataPath"] = data,
             ["FileService:ApplicationDataPath"] = data,
             ["FileService:MaximumCompressionRatio"] = "50",
+            ["FileService:ApplicationsPath"] = Path.Combine(data, "applications"),
             ["Applications:Engines:0:Engine"] = "Unity",
             ["Applications:Engines:0:ExtendedSupportMinimumApplicationLorronixVersion"] = "3.0",
             ["Applications:Engines:0:SupportedMinimumApplicationLorronixVersion"] = "3.2",
@@ -148,7 +149,7 @@ public sealed class StandIns : IAsyncLifetime
         services.AddIdentityAccountValidator();
         services.AddIdentityTokenStorage();
         services.AddLocalization(configuration);
-        configure?.Invoke(services);
+        configure?.Invoke(services, configuration);
 
         var host = builder.Build();
         await host.StartAsync();
@@ -160,8 +161,8 @@ public sealed class StandIns : IAsyncLifetime
     public static async Task SignIn(IHost host) =>
         Assert.Equal(LoginResultCode.Ok, await host.Services.GetRequiredService<IIdentityService>().Login("content", "content", default));
 
-    /// <summary>An application package (zip with metadata.yml) encrypted with the given key, as the Content API serves it.</summary>
-    public static async Task<byte[]> Package(IHost host, string identifier, string version, string key)
+    /// <summary>An application package (zip with metadata.yml), encrypted with the key when one is given, as the Content API serves it.</summary>
+    public static async Task<byte[]> Package(IHost host, string identifier, string version, string? key = null)
     {
         using var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
@@ -174,6 +175,11 @@ public sealed class StandIns : IAsyncLifetime
         }
 
         zip.Position = 0;
+        if (key is null)
+        {
+            return zip.ToArray();
+        }
+
         using var encrypted = new MemoryStream();
         Assert.True((await host.Services.GetRequiredService<IApplicationEncryptionService>().Encrypt(zip, key, encrypted, default)).IsSuccess);
         return encrypted.ToArray();

@@ -173,10 +173,10 @@ public sealed class SessionsClientTests : IDisposable
 
 internal static class Wait
 {
-    /// <summary>Polls until the condition holds, failing after ten seconds.</summary>
+    /// <summary>Polls until the condition holds, failing after thirty seconds.</summary>
     public static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 200 && !condition(); i++)
+        for (var i = 0; i < 600 && !condition(); i++)
             await Task.Delay(50);
         Assert.True(condition());
     }

@@ -4,5 +4,6 @@ public enum ApplicationSupportTypes
 {
     Supported,
     ExtendedSupport,
-    NotSupported
+    NotSupported,
+    NotFound
 }

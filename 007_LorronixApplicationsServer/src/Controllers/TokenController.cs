@@ -23,6 +23,7 @@ public class TokenController:ControllerBase
     [HttpPost]
     [Consumes("application/json")]
     [ProducesResponseType(StatusCodes.Status200OK)]
+    [EndpointName("Token_Auth")]
     public ActionResult<string> Auth(LoginViewModel model)
     {
         var claims = new[]

@@ -18,6 +18,7 @@ using Prism.Ioc;
 using Radzen;
 using Lorronix.Applications.Application;
 using Lorronix.Applications.Application.Events;
+using Lorronix.Applications.Errors;
 using Lorronix.Applications.Wpf.Binding;
 using Lorronix.Applications.Wpf.Bootstrap;
 using Lorronix.Applications.Wpf.Host;
@@ -367,7 +368,7 @@ public abstract class LorronixPrismApplication : PrismApplicationBase
             {
                 // The message is cut to 600 characters so a deep chain of inner exceptions cannot
                 // produce an oversized message box.
-                MessageBox.Show(ex.GetFullErrorMessage().Truncate(600));
+                MessageBox.Show(ErrorUtils.GetFullErrorMessage(ex).Truncate(600));
             }
 
         }

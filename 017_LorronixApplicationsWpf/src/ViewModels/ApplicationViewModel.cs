@@ -49,107 +49,81 @@ public partial class ApplicationViewModel : ObservableObject, IAsyncDisposable
   private SchedulerListener _schedulerListener;
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial int? Id { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string Identifier { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string Name { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string Description { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial ApplicationMetadata.EngineType? Engine { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string DisplayEngine { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string DisplayVersion { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string CloudVersion { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string LorronixVersion { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string DisplayFileSize { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string CloudFileSize { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial DateTime? DisplayDate { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial DateTime? CloudDate { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial byte[] ThumbnailBytes { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial bool IsDownloaded { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial bool IsDownloadedFromCloud { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial bool IsDownloadAvailable { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial bool IsUpdated { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial bool DisplayIsSecureApplication { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial ApplicationSupportTypes ApplicationSupport { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string CreatedBy { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial string CreatedByOrganization { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial IEnumerable<CultureInfo> AvailableLanguages { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial IEnumerable<string> Tags { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial bool IsDownloading { get; set; }
 
   [ObservableProperty]
-  [property: ExcludeFromCodeCoverage]
   public partial float DownloadProgress { get; set; }
 
   public ApplicationViewModel(IApplicationDownloadJobFactory applicationDownloadJobFactory, IApplicationSupportChecker applicationSupportChecker, IBusyDialogService busyDialogService, IJobFactory jobFactory, ILoadableImageRegistry loadableImageRegistry, ILocalizationService localizationService, IRunningJobProvider runningJobProvider, ISchedulerFactory schedulerFactory, IStringLocalizer stringLocalizer)

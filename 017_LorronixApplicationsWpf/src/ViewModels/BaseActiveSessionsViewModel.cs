@@ -181,7 +181,7 @@ public abstract partial class BaseActiveSessionsViewModel : ObservableObject
         await _busyDialogService.ShowBusyDialog(
             async () =>
             {
-                var result = await _sessionService.GetAllSessions(forceUpdate: true, _cts.Token);
+                var result = await _sessionService.GetAllSessions(onlyCreatedByCurrentUser: true, _cts.Token);
                 tcs.SetResult(result);
             },
             CancellationToken.None);

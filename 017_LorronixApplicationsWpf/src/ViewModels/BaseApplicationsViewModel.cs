@@ -325,7 +325,7 @@ public abstract partial class BaseApplicationsViewModel<TApplication> : Observab
     /// Performs remove.
     /// </summary>
     protected virtual async Task Remove(TApplication model, CancellationToken cancellationToken)
-        => _applicationsFileService.DeleteFile(model.Identifier, model.LorronixVersion, forceDelete: false);
+        => _applicationsFileService.DeleteFile(model.Identifier, model.LorronixVersion, backup: false);
 
     /// <summary>
     /// Performs on application removed.

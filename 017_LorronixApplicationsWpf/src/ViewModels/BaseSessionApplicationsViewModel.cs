@@ -7,9 +7,9 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using Lorronix.Applications.Application;
 using Lorronix.Applications.Provider;
+using ApplicationData = Lorronix.Applications.Provider.ApplicationData;
 using Lorronix.Applications.Wpf.ViewModels;
 using Lorronix.Library.Dialogs;
-using Lorronix.Library.Wpf.ValueConverters;
 using Prism.Services.Dialogs;
 
 using System.Linq;

@@ -13,7 +13,7 @@ public class BrowserDeleteCookiesMessage : AsyncRequestMessage<bool>
 {
     public Func<string, string, bool> CookieFilter { get; }
 
-    public BrowserDeleteCookiesMessage(Func<string, string, bool> cookieFilter)
+    public BrowserDeleteCookiesMessage(Func<string, string, bool> cookieFilter = null)
     {
         this.CookieFilter = cookieFilter;
     }

@@ -12,7 +12,7 @@ namespace Lorronix.Applications.Wpf.WebView;
 public class BrowserGetCookiesMessage : AsyncRequestMessage<IDictionary<string, string>>
 {
     public Uri Uri { get; }
-    public BrowserGetCookiesMessage(Uri uri)
+    public BrowserGetCookiesMessage(Uri uri = null)
     {
         this.Uri = uri;
     }

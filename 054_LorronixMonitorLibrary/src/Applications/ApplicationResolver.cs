@@ -44,7 +44,7 @@ internal sealed class ApplicationResolver : IApplicationResolver
             var filePath = response.FilePath;
             var serverTimestamp = response.Timestamp;
             var executableFilename = response.Metadata.EntryPoint;
-            var applicationFilename = $"{response.Metadata.FileSystemName}{_fileSystem.Path.GetExtension(filePath)}";
+            var applicationFilename = $"{response.Metadata.GetFileSystemName()}{_fileSystem.Path.GetExtension(filePath)}";
 
             var applicationFile = new ApplicationFile(_fileSystem, applicationFilename);
 
@@ -101,7 +101,7 @@ internal sealed class ApplicationResolver : IApplicationResolver
         var tokens = filePath.Split('.');
         var extension = tokens[tokens.Length - 1];
 
-        var applicationFilename = $"{applicationMetadata.FileSystemName}.{extension}";
+        var applicationFilename = $"{applicationMetadata.GetFileSystemName()}.{extension}";
 
         var applicationFile = new ApplicationFile(_fileSystem, applicationFilename);
 
@@ -146,7 +146,7 @@ internal sealed class ApplicationResolver : IApplicationResolver
     {
         var applicationMetadata = _applicationMap.Resolve(identifier);
 
-        var applicationFile = new ApplicationFile(_fileSystem, applicationMetadata.FileSystemName);
+        var applicationFile = new ApplicationFile(_fileSystem, applicationMetadata.GetFileSystemName());
 
         return _cacheService.GetAbsolutePath(applicationFile);
     }

@@ -16,11 +16,11 @@ internal sealed class MonitorApplicationUpdateService : Lorronix.Applications.Ap
     public MonitorApplicationUpdateService(
         IApplicationUpdater applicationUpdater, 
         ICommunicationService communicationService,
-        IFileService fileService,
+        IFileDownloader fileDownloader,
         IFileSystem fileSystem,
         IOptions<CommunicationOptions> communicationOptionsAccessor, 
         IProgressFactory progressFactory) 
-        : base(applicationUpdater, fileService, fileSystem, progressFactory)
+        : base(applicationUpdater, fileDownloader, fileSystem, progressFactory)
     {
         _communicationService = communicationService;
         _communicationOptions = communicationOptionsAccessor.Value;

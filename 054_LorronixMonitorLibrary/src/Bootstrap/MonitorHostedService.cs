@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Lorronix.Library.File.Files;
 using Lorronix.Monitor.Library;
 using Lorronix.Monitor.Library.Configuration;
+using FileOptions = Lorronix.Library.File.Files.FileOptions;
 
 namespace Lorronix.Monitor.Library.Bootstrap
 {

@@ -23,5 +23,15 @@ namespace Lorronix.Monitor.Library.CommandLine
 
         [Option("clientUserConfigurationPath", Required = false, HelpText = "Sets an alternative path to the user client configuration file. This way you can overwrite one or more values.")]
         public string ClientUserConfigurationPath { get; set; }
+
+        /// <summary>
+        /// Reads the options from the program's arguments; other arguments (configuration keys) are left
+        /// to the configuration.
+        /// </summary>
+        public static MonitorCommandLineOptions Parse(string[] args)
+        {
+            using var parser = new Parser(settings => settings.IgnoreUnknownArguments = true);
+            return parser.ParseArguments<MonitorCommandLineOptions>(args).Value ?? new MonitorCommandLineOptions();
+        }
     }
 }

@@ -27,6 +27,16 @@ namespace Lorronix.Monitor.Library.Communication
             _logger = logger;
         }
 
+        /// <summary>
+        /// Hooks the handlers to the connector, so received messages reach them on the dispatcher.
+        /// </summary>
+        public Task StartAsync(CancellationToken cancellationToken)
+        {
+            _connector.Dispatcher = _applicationDispatcherService.Dispatch;
+            _connector.Handler = OnDataProcessed;
+            return Task.CompletedTask;
+        }
+
         public Task StopAsync(CancellationToken cancellationToken)
         {
             return Task.CompletedTask;

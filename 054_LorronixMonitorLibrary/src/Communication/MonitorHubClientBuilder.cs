@@ -55,8 +55,9 @@ namespace Lorronix.Monitor.Library.Communication
                 return await accountClient.LoginAsync(loginViewModel, CancellationToken.None);
             };
 
-            // The client id is sent both as a header and in the login body.
-            options.Headers.Add("X-Lorronix-Client-Id", _communicationConfiguration.ClientId);
+            // The client id is sent both as a header and in the login body; set by key, since the
+            // connection defaults already add this header.
+            options.Headers["X-Lorronix-Client-Id"] = _communicationConfiguration.ClientId;
         }
     }
 }

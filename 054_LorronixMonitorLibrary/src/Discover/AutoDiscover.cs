@@ -7,6 +7,7 @@ using Lorronix.Applications.Discovery;
 using Lorronix.Communication.Data;
 using Lorronix.Communication.Messages;
 using Lorronix.Library.Core.Environments;
+using Lorronix.Library.Core.Utilities;
 using Lorronix.Monitor.Library.Communication;
 using Lorronix.Monitor.Library.Configuration;
 using Lorronix.Monitor.Library.Discover.Events;
@@ -32,6 +33,7 @@ internal sealed class AutoDiscover : IAutoDiscover
   private readonly ILogger<AutoDiscover> _logger;
   private readonly IServiceProvider _serviceProvider;
   private readonly ISystemTextJsonSerializer _systemTextJsonSerializer;
+  private readonly IVersionProvider _versionProvider;
   private readonly CommunicationOptions _communicationOptions;
 
   /// <summary>
@@ -54,7 +56,8 @@ internal sealed class AutoDiscover : IAutoDiscover
     ILogger<AutoDiscover> logger, 
     IOptions<Monitor.Library.Configuration.CommunicationOptions> communicationOptionsAccessor, 
     IServiceProvider serviceProvider, 
-    ISystemTextJsonSerializer systemTextJsonSerializer)
+    ISystemTextJsonSerializer systemTextJsonSerializer,
+    IVersionProvider versionProvider)
   {
     _deviceIpAddressService = deviceIpAddressService;
     _deviceTypeNamespaceProvider = deviceTypeNamespaceProvider;
@@ -64,6 +67,7 @@ internal sealed class AutoDiscover : IAutoDiscover
     _logger = logger;
     _serviceProvider = serviceProvider;
     _systemTextJsonSerializer = systemTextJsonSerializer;
+    _versionProvider = versionProvider;
     _communicationOptions = communicationOptionsAccessor.Value;
   }
 
@@ -205,19 +209,19 @@ internal sealed class AutoDiscover : IAutoDiscover
     (string, int)? foundServerInfo = default;
     foreach (var localIp in _deviceIpAddressService.FindSuitableIpAddresses())
     {
-      var deviceTypeNamespace = _deviceTypeNamespaceProvider.GetDeviceTypeNamespace(_communicationOptions.AutodiscoveryDeviceTypeNamespace!);
+      var deviceTypeNamespace = _deviceTypeNamespaceProvider.GetDeviceTypeNamespaceWithMajorBaseShortVersion(_communicationOptions.AutodiscoveryDeviceTypeNamespace!, _versionProvider);
       _logger.LogInformation("SSDP Searching in: [IP = {LocalIp}] [DeviceTypeNamespace = {DeviceTypeNamespace}] [DeviceType = {DeviceType}]",
         localIp, deviceTypeNamespace, _communicationOptions.AutodiscoveryDeviceType);
       OnScanStarted(this, EventArgs.Empty);
       
-      var resolvedDevices = await _deviceLocator.Search(deviceTypeNamespace, _communicationOptions.AutodiscoveryDeviceType!, localIp);
+      var resolvedDevices = await _deviceLocator.Search(deviceTypeNamespace, _communicationOptions.AutodiscoveryDeviceType!, localIp, cancellationToken);
       foreach (var resolvedDevice in resolvedDevices)
       {
         try
         {
           // A device whose query fails with an HTTP error is left out of the map, and the scan
           // goes on.
-          var (isEquipment, isServer) = await _equipmentCommunicationHandler.GetEquipment(resolvedDevice.Host, resolvedDevice.Port, cancellationToken);
+          var (isEquipment, isServer) = await _equipmentCommunicationHandler.GetEquipment(resolvedDevice.Host!, resolvedDevice.Port!.Value, cancellationToken);
           deviceEquipmentMap.Add((resolvedDevice, isEquipment, isServer));
         }
         catch (HttpRequestException httpRequestException)
@@ -231,7 +235,7 @@ internal sealed class AutoDiscover : IAutoDiscover
       {
         // Takes the first usable entry in insertion order.
         var device = deviceEquipmentMap.FirstOrDefault(e => e.Item2 && e.Item3).Item1;
-        foundServerInfo = (device.Host, device.Port);
+        foundServerInfo = (device.Host!, device.Port!.Value);
         _deviceIpAddressService.SetLocalIpAddress(localIp);
         break;
       }

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using Duende.IdentityModel.OidcClient.Browser;
+using BrowserOptions = Duende.IdentityModel.OidcClient.Browser.BrowserOptions;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Prism.Regions;

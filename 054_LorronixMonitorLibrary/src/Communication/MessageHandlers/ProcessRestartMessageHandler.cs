@@ -52,7 +52,7 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
                 {
                     _logger.LogInformation("Restarting (machine)...");
                     // Subscribed before launch so an early exit of the shutdown process is not
-                    // missed; it is never unsubscribed, so every restart adds another handler.
+                    // missed; the handler unsubscribes itself when that process ends.
                     _processService.OnProcessExited += OnRestartLaunched;
                     _processService.LaunchProcess("Restart", "shutdown", "/r /t 5", true);
                 }
@@ -62,6 +62,18 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
         #endregion
 
         #region Private methods
+
+        /// <summary>
+        /// When the command process ends, the application exits if the command was accepted.
+        /// </summary>
+        private void OnRestartLaunched(object? sender, ProcessExitedEventArgs e)
+        {
+            if (e.Name.Equals("Restart", StringComparison.Ordinal))
+            {
+                _processService.OnProcessExited -= OnRestartLaunched;
+                CheckProcessLaunchSuccessful(e.Name, e.ExitCode, _applicationExitService.Exit);
+            }
+        }
 
         /// <summary>
         /// Exit code 0 means the shutdown command was accepted, so the callback runs on the

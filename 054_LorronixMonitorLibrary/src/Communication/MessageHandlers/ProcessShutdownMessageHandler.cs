@@ -51,8 +51,8 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
                 else
                 {
                     _logger.LogInformation("Shutting down (machine)...");
-                    // Added on every shutdown request and never removed, so repeated requests
-                    // leave several handlers subscribed.
+                    // Subscribed before launch; the handler unsubscribes itself when the shutdown
+                    // process ends.
                     _processService.OnProcessExited += OnShutdownLaunched;
                     _processService.LaunchProcess("Shutdown", "shutdown", "/s /t 5", true);
                 }
@@ -62,6 +62,18 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
         #endregion
 
         #region Private methods
+
+        /// <summary>
+        /// When the command process ends, the application exits if the command was accepted.
+        /// </summary>
+        private void OnShutdownLaunched(object? sender, ProcessExitedEventArgs e)
+        {
+            if (e.Name.Equals("Shutdown", StringComparison.Ordinal))
+            {
+                _processService.OnProcessExited -= OnShutdownLaunched;
+                CheckProcessLaunchSuccessful(e.Name, e.ExitCode, _applicationExitService.Exit);
+            }
+        }
 
         /// <summary>
         /// Exit code 0 means the command was accepted; any other code is only logged and the

@@ -23,9 +23,15 @@ using Lorronix.Communication.Serialization;
 using Lorronix.Communication.Serialization.Json;
 using Lorronix.Applications.Configuration;
 using Lorronix.Library.Core.Utilities;
+using Lorronix.Library.Core.Extensions;
 using Microsoft.Extensions.Logging;
 using Lorronix.Communication;
 using System.Text.Json;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Lorronix.Applications.Unity;
+using Lorronix.Communication.SignalR;
+using Lorronix.Monitor.Library.Battery;
+using Lorronix.Monitor.Library.CommandLine;
 
 namespace Microsoft.Extensions.DependencyInjection
 {
@@ -69,6 +75,83 @@ namespace Microsoft.Extensions.DependencyInjection
             });
         }
 
+
+
+        /// <summary>
+        /// Adds every service the Monitor's jobs run on, each part through its own registration; the
+        /// application adds its views, dialogs, dispatcher, exit and battery services.
+        /// </summary>
+        public static void AddMonitor(this IServiceCollection services, IConfiguration configuration, MonitorCommandLineOptions commandLineOptions)
+        {
+            services.TryAddSingleton<IFileSystem, FileSystem>();
+            services.TryAddSingleton<IEnvironmentVariableProvider>(new SystemEnvironmentProvider());
+            services.AddEnvironment(commandLineOptions.MachineName ?? Environment.MachineName, AppContext.BaseDirectory);
+            services.AddVersionProvider();
+            services.AddProgressFactory();
+            services.AddCultureInfoProvider();
+            services.AddWebProxyService();
+            services.AddCommunicationConfiguration(configuration);
+            services.AddSerialization();
+            services.AddProcessIntegration();
+            services.AddCache(configuration);
+            services.AddFiles(configuration);
+            services.AddApplicationFilesConfiguration();
+            services.AddDeviceLocator();
+            services.AddDeviceServices();
+            services.AddApplicationUpdater(configuration);
+            services.AddClientConnectionChecker();
+            services.TryAddSingleton<Log4NetProvider>();
+            services.AddMonitorNetworkingServer();
+            services.AddMonitorCommandLine(commandLineOptions);
+            services.AddMonitorConfiguration(configuration);
+            services.AddMonitorCommunication(configuration);
+            services.AddMonitorLibraryServices();
+        }
+
+
+        /// <summary>
+        /// Adds the communication with the server: discovery, authentication, the hub connection with
+        /// its message handlers, the REST clients and the status and battery messages.
+        /// </summary>
+        public static void AddMonitorCommunication(this IServiceCollection services, IConfiguration configuration)
+        {
+            services.AddMonitorCommunicationConfiguration(configuration);
+            services.AddAutoDiscover();
+            services.AddHubClientOptions();
+            services.AddHubClientFactory();
+            services.AddHubConnectionFactory();
+            services.AddMonitorHubClientBuilder();
+            services.AddCommunicationClients();
+            services.AddCommunicationMessageHandlers();
+
+            services.Configure<CommunicationContext>(_ => { });
+            services.Configure<MonitorCommunicationContext>(_ => { });
+            services.AddSingleton<SignalRConnector>();
+            services.AddSingleton<IMessageSenderService, MessageSenderService>();
+            services.AddSingleton<IAuthenticationCommunicationHandler, AuthenticationCommunicationHandler>();
+            services.AddSingleton<IEquipmentCommunicationHandler, EquipmentCommunicationHandler>();
+            services.AddSingleton<INetworkingServerCommunicationHandler, NetworkingServerCommunicationHandler>();
+            services.AddSingleton<ICommunicationService, CommunicationService>();
+            services.AddSingleton<IUnityArgumentsBuilder, MonitorUnityArgumentsBuilder>();
+            services.AddHostedService<MessagesCommunicationHostedService>();
+            services.AddHostedService<BatteryCommunicationHostedService>();
+        }
+
+
+        /// <summary>
+        /// Registers the parsed command line; a server host given there replaces the configured one.
+        /// </summary>
+        public static void AddMonitorCommandLine(this IServiceCollection services, MonitorCommandLineOptions commandLineOptions)
+        {
+            services.AddSingleton(Microsoft.Extensions.Options.Options.Create(commandLineOptions));
+            services.PostConfigure<CommunicationOptions>(options =>
+            {
+                if (!string.IsNullOrEmpty(commandLineOptions.ServerHost))
+                {
+                    options.ServerHost = commandLineOptions.ServerHost;
+                }
+            });
+        }
 
 
         /// <summary>
@@ -142,6 +225,9 @@ namespace Microsoft.Extensions.DependencyInjection
         internal static void AddMonitorHubClientBuilder(this IServiceCollection services)
         {
             services.AddSingleton<IHubClientBuilder, MonitorHubClientBuilder>();
+            // The hub connection factory applies this builder to the connection of the same name.
+            services.ConfigureHubConnectionHttpConnection("MonitorHubClient", (serviceProvider, options) =>
+                serviceProvider.GetServices<IHubClientBuilder>().First(builder => builder.Name == "MonitorHubClient").ConfigureConnection(options));
         }
 
 

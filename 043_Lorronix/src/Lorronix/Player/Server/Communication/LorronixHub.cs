@@ -17,7 +17,11 @@ public sealed class LorronixHub(IClientConnectionHandler clientConnectionHandler
     public override async Task OnConnectedAsync()
     {
         await Groups.AddToGroupAsync(Context.ConnectionId, "Unity");
-        await clientConnectionHandler.TryToAddClient(Context.GetHttpContext()!, Context.ConnectionId, logger, Context.ConnectionAborted);
+        // As on "/query", a machine's client connects once.
+        if (!await clientConnectionHandler.TryToAddClient(Context.GetHttpContext()!, Context.ConnectionId, logger, Context.ConnectionAborted))
+        {
+            Context.Abort();
+        }
     }
 
     public override async Task OnDisconnectedAsync(Exception? exception)
