@@ -1,12 +1,14 @@
-// Stand-in for the control server that commands the room's devices (not in this repository, not rebuilt). It announces
-// itself over SSDP (stubs/Rssdp), answers the REST calls the Monitor makes (api/Account/login, api/Equipments,
-// api/Applications, api/Notifications, api/RoomPlayerScenes) with the bearer token it issued, serves the application
-// zips and the updates folder, and hosts the hub "/hubs/monitor": it sends the {Type, Data} commands posted to
-// api/Commands/{machineName} through "Query" and logs the status messages the Monitor sends back. DELETE
-// api/Commands/{machineName} drops that machine's hub connections. The launched Unity stand-in gets its token from
-// api/token and keeps the "/query" WebSocket open. Notifications are logged like the hub messages. Start: `dotnet run --project stubs/ControlServerStandIn`.
+// Stand-in for the control server that commands the room's devices (not in this repository, not rebuilt). It
+// announces itself over SSDP (stubs/Rssdp); answers the Monitor's REST calls (api/Account/login; api/Equipments,
+// api/Applications and api/RoomPlayerScenes with the bearer token it issued; api/Notifications, which other servers'
+// Monitors call too, without one); serves the application zips and the updates folder; and hosts the hub
+// "/hubs/monitor", which sends the {Type, Data} commands posted to api/Commands/{machineName} through "Query" and logs
+// the status messages and notifications it receives. DELETE api/Commands/{machineName} drops that machine's hub
+// connections. A launched Unity stand-in gets its token from api/token and keeps the "/query" WebSocket open.
+// Start: `dotnet run --project stubs/ControlServerStandIn --urls http://127.0.0.1:5090` (settings in appsettings.json).
 using System.Collections.Concurrent;
 using System.IO.Compression;
+using System.Net.WebSockets;
 using System.Text.Json;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.FileProviders;
@@ -34,7 +36,7 @@ public static class ControlServer
             var path = context.Request.Path;
             var token = context.Request.Query["access_token"].FirstOrDefault() ?? context.Request.Headers.Authorization.ToString().Replace("Bearer ", "");
             if (((path.StartsWithSegments("/api") && !path.StartsWithSegments("/api/Account") && !path.StartsWithSegments("/api/token")
-                    && !path.StartsWithSegments("/api/Commands")) || path.StartsWithSegments("/hubs") || path.StartsWithSegments("/query"))
+                    && !path.StartsWithSegments("/api/Commands") && !path.StartsWithSegments("/api/Notifications")) || path.StartsWithSegments("/hubs") || path.StartsWithSegments("/query"))
                 && !state.Tokens.ContainsKey(token))
             {
                 context.Response.StatusCode = StatusCodes.Status401Unauthorized;
@@ -46,8 +48,8 @@ public static class ControlServer
         });
 
         app.MapGet("description.xml", () => Results.Content(state.Description, "text/xml"));
-        app.MapPost("api/Account/login", (Login login) => state.Issue(login.MachineName));
-        app.MapPost("api/token", (Login login) => state.Issue(login.MachineName));
+        app.MapPost("api/Account/login", (Login login) => Results.Json(state.Issue(login.MachineName)));
+        app.MapPost("api/token", (Login login) => Results.Json(state.Issue(login.MachineName)));
         app.MapGet("api/Equipments/{machineName}", (string machineName) =>
             settings.GetSection("Equipments")[machineName] is { } enabled ? Results.Ok(new { IsEnabled = bool.Parse(enabled) }) : Results.NotFound());
         app.MapPost("api/Notifications", async (HttpContext context) =>
@@ -85,7 +87,13 @@ public static class ControlServer
             using var webSocket = await context.WebSockets.AcceptWebSocketAsync();
             Interlocked.Increment(ref state.QueryConnections);
             var buffer = new byte[1024];
-            while ((await webSocket.ReceiveAsync(buffer, context.RequestAborted)).MessageType != System.Net.WebSockets.WebSocketMessageType.Close)
+            try
+            {
+                while ((await webSocket.ReceiveAsync(buffer, context.RequestAborted)).MessageType != WebSocketMessageType.Close)
+                {
+                }
+            }
+            catch (WebSocketException)
             {
             }
         });

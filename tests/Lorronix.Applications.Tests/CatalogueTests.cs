@@ -1,4 +1,6 @@
 using Lorronix.Applications.Application;
+using Lorronix.Applications.Cache;
+using Lorronix.Applications.Images;
 using Lorronix.Applications.ApplicationSupport;
 using Lorronix.Applications.Content;
 using Lorronix.Applications.Content.Jobs;
@@ -15,6 +17,8 @@ namespace Lorronix.Applications.Tests;
 [Collection(nameof(StandIns))]
 public class CatalogueTests(StandIns standIns)
 {
+    private static readonly byte[] s_thumbnail = [137, 80, 78, 71, 1, 2, 3];
+
     private async Task<IHost> Published()
     {
         var host = await standIns.Player();
@@ -27,8 +31,10 @@ public class CatalogueTests(StandIns standIns)
     {
         Directory.CreateDirectory(Path.Combine(standIns.ContentData, "files"));
         await File.WriteAllBytesAsync(Path.Combine(standIns.ContentData, "files", "a.virooapp"), await StandIns.Package(host, "com.a", "3.2", "key-a"));
+        await File.WriteAllBytesAsync(Path.Combine(standIns.ContentData, "files", "a.png"), s_thumbnail);
         await File.WriteAllTextAsync(Path.Combine(standIns.ContentData, "applications.json"), $$"""
-            [ { "id": 1, "identifier": "com.a", "status": "PublishedAsVotable", "name": { "en": "A" }, "encryptionKey": "key-a", "files": [
+            [ { "id": 1, "identifier": "com.a", "status": "PublishedAsVotable", "name": { "en": "A" }, "encryptionKey": "key-a",
+                "thumbnailUrl": "{{standIns.ContentApi}}files/a.png", "thumbnailETag": "t1", "files": [
                 { "identifier": "a.apk", "platform": "Android", "engine": "Unity", "lorronixVersion": "3.2", "eTag": {{System.Text.Json.JsonSerializer.Serialize(eTag)}}, "size": 9 },
                 { "identifier": "a.virooapp", "platform": "Player", "lorronixVersion": "3.2", "eTag": {{System.Text.Json.JsonSerializer.Serialize(eTag)}}, "fileUrl": "{{standIns.ContentApi}}files/a.virooapp" } ] },
               { "id": 2, "identifier": "com.b", "status": "PublishedAsVotable", "encryptionKey": "key-b", "files": [
@@ -71,6 +77,7 @@ public class CatalogueTests(StandIns standIns)
         using var host = await Published();
         var catalogue = host.Services.GetRequiredService<IApplicationProvider>();
         await catalogue.Update(default);
+        Assert.Equal(s_thumbnail, host.Services.GetRequiredService<ILoadableImageRegistry>().Get("com.a")!.Bytes);
         var scheduler = await host.Services.GetRequiredService<ISchedulerFactory>().GetScheduler();
         var done = new TaskCompletionSource<Exception?>();
         scheduler.ListenerManager.AddJobListener(new JobListener("test", (_, _) => Task.CompletedTask, (_, exception, _) => Task.FromResult(done.TrySetResult(exception))));
@@ -79,6 +86,10 @@ public class CatalogueTests(StandIns standIns)
 
         Assert.Null(await done.Task.WaitAsync(TimeSpan.FromSeconds(30)));
         Assert.Equal("3.2", catalogue.Get("com.a").LocalData!.LorronixVersion);
+        // With both copies the thumbnail is kept in the cache beside the applications.
+        var thumbnail = host.Services.GetRequiredService<IThumbnailCacheService>().GetThumbnailData("com.a")!;
+        Assert.Equal("t1", thumbnail.ThumbnailETag);
+        Assert.Equal(s_thumbnail, await File.ReadAllBytesAsync(thumbnail.ThumbnailUri!.LocalPath));
         Assert.True((await host.Services.GetRequiredService<IApplicationProcessor>().Prepare("com.a", "3.2", default)).IsSuccess);
         var directory = host.Services.GetRequiredService<IApplicationsFileService>().GetDirectoryPath("com.a", "3.2", false);
         Assert.Equal("run", await File.ReadAllTextAsync(Path.Combine(directory, "run.exe")));

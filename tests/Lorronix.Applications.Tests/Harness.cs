@@ -100,6 +100,7 @@ public sealed class StandIns : IAsyncLifetime
             ["Configuration:DefaultLocale"] = "en-US",
             ["Configuration:AvailableLocales:0"] = "en-US",
             ["Configuration:AvailableLocales:1"] = "es-ES",
+            ["Configuration:AvailableLocales:2"] = "eu-ES",
         }).AddInMemoryCollection(settings ?? []);
         var configuration = builder.Configuration;
         var services = builder.Services;
@@ -115,6 +116,7 @@ public sealed class StandIns : IAsyncLifetime
         services.AddSingleton<IEnvironmentVariableProvider>(provider => provider.GetRequiredService<SystemEnvironmentProvider>());
         services.AddSingleton<IMessenger>(new StrongReferenceMessenger());
         services.AddSingleton<IEncryptedUserSettingsService, ReversibleUserSettingsEncryption>();
+        services.AddApplicationLocaleOptions(configuration);
         services.AddCommunicationConfiguration(configuration);
         services.AddIdentity(configuration);
         services.AddNextcloud(configuration);

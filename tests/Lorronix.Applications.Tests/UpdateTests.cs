@@ -101,6 +101,35 @@ public class UpdateTests(StandIns standIns)
         Assert.False(File.Exists(_installed));
     }
 
+    [Fact]
+    public async Task Older_updater_takes_a_newer_feed_version_downloads_it_and_refuses_an_unsigned_installer()
+    {
+        var folder = Path.Combine(standIns.FeedData, Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        var feed = new Uri(standIns.UpdateFeed, Path.GetFileName(folder) + "/");
+        await File.WriteAllTextAsync(Path.Combine(folder, "setup.exe"), "not signed");
+        using var host = await standIns.Player(configure: (services, _) =>
+        {
+            services.AddProcessIntegration();
+            services.Configure<UpdatesConfiguration>(o => (o.Url, o.InfoEndpoint) = (feed, feed + "info.json"));
+            var updates = typeof(IUpdater).Assembly;
+            services.AddSingleton(typeof(ICertificateValidator), updates.GetType("Lorronix.Applications.Updates.CertificateValidator")!);
+            services.AddSingleton(typeof(IUpdater), updates.GetType("Lorronix.Applications.Updates.Updater")!);
+        });
+        var updater = host.Services.GetRequiredService<IUpdater>();
+
+        await File.WriteAllTextAsync(Path.Combine(folder, "info.json"), $$"""{ "Version": "0.1", "Url": "{{feed}}setup.exe", "Size": 10 }""");
+        Assert.False(await updater.HasToUpdate(default));
+        await File.WriteAllTextAsync(Path.Combine(folder, "info.json"), $$"""{ "Version": "999.0", "Url": "{{feed}}setup.exe", "Size": 10 }""");
+        Assert.True(await updater.HasToUpdate(default));
+        Assert.True(await updater.HasFreeSpaceToDownload(default));
+
+        var path = await updater.Download(new Progress<float>(), default);
+
+        Assert.Equal("not signed", await File.ReadAllTextAsync(path));
+        Assert.False(updater.Install(path));
+    }
+
     private sealed class FeedUpdateService(Uri feed, IApplicationUpdater updater, IFileDownloader fileDownloader, IFileSystem fileSystem, IProgressFactory progressFactory)
         : ApplicationUpdateService(updater, fileDownloader, fileSystem, progressFactory)
     {

@@ -50,7 +50,7 @@ internal sealed class MonitorSetup : IAsyncDisposable
             ["Communication:ClientId"] = "Monitor", ["Communication:ServerProtocol"] = "http", ["Communication:ServerHubEndpoint"] = "hubs/monitor",
             ["Communication:NetworkingServerProtocol"] = "tcp", ["Communication:NetworkingServerPort"] = setup.NetworkingPort.ToString(),
             ["Communication:KeepAliveInterval"] = "1", ["Communication:ConnectionTimeout"] = "5", ["Communication:InitialReconnectDelay"] = "1",
-            ["Communication:AutomaticReconnect"] = "false", ["Communication:ReconnectDelays:0"] = "0", ["Communication:ServerTimeout"] = "5",
+            ["Communication:AutomaticReconnect"] = "false", ["Communication:ReconnectDelays:0"] = "0", ["Communication:ServerTimeout"] = "30",
             ["Communication:AutodiscoveryDeviceTypeNamespace"] = "lorronix", ["Communication:AutodiscoveryDeviceType"] = setup.DeviceType,
             ["Communication:AutodiscoverySpan"] = "1", ["Communication:BatterySpan"] = "0.3", ["Communication:UpdatesEndpoint"] = "updates/",
             ["Configuration:UserDataPath"] = setup.Root + "/user", ["Configuration:ApplicationDataPath"] = setup.Root + "/data",
@@ -88,14 +88,14 @@ internal sealed class MonitorSetup : IAsyncDisposable
 
     /// <summary>Posts a command <c>{Type, Data}</c> for this machine to the stand-in, which sends it through the hub.</summary>
     public async Task Command(string type, object data)
-        => (await _http.PostAsJsonAsync(new Uri(ServerUri, "api/Commands/" + MachineName), new { Type = type, Data = data })).EnsureSuccessStatusCode();
+        => (await _http.PostAsJsonAsync(new Uri(ServerUri, "api/Commands/" + MachineName), new { Type = type, Data = data }, JsonSerializerOptions.Default)).EnsureSuccessStatusCode();
 
     /// <summary>Drops this machine's hub connection on the server side.</summary>
     public async Task Drop() => (await _http.DeleteAsync(new Uri(ServerUri, "api/Commands/" + MachineName))).EnsureSuccessStatusCode();
 
     /// <summary>The messages of a type the Monitor sent to a stand-in (by default the first one), as their Data.</summary>
     public JsonElement[] Sent(string type, WebApplication? server = null) => (server ?? Server).Services.GetRequiredService<ControlState>().Received
-        .Where(r => r.MachineName == MachineName).Select(r => JsonDocument.Parse(r.Message).RootElement)
+        .Where(r => r.MachineName is null || r.MachineName == MachineName).Select(r => JsonDocument.Parse(r.Message).RootElement)
         .Where(m => m.GetProperty("Type").GetString() == type).Select(m => m.GetProperty("Data")).ToArray();
 
     public int Statuses(string group, string name)

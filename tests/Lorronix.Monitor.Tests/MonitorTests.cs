@@ -1,4 +1,3 @@
-using System.Text.Json;
 using Lorronix.Applications.Application;
 using Lorronix.Communication.Context;
 using Lorronix.Library.Processes;
@@ -22,7 +21,7 @@ public class MonitorTests
         var second = await setup.StartServer(setup.DeviceType);
         try
         {
-            var (host, port) = await setup.Get<IAutoDiscover>().SearchServer(CancellationToken.None);
+            var (host, port) = await setup.Get<IAutoDiscover>().SearchServer(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token);
 
             Assert.Equal("127.0.0.1", host);
             Assert.Contains(port, new[] { setup.ServerUri.Port, new Uri(second.Urls.First()).Port });

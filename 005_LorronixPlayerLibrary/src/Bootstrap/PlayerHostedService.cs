@@ -4,6 +4,7 @@ using Lorronix.Applications.Cache;
 using Lorronix.Library.File.Files;
 using Lorronix.Player.Library.Configuration;
 using System.IO.Abstractions;
+using FileOptions = Lorronix.Library.File.Files.FileOptions;
 
 namespace Lorronix.Player.Library.Bootstrap
 {

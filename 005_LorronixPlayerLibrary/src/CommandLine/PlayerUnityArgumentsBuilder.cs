@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Options;
+using Lorronix.Applications.Server.Configuration;
 using Lorronix.Applications.Unity;
 using Lorronix.Library.Content.Nextcloud;
 using Lorronix.Library.Core.Environments;
@@ -29,12 +30,15 @@ internal sealed class PlayerUnityArgumentsBuilder : UnityArgumentsBuilder
 
     private readonly SessionServiceOptions _sessionServiceOptions;
 
+    private readonly ServerCommunicationOptions _serverCommunicationOptions;
+
     public PlayerUnityArgumentsBuilder(IEnvironment environment,
                                        IHostEnvironment hostEnvironment,
                                        ISessionConsumerService sessionConsumerService,
                                        IOptions<IdentityOptions> identityOptionsAccessor,
                                        IOptions<NextcloudOptions> nextcloudOptionsAccessor,
-                                       IOptions<SessionServiceOptions> sessionServiceOptionsAccessor)
+                                       IOptions<SessionServiceOptions> sessionServiceOptionsAccessor,
+                                       IOptions<ServerCommunicationOptions> serverCommunicationOptionsAccessor)
     {
         _environment = environment;
         _hostEnvironment = hostEnvironment;
@@ -42,6 +46,7 @@ internal sealed class PlayerUnityArgumentsBuilder : UnityArgumentsBuilder
         _identityOptions = identityOptionsAccessor.Value;
         _nextcloudOptions = nextcloudOptionsAccessor.Value;
         _sessionServiceOptions = sessionServiceOptionsAccessor.Value;
+        _serverCommunicationOptions = serverCommunicationOptionsAccessor.Value;
     }
 
     public override string Build(IDictionary<string, object> parameters)
@@ -61,6 +66,7 @@ internal sealed class PlayerUnityArgumentsBuilder : UnityArgumentsBuilder
             { "IdentityHost", _identityOptions.Url.ToString() },
             { "NetworkingHost", _sessionConsumerService.Session.NetworkingHostUrl },
             { "SessionHost", _sessionServiceOptions.Url.ToString() },
+            { "CommunicationHost", $"{_serverCommunicationOptions.Protocol}://{_serverCommunicationOptions.Url}:{_serverCommunicationOptions.Port}" },
         };
         return base.Build(extraParameters);
     }

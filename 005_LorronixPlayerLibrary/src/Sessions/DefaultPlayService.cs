@@ -111,7 +111,7 @@ internal sealed class DefaultPlayService : IPlayService, IRecipient<SessionStatu
         }
 
         var launchDirectory = _applicationsFileService.GetDirectoryPath(_applicationSessionData.Identifier,
-            _applicationSessionData.Version);
+            _applicationSessionData.Version, isRelative: false);
         // The launch directory depends on both identifier and version, so it matches what Prepare
         // produced.
         return await LaunchProcess(launchDirectory, cancellationToken);
@@ -135,7 +135,7 @@ internal sealed class DefaultPlayService : IPlayService, IRecipient<SessionStatu
         };
         try
         {
-            _processService.LaunchProcess("Unity", applicationExecutableFilePath, args, environmentVariables);
+            _processService.LaunchProcess("Unity", applicationExecutableFilePath, args, environmentVariables, hidden: false);
             // IsRunning is set only after LaunchProcess returns without throwing. A failed launch
             // clears the prepared data and reports the error instead of throwing.
             Data.IsRunning = true;

@@ -31,7 +31,7 @@ public class PlayerSessionFinishHandler : ISessionFinishHandler, IRecipient<Sess
     public async Task LeaveSession()
     {
         // Leaving only calls the session consumer service and sends no exit message.
-        await _sessionConsumerService.Leave();
+        await _sessionConsumerService.Leave(CancellationToken.None);
     }
 
     /// <inheritdoc />
@@ -50,7 +50,7 @@ public class PlayerSessionFinishHandler : ISessionFinishHandler, IRecipient<Sess
     /// <inheritdoc />
     public async Task DeleteOwnedSession()
     {
-        await _sessionConsumerService.Delete();
+        await _sessionConsumerService.Delete(CancellationToken.None);
     }
     
     /// <inheritdoc />
@@ -58,15 +58,15 @@ public class PlayerSessionFinishHandler : ISessionFinishHandler, IRecipient<Sess
     {
         SessionExitData.SessionExitReason? reason = null;
         var showFeedback = false;
-        // A session that ended elsewhere exits quietly. A lost connection exits with feedback
+        // A session left here exits quietly. A stopped or lost session exits with feedback
         // shown. Any other status produces no message.
         switch (message.SessionStatus)
         {
-            case SessionStatus.Exited:
+            case SessionStatus.Left:
                 reason = SessionExitData.SessionExitReason.FinishedInOtherDevice;
                 showFeedback = false;
                 break;
-            case SessionStatus.LostConnection:
+            case SessionStatus.Stopped:
                 reason = SessionExitData.SessionExitReason.SessionStopped;
                 showFeedback = true;
                 break;

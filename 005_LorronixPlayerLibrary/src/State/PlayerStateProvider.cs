@@ -10,21 +10,24 @@ namespace Lorronix.Player.Library.State;
 /// </summary>
 public class PlayerStateProvider : BasePlayerStateProvider, IRecipient<SessionStatusChangedMessage>
 {
+    private readonly ISessionConsumerService _sessionConsumerService;
+
     /// <summary>
     /// Creates a new instance of <see cref="PlayerStateProvider"/> class.
     /// </summary>
     /// <param name="messenger">The messenger instance.</param>
     /// <param name="sessionService">The session service instance.</param>
-    public PlayerStateProvider(IMessenger messenger, ISessionService sessionService) : base(messenger, sessionService)
+    public PlayerStateProvider(IMessenger messenger, ISessionService sessionService, ISessionConsumerService sessionConsumerService) : base(messenger, sessionService)
     {
+        _sessionConsumerService = sessionConsumerService;
     }
     
     /// <inheritdoc />
     public void Receive(SessionStatusChangedMessage message)
     {
-        // Exited and LostConnection both count as leaving, so the state provider resets the same
+        // Left and Stopped both count as leaving, so the state provider resets the same
         // way whether the user left on purpose or the connection dropped.
-        if (message.SessionStatus is SessionStatus.Exited or SessionStatus.LostConnection)
+        if (message.SessionStatus is SessionStatus.Left or SessionStatus.Stopped)
         {
             OnSessionLeft();
         }
@@ -32,6 +35,11 @@ public class PlayerStateProvider : BasePlayerStateProvider, IRecipient<SessionSt
         {
             // Other statuses are ignored here and do not change the player state.
             OnSessionJoined();
+            // The joined session's content is on this device now: the applications and scenes services check it.
+            if (_sessionConsumerService.Session is { } session)
+            {
+                SendMessage(new SessionContentUpdatedMessage(session.Application, session.Scenes ?? []));
+            }
         }
     }
 }

@@ -20,7 +20,6 @@ using Lorronix.Player.Application.Mappers;
 using Lorronix.Player.Library.Messages;
 using Lorronix.Player.Library.Sessions;
 
-using LibraryResources = Lorronix.Library.Resources.Resources;
 
 namespace Lorronix.Player.Application.ViewModels;
 
@@ -124,9 +123,9 @@ public partial class CurrentSessionInformationViewModel : ObservableObject,
 
         // Options are copied into the play service before Start so the run uses the avatar and VR
         // settings just chosen.
-        CopyFormOptions(result.Parameters.GetValue<PlayFormData>(LibraryResources.Dialogs.DataParameter));
+        CopyFormOptions(result.Parameters.GetValue<PlayFormData>(ParameterNames.PlayFormDataParameterName));
 
-        await _playService.Start();
+        await _playService.Start(CancellationToken.None);
     }
 
     [RelayCommand]

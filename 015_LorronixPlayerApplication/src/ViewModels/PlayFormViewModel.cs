@@ -6,7 +6,6 @@ using Microsoft.Extensions.Options;
 using Prism.Services.Dialogs;
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Claims;
-using Lorronix.Applications.Blazor.ViewModels;
 using Lorronix.Applications.Brand;
 using Lorronix.Applications.Wpf.Dialogs;
 using Lorronix.Library.Core.Localization;
@@ -15,8 +14,8 @@ using Lorronix.Library.File.Applications.Files;
 using Lorronix.Library.File.UserSettings;
 using Lorronix.Library.Identity.Identity;
 using Lorronix.Library.Sessions.Services;
+using Lorronix.Metadata.Applications;
 using Lorronix.Player.Application.Data;
-using Lorronix.Player.Application.Services;
 using Lorronix.Player.Library.Configuration;
 
 namespace Lorronix.Player.Application.ViewModels

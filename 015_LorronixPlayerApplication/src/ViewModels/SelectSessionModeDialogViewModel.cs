@@ -101,7 +101,7 @@ namespace Lorronix.Player.Application.ViewModels
             // Cloud needs both a downloadable build and an up-to-date application.
             CanCreateCloudSession = applicationIsUpdated && isDownloadAvailable;
             // Local sessions are offered only for Unreal Engine applications.
-            CanCreateLocalSession = engine == Lorronix.Metadata.Applications.ApplicationMetadata.EngineType.UnrealEngine;
+            CanCreateLocalSession = engine == Lorronix.Metadata.Applications.ApplicationMetadata.EngineType.Unreal;
 
             var informationBuilder = new StringBuilder();
             // At most one cloud reason is shown; a missing download takes precedence over an

@@ -19,7 +19,7 @@ public class SessionApplicationsViewModel : BaseSessionApplicationsViewModel<Ses
     /// Scopes the shared applications list to session environments; everything else is inherited
     /// unchanged.
     /// </summary>
-    protected override ApplicationEnvironments Environment => ApplicationEnvironments.Session;
+    protected override ApplicationEnvironments Environment => ApplicationEnvironments.Cloud;
 
     /// <summary>
     /// All dependencies pass straight to the base class, which holds the listing logic.

@@ -187,7 +187,9 @@ public partial class SessionsViewModel
         // session creation.
         HasCreateSessionPermission = _claimsPrincipalProvider.ClaimsPrincipal.GetCreateSession() is null or true;
 
-        IsSelectingApplication = false;
+        // The main menu's "new session" item navigates here with NewSessionParameterName to open the
+        // application picker.
+        IsSelectingApplication = HasCreateSessionPermission && navigationContext.Parameters.ContainsKey(ParameterNames.NewSessionParameterName);
 
         SessionApplications.SelectedApplication = null;
 
@@ -555,12 +557,12 @@ public partial class SessionsViewModel
         {
             var shouldJoinSession = true;
 
-            // A session in Join mode always goes through the update check so the local application
-            // matches before joining. A Distribute session is checked only when the application is
+            // A cloud session always goes through the update check so the local application
+            // matches before joining. A local session is checked only when the application is
             // not yet downloaded.
-            var isSessionStarting = session.Mode == SessionMode.Join;
+            var isSessionStarting = session.Mode == SessionMode.Cloud;
 
-            var isApplicationNotDownloaded = session.Mode == SessionMode.Distribute && !application.IsDownloaded;
+            var isApplicationNotDownloaded = session.Mode == SessionMode.Local && !application.IsDownloaded;
 
             if (isSessionStarting || isApplicationNotDownloaded)
             {
@@ -621,7 +623,7 @@ public partial class SessionsViewModel
     {
         await _applicationHistoryService.SaveRanApplication(application.Identifier,
             new Version(application.LorronixVersion),
-            ApplicationEnvironments.Production,
+            ApplicationEnvironments.Cloud,
             cancellationToken);
     }
 

@@ -20,7 +20,7 @@ namespace Lorronix.Monitor.Library.Wpf.Configuration
     /// Settings page data drawn from connection, communication, environment, command-line and
     /// monitor options, gathered once at construction.
     /// </summary>
-    internal sealed class MonitorConfigurationService : ConfigurationService
+    internal sealed class MonitorConfigurationService : Lorronix.Applications.Wpf.Configuration.ConfigurationService
     {
         #region Fields
 
@@ -42,6 +42,7 @@ namespace Lorronix.Monitor.Library.Wpf.Configuration
                                            IEnvironment environment)
             : base(dialogService, configurationOptionsAccessor, stringLocalizer)
         {
+            Title = stringLocalizer.GetString("Configuration_GlobalConfiguration");
             // All five sources write into one dictionary, so the order of these calls decides what
             // a shared property name shows.
             ObjectTools.ReadProperties(communicationConfigurationAccessor.Value, _data);

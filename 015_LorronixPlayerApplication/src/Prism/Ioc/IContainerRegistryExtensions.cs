@@ -1,7 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
-using Prism.Extensions;
 using Prism.Ioc;
-using Lorronix.Player.Application.ViewModels.Dialog;
 using Lorronix.Player.Application.Views;
 
 namespace Prism.Ioc;

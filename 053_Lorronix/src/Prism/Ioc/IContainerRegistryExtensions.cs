@@ -27,4 +27,27 @@ public static class IContainerRegistryExtensions
             ApplicationsContainerRegistryExtensions.DefaultNamespaceRegisterPredicate(type, typeof(IdentityMenuViewModel).Namespace!) &&
             type.Namespace?.Equals(typeof(IdentityMenuViewModel).Namespace, StringComparison.Ordinal) is false);
     }
+
+    /// <summary>
+    /// Registers the view for navigation, and as transient every type of the view model's assembly that the
+    /// predicate accepts.
+    /// </summary>
+    public static void RegisterTransientForNavigation<TView, TViewModel>(this IContainerRegistry containerRegistry, Func<Type, bool> predicate)
+    {
+        containerRegistry.RegisterForNavigation<TView, TViewModel>();
+        containerRegistry.Register(typeof(TViewModel).Assembly, predicate);
+    }
+
+    /// <summary>
+    /// Registers the view for navigation, and as scoped every type of the view model's assembly that the
+    /// predicate accepts.
+    /// </summary>
+    public static void RegisterScopedForNavigation<TView, TViewModel>(this IContainerRegistry containerRegistry, Func<Type, bool> predicate)
+    {
+        containerRegistry.RegisterForNavigation<TView, TViewModel>();
+        foreach (var type in typeof(TViewModel).Assembly.GetTypes().Where(type => predicate(type) && !containerRegistry.IsRegistered(type)).ToArray())
+        {
+            containerRegistry.RegisterScoped(type, type);
+        }
+    }
 }

@@ -58,6 +58,12 @@ public static partial class ServiceCollectionExtensions
         services.AddHubClientOptions();
     }
 
+    private static void AddPlayerApplicationProviders(this IServiceCollection services)
+    {
+        services.AddSingleton<IApplicationProvider>(serviceProvider => ActivatorUtilities.CreateInstance<PlayerApplicationProvider>(serviceProvider,
+            serviceProvider.GetRequiredService<LocalApplicationProvider>(), serviceProvider.GetRequiredService<CloudApplicationProvider>()));
+    }
+
     private static void AddHubClientOptions(this IServiceCollection services)
     {
         // The factory runs once for the singleton, so later changes to CommunicationOptions are
@@ -78,7 +84,7 @@ public static partial class ServiceCollectionExtensions
                     .Select(d => TimeSpan.FromSeconds(d))
                     .ToArray()
             };
-            return Options.Create(hubClientOptions);
+            return Microsoft.Extensions.Options.Options.Create(hubClientOptions);
         });
     }
 
@@ -116,7 +122,7 @@ public static partial class ServiceCollectionExtensions
             var versionProvider = serviceProvider.GetRequiredService<IVersionProvider>();
 
             // This applies only to the default named options instance.
-            return new PostConfigureOptions<PlayerOptions>(Options.DefaultName, options =>
+            return new PostConfigureOptions<PlayerOptions>(Microsoft.Extensions.Options.Options.DefaultName, options =>
             {
                 // Expand environment variables in all path properties
                 options.UserDataPath = environmentVariableProvider

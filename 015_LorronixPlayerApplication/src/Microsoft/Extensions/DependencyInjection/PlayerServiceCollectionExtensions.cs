@@ -2,7 +2,6 @@ using Microsoft.Extensions.Configuration;
 using Lorronix.Applications;
 using Lorronix.Applications.Configuration;
 using Lorronix.Player.Application.Mappers;
-using Lorronix.Player.Application.Session.Models;
 
 namespace Microsoft.Extensions.DependencyInjection;
 

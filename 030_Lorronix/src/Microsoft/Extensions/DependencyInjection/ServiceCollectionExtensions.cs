@@ -17,6 +17,7 @@ public static class ServiceCollectionExtensions
         // Registered as a singleton, so every consumer of IApplicationService shares one
         // PlayerApplicationService for the lifetime of the container.
         services.AddSingleton<IApplicationService, PlayerApplicationService>();
+        services.AddSingleton<Lorronix.Applications.Changelog.IChangelogService, Lorronix.Player.Library.Wpf.Changelog.PlayerChangelogService>();
     }
 
     /// <summary>

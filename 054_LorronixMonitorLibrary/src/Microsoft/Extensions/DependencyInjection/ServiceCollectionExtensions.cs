@@ -393,8 +393,7 @@ namespace Microsoft.Extensions.DependencyInjection
                 })
                 .ConfigurePrimaryHttpMessageHandler((messageHandler, serviceProvider) =>
                 {
-                    (messageHandler as HttpClientHandler)
-                        .AddDefaultHttpClientHandlerConfiguration("MonitorUpdatesClient", serviceProvider);
+                    messageHandler.AddDefaultHttpMessageHandlerConfiguration("MonitorUpdatesClient", serviceProvider);
                 });
         }
 
@@ -486,8 +485,7 @@ namespace Microsoft.Extensions.DependencyInjection
                 })
                 .ConfigurePrimaryHttpMessageHandler((messageHandler, serviceProvider) =>
                 {
-                    (messageHandler as HttpClientHandler)
-                        .AddDefaultHttpClientHandlerConfiguration(clientName, serviceProvider);
+                    messageHandler.AddDefaultHttpMessageHandlerConfiguration(clientName, serviceProvider);
                 });
         }
 

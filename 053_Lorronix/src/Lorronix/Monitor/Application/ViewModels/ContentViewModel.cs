@@ -256,7 +256,7 @@ public partial class ContentViewModel
     /// <returns>Host string.</returns>
     private static string FormatHost(DeviceResult deviceResult)
     {
-        return $"{deviceResult.MachineName} ({deviceResult.Host}:{deviceResult.Port.ToString(CultureInfo.InvariantCulture)})";
+        return $"{deviceResult.MachineName} ({deviceResult.Host}:{deviceResult.Port?.ToString(CultureInfo.InvariantCulture)})";
     }
 
     #endregion
@@ -297,20 +297,17 @@ public partial class ContentViewModel
 
             //Disconnected...
             Status = stringLocalizer.GetString("Communication_Disconnected");
-
-            //Register first connect event
-            communicationService.OnConnectionStatusChanged += OnFirstConnection;
         }
 
         logger.LogInformation("OnConnectionStatusChanged: {Status}", Status);
     }
 
     /// <summary>
-    /// On first connection event handler. It notifies monitor user is logged in server.
+    /// On first connection event handler. It clears the connection errors.
     /// </summary>
     /// <param name="sender">Object instance that fires the event.</param>
     /// <param name="e">Event data.</param>
-    private async void OnFirstConnection(object? sender, ConnectionStatusChangedEventArgs e)
+    private void OnFirstConnection(object? sender, ConnectionStatusChangedEventArgs e)
     {
         logger.LogInformation("OnFirstConnection");
 
@@ -320,12 +317,10 @@ public partial class ContentViewModel
             return;
         }
 
-        //On connection we clear the connection errors
+        //On connection we clear the connection errors; the communication service itself notifies
+        //Loaded on every connection
         Message = string.Empty;
         (sender as ICommunicationService)!.OnConnectionStatusChanged -= OnFirstConnection;
-
-        //Send load to server
-        await communicationService.NotifyLoaded(CancellationToken.None);
     }
 
     /// <summary>
@@ -472,8 +467,7 @@ public partial class ContentViewModel
 
         //Remove connection events
         communicationService.OnConnectionStatusChanged -= OnConnectionStatusChanged;
-        // OnFirstConnection may still be subscribed, possibly more than once, because every
-        // disconnect adds it again; each -= removes one copy only.
+        // OnFirstConnection is still subscribed when no connection was made since navigation.
         communicationService.OnConnectionStatusChanged -= OnFirstConnection;
 
         signalRConnector.OnDisconnected -= OnDisconnected;
@@ -516,8 +510,7 @@ public partial class ContentViewModel
         //Connection events
         communicationService.OnConnectionStatusChanged += OnConnectionStatusChanged;
         // OnFirstConnection is subscribed beside OnConnectionStatusChanged, so the first
-        // successful connection after navigation clears the message, unsubscribes itself and sends
-        // NotifyLoaded to the server once.
+        // successful connection after navigation clears the message and unsubscribes itself.
         communicationService.OnConnectionStatusChanged += OnFirstConnection;
 
         signalRConnector.OnDisconnected += OnDisconnected;

@@ -78,7 +78,7 @@ public partial class MainWindowViewModel : Lorronix.Applications.Wpf.ViewModels.
                 INetworkingServer networkingServer = ContainerLocator.Container.Resolve<INetworkingServer>();
                 // A missing port throws here and is logged. The flag is set only after Start
                 // completes, so a failed start can be retried with the next key press.
-                await networkingServer.Start(_communicationOptions.ServerProtocol, _communicationOptions.NetworkingServerPort!.Value, default);
+                await networkingServer.Start(_communicationOptions.NetworkingServerProtocol, _communicationOptions.NetworkingServerPort!.Value, default);
                 _started = true;
             }
             else if (_started && e.Text.Equals(ToggleServerKey, StringComparison.Ordinal))

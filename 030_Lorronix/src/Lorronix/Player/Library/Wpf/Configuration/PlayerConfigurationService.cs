@@ -19,7 +19,7 @@ namespace Lorronix.Player.Library.Wpf.Configuration;
 /// <summary>
 /// Represents the global configuration service.
 /// </summary>
-public abstract class PlayerConfigurationService : ConfigurationService
+public class PlayerConfigurationService : Lorronix.Applications.Wpf.Configuration.ConfigurationService
 {
     /// <summary>
     /// Ordinal sorted keys give a stable display order; for example "Zeta" sorts before "alpha"
@@ -27,7 +27,7 @@ public abstract class PlayerConfigurationService : ConfigurationService
     /// </summary>
     protected IDictionary<string, string> Data { get; } = new SortedDictionary<string, string>(StringComparer.Ordinal);
 
-    protected PlayerConfigurationService(IDialogService dialogService, IEnvironment environment,
+    public PlayerConfigurationService(IDialogService dialogService, IEnvironment environment,
         IOptions<ApplicationLocaleOptions> applicationLocaleOptionsAccessor, IOptions<ApplicationUpdatesConfiguration> applicationUpdatesConfigurationAccessor,
         IOptions<CommunicationConfiguration> communicationConfigurationAccessor, IOptions<CommunicationOptions> communicationOptionsAccessor,
         IOptions<ConfigurationOptions> configurationOptionsAccessor, IOptions<FileOptions> fileOptionsAccessor,

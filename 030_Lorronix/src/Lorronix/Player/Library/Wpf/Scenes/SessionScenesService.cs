@@ -8,7 +8,6 @@ using Lorronix.Library.Core.Utilities;
 using Lorronix.Library.Dialogs;
 using Lorronix.Library.File.Scenes.Files;
 using Lorronix.Library.Sessions.Data;
-using Lorronix.Library.Sessions.Messages.DataErrors;
 using Lorronix.Library.Sessions.Services;
 using Lorronix.Library.Services.Scenes.Communication;
 using Lorronix.Library.Services.Scenes.Data;
@@ -74,7 +73,7 @@ internal sealed class SessionScenesService : BaseScenesService, IRecipient<Dupli
 
         // The session is ended only after the user dismisses the dialog; the dialog result is
         // ignored, so there is no way to cancel.
-        _ = await _dialogService.ShowPositiveDialog(_stringLocalizer.GetString("Sessions_DuplicatedSceneIdentifiersTitle"), content,
+        await _dialogService.ShowPositiveDialog(_stringLocalizer.GetString("Sessions_DuplicatedSceneIdentifiersTitle"), content,
             _stringLocalizer.GetString("General_Ok"));
 
         // An owner deletes the session for everyone, while any other participant only leaves it.
@@ -97,7 +96,7 @@ internal sealed class SessionScenesService : BaseScenesService, IRecipient<Dupli
     }
 
     /// <inheritdoc/>
-    protected override Task<(string? SceneIdentifier, string? SceneVersion)> GetLobbySceneData(CancellationToken cancellationToken)
+    protected override Task<(string identifier, string version)> GetLobbySceneData(CancellationToken cancellationToken)
     {
         // Returns a pair of nulls instead of throwing, so callers must handle a missing lobby
         // scene.
@@ -195,6 +194,6 @@ internal sealed class SessionScenesService : BaseScenesService, IRecipient<Dupli
     /// <returns>The <see cref="SceneData"/>.</returns>
     private SceneData BuildSceneData(SceneSessionData scene, bool isDefault)
     {
-        return BuildSceneData(scene.Identifier, scene.Version, isDefault, FilePathResolver);
+        return BuildSceneData(scene.Identifier, scene.Version, isDefault, FilePathResolver, string.Empty);
     }
 }
