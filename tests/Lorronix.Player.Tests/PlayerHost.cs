@@ -2,6 +2,7 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using CommunityToolkit.Mvvm.Messaging;
+using Lorronix.Applications.Application;
 using Lorronix.Applications.Server.Configuration;
 using Lorronix.Library.Errors;
 using Lorronix.Library.Identity;
@@ -124,6 +125,7 @@ public static class PlayerHost
         services.AddSingleton<IExceptionService, Unused>();
         services.AddSingleton<IScenesService, Unused>();
         services.AddSingleton<IApplicationsService, Unused>();
+        services.AddSingleton<IApplicationExitService, Unused>();
         var host = builder.Build();
         await host.StartAsync();
         return host;
@@ -160,8 +162,10 @@ public static class PlayerHost
         }
     }
 
-    private sealed class Unused : IExceptionService, IScenesService, IApplicationsService
+    private sealed class Unused : IExceptionService, IScenesService, IApplicationsService, IApplicationExitService
     {
+        public void Exit() => throw new InvalidOperationException();
+        public void ForceExit() => throw new InvalidOperationException();
         public void HandleException(object obj) => throw new InvalidOperationException(obj.ToString());
         public Task<SceneData?> GetLobbyScene(CancellationToken cancellationToken) => Task.FromResult<SceneData?>(null);
         public Task<SceneData?> GetScene(string identifier, string version, CancellationToken cancellationToken) => Task.FromResult<SceneData?>(null);

@@ -27,6 +27,7 @@ public sealed class PlayerTests : IDisposable
     private readonly SessionsServer _server = new();
     private readonly string _data = Directory.CreateTempSubdirectory("lx-player-").FullName;
 
+    // Hosts that joined a session are stopped, not disposed: the session's last status change may still reach them.
     public void Dispose() => _server.Dispose();
 
     private static async Task<IndexSessionData> CreateAndJoin(IHost host, SessionMode mode)
@@ -68,7 +69,7 @@ public sealed class PlayerTests : IDisposable
     [Fact]
     public async Task Play_launches_the_session_application_with_its_arguments_and_environment_and_stop_play_exits_it()
     {
-        using var host = await PlayerHost.Start(_server, _data);
+        var host = await PlayerHost.Start(_server, _data);
         var contents = new List<SessionContentUpdatedMessage>();
         host.Services.GetRequiredService<IMessenger>().Register<List<SessionContentUpdatedMessage>, SessionContentUpdatedMessage>(contents, (list, message) => list.Add(message));
         host.Services.GetRequiredService<IOptions<IdentityContext>>().Value.UpdateRefreshToken("refresh-1");
@@ -102,6 +103,7 @@ public sealed class PlayerTests : IDisposable
 
         await Until(() => !play.IsRunning);
         Assert.True(play.CanStart);
+        await host.StopAsync();
     }
 
     [Fact]
@@ -110,6 +112,7 @@ public sealed class PlayerTests : IDisposable
         var host = await PlayerHost.Start(_server, _data);
         Assert.True(Directory.Exists(Path.Combine(_data, "user")) && Directory.Exists(Path.Combine(_data, "logs")));
         var state = host.Services.GetRequiredService<IPlayerStateProvider>();
+        host.Services.GetRequiredService<ISessionFinishHandler>();
         var stopped = await CreateAndJoin(host, SessionMode.Cloud);
         var play = await Play(host);
 
@@ -124,12 +127,12 @@ public sealed class PlayerTests : IDisposable
         var applications = Path.Combine(_data, "applications");
         Assert.NotEmpty(Directory.GetDirectories(applications));
         await host.StopAsync();
-        host.Dispose();
 
         Assert.Empty(Directory.GetDirectories(applications));
-        using var other = await PlayerHost.Start(_server, Directory.CreateTempSubdirectory("lx-player-").FullName);
+        var other = await PlayerHost.Start(_server, Directory.CreateTempSubdirectory("lx-player-").FullName);
         await PlayerHost.SignIn(other, "user-1");
         Assert.DoesNotContain((await other.Services.GetRequiredService<ISessionService>().GetAllSessions(true, default)).Value, s => s.SessionId == owned.SessionId);
+        await other.StopAsync();
     }
 
     [Fact]
@@ -138,9 +141,9 @@ public sealed class PlayerTests : IDisposable
         using var host = await PlayerHost.Start(_server, _data, engine: "Unreal");
         var provider = host.Services.GetRequiredService<IApplicationProvider>();
 
-        await provider.Update(default);
+        var application = (await provider.Update(PlayerHost.ApplicationId, default))!;
+        await host.StopAsync();
 
-        var application = provider.Get(PlayerHost.ApplicationId)!;
         Assert.NotNull(application.LocalData);
         Assert.Null(application.CloudData);
         var processors = host.Services.GetServices<ISessionIndexDataProcessor>().ToArray();
@@ -175,6 +178,7 @@ public sealed class PlayerTests : IDisposable
         Assert.False(await host.Services.GetRequiredService<IApplicationUpdateService>().CheckUpdates(default));
 
         Assert.Equal(versioned ? $"/{version}/info/appcast.xml" : "/%7B0%7D/info/appcast.xml", Assert.Single(requested));
+        await host.StopAsync();
         await feed.DisposeAsync();
     }
 }
