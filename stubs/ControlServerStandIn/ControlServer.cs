@@ -107,7 +107,7 @@ public static class ControlServer
             });
         }
 
-        app.Lifetime.ApplicationStarted.Register(() => state.Publish(settings, new Uri(settings["PublicUrl"] ?? app.Urls.First())));
+        app.Lifetime.ApplicationStarted.Register(() => state.Publish(settings, new Uri(app.Urls.First())));
         app.Lifetime.ApplicationStopping.Register(state.Dispose);
         return app;
     }
@@ -135,7 +135,7 @@ public static class ControlServer
 
     private static Task Main(string[] args) => Create(args).RunAsync();
 
-    public sealed record Login(string? MachineName, string? ClientId);
+    public sealed record Login(string? MachineName);
 }
 
 /// <summary>The issued tokens, the Monitors' hub connections and the messages they sent.</summary>

@@ -9,8 +9,6 @@ public static class WindowFadeAnimationBehavior
     public static readonly DependencyProperty EnableAnimationProperty = DependencyProperty.RegisterAttached(
         "EnableAnimation", typeof(bool), typeof(WindowFadeAnimationBehavior), new PropertyMetadata(false, OnEnableAnimationChanged));
 
-    public static bool GetEnableAnimation(Window window) => (bool)window.GetValue(EnableAnimationProperty);
-
     public static void SetEnableAnimation(Window window, bool value) => window.SetValue(EnableAnimationProperty, value);
 
     private static void OnEnableAnimationChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

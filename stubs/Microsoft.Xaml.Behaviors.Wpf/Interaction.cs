@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Xaml.Behaviors.Wpf (not served): the attached Interaction.Behaviors and Interaction.Triggers collections.
+// Stand-in for Microsoft.Xaml.Behaviors.Wpf (not served): the attached Interaction.Triggers collection.
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Markup;
@@ -9,13 +9,8 @@ namespace Microsoft.Xaml.Behaviors;
 
 public static class Interaction
 {
-    private static readonly DependencyProperty BehaviorsProperty = DependencyProperty.RegisterAttached(
-        "ShadowBehaviors", typeof(BehaviorCollection), typeof(Interaction));
-
     private static readonly DependencyProperty TriggersProperty = DependencyProperty.RegisterAttached(
         "ShadowTriggers", typeof(TriggerCollection), typeof(Interaction));
-
-    public static BehaviorCollection GetBehaviors(DependencyObject obj) => GetOrCreate<BehaviorCollection>(obj, BehaviorsProperty);
 
     public static TriggerCollection GetTriggers(DependencyObject obj) => GetOrCreate<TriggerCollection>(obj, TriggersProperty);
 
@@ -82,11 +77,6 @@ public abstract class AttachableCollection<T> : FreezableCollection<T>, IAttache
             }
         }
     }
-}
-
-public sealed class BehaviorCollection : AttachableCollection<Behavior>
-{
-    protected override Freezable CreateInstanceCore() => new BehaviorCollection();
 }
 
 public sealed class TriggerCollection : AttachableCollection<TriggerBase>

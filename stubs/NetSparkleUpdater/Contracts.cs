@@ -56,17 +56,14 @@ namespace NetSparkleUpdater
 
     public delegate bool InstallUpdateFailure(InstallUpdateFailureReason reason, string? path);
 
-    public class ItemDownloadProgressEventArgs(int progressPercentage, long bytesReceived, long totalBytesToReceive) : EventArgs
+    public class ItemDownloadProgressEventArgs(int progressPercentage) : EventArgs
     {
         public int ProgressPercentage { get; } = progressPercentage;
-        public long BytesReceived { get; } = bytesReceived;
-        public long TotalBytesToReceive { get; } = totalBytesToReceive;
     }
 
     /// <summary>One &lt;item&gt; of the appcast.</summary>
     public class AppCastItem
     {
-        public string? Title { get; set; }
         public string? Version { get; set; }
         public string? DownloadLink { get; set; }
         public string? DownloadSignature { get; set; }

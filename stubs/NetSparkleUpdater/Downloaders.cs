@@ -42,7 +42,7 @@ public class WebFileDownloader(ILogger logger) : IUpdateDownloader
             await target.WriteAsync(buffer.AsMemory(0, read));
             received += read;
             var percentage = total > 0 ? (int)(received * 100 / total) : 0;
-            DownloadProgressChanged(this, null, new ItemDownloadProgressEventArgs(percentage, received, total));
+            DownloadProgressChanged(this, null, new ItemDownloadProgressEventArgs(percentage));
         }
     }
 

@@ -130,7 +130,6 @@ public class SparkleUpdater(string appcast, ISignatureVerifier signatureVerifier
             var enclosure = item.Element("enclosure");
             return new AppCastItem
             {
-                Title = item.Element("title")?.Value,
                 Version = (string?)enclosure?.Attribute(s_sparkle + "version") ?? item.Element(s_sparkle + "version")?.Value,
                 DownloadLink = (string?)enclosure?.Attribute("url"),
                 DownloadSignature = (string?)enclosure?.Attribute(s_sparkle + "edSignature") ?? (string?)enclosure?.Attribute(s_sparkle + "signature"),

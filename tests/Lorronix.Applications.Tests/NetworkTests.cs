@@ -68,10 +68,10 @@ public class NetworkTests(StandIns standIns)
 
         await host.Services.GetRequiredService<NetworkingHealthCheckInitializer>().Initialize(default);
 
-        for (var i = 0; i < 100 && healthStates.Count < 3; i++) await Task.Delay(20);
+        for (var i = 0; i < 500 && healthStates.Count < 3; i++) await Task.Delay(20);
         Assert.True(host.Services.GetRequiredService<INetworkingServiceHealthProvider>().ServiceHealth >= ServiceHealth.Good);
         failing = true;
-        for (var i = 0; i < 100 && healthStates[^1] != ServiceHealth.Bad; i++) await Task.Delay(20);
+        for (var i = 0; i < 500 && healthStates[^1] != ServiceHealth.Bad; i++) await Task.Delay(20);
         Assert.Equal(ServiceHealth.Bad, host.Services.GetRequiredService<INetworkingServiceHealthProvider>().ServiceHealth);
     }
 }

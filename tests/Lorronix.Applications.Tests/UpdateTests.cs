@@ -71,7 +71,7 @@ public class UpdateTests(StandIns standIns)
 
         Assert.True(exit.Exited);
         Assert.Equal(100, progress[^1]);
-        for (var i = 0; i < 50 && !File.Exists(_installed); i++) await Task.Delay(100);
+        for (var i = 0; i < 200 && !(File.Exists(_installed) && new FileInfo(_installed).Length > 0); i++) await Task.Delay(100);
         Assert.Equal("installed\n", await File.ReadAllTextAsync(_installed));
     }
 

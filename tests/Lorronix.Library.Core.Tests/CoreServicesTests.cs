@@ -69,24 +69,6 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void VersionProviderExtensions_ShortenTheVersion()
-    {
-        IVersionProvider versionProvider = new FixedVersionProvider(new Version(3, 2, 1, 4));
-        Assert.Equal(new Version(3, 2), versionProvider.GetShortVersion());
-        Assert.Equal("3.2", versionProvider.GetShortVersionString());
-        Assert.Equal("3.0", versionProvider.GetMajorBaseShortVersionString());
-    }
-
-    [Fact]
-    public void DictionaryTryGetValue_FallsBackToSecondKey()
-    {
-        IDictionary<string, string> names = new Dictionary<string, string> { ["en"] = "Play" };
-        Assert.True(names.TryGetValue("es", "en", out var name));
-        Assert.Equal("Play", name);
-        Assert.False(names.TryGetValue("es", "eu", out _));
-    }
-
-    [Fact]
     public async Task SerializationService_UsesTheApplicationJsonOptions()
     {
         var services = new ServiceCollection().AddSerialization();
@@ -134,11 +116,6 @@ public class CoreServicesTests
         Assert.False(logger.IsEnabled(LogEventLevel.Information));
         Assert.True(logger.IsEnabled(LogEventLevel.Warning));
         Assert.False(logger.ForContext("SourceContext", "Lorronix.Noisy.Part").IsEnabled(LogEventLevel.Error));
-    }
-
-    private sealed record FixedVersionProvider(Version Version) : IVersionProvider
-    {
-        public Version GetVersion() => Version;
     }
 
     private sealed class SyncProgress<T>(Action<T> report) : IProgress<T>

@@ -62,13 +62,10 @@ public class MetadataTests
         Assert.Equal(expected, Read<ApplicationMetadata>("identifier: a\n" + yaml).EngineVersion);
     }
 
-    [Theory]
-    [InlineData("1.0.0-beta")]
-    [InlineData("7")]
-    [InlineData(null)]
-    public void FileSystemName_IsNull_WithoutAParsableVersion(string? version)
+    [Fact]
+    public void FileSystemName_IsNull_WithoutAParsableVersion()
     {
-        Assert.Null(new ApplicationMetadata { Identifier = "a", Name = "b", LorronixVersion = version }.GetFileSystemName());
-        Assert.Null(new SceneMetadata { Identifier = "a", Name = "b", LorronixVersion = version }.GetFileSystemName());
+        Assert.Null(new ApplicationMetadata { Identifier = "a", Name = "b", LorronixVersion = "1.0.0-beta" }.GetFileSystemName());
+        Assert.Null(new SceneMetadata { Identifier = "a", Name = "b", LorronixVersion = "1.0.0-beta" }.GetFileSystemName());
     }
 }

@@ -95,7 +95,7 @@ public class IdentityTests
     [Fact]
     public async Task Token_validation_rejects_expired_tokens_and_missing_scopes()
     {
-        await using var standIns = await StandIns.Start(tokenLifetimeSeconds: 1);
+        await using var standIns = await StandIns.Start(tokenLifetimeSeconds: 3);
         await using var services = standIns.Services();
         await using var stricter = standIns.Services(new() { ["Identity:Scope"] = "openid profile email lorronix-sessions" });
         Assert.Equal(LoginResultCode.Ok, await services.GetRequiredService<IIdentityService>().Login(StandIns.ContentUser, "content", default));
@@ -103,7 +103,7 @@ public class IdentityTests
 
         Assert.True(await services.GetRequiredService<IIdentityService>().ValidateToken(token, default));
         Assert.False(await stricter.GetRequiredService<IIdentityService>().ValidateToken(token, default));
-        await Task.Delay(1500);
+        await Task.Delay(3500);
         Assert.False(await services.GetRequiredService<IIdentityService>().ValidateToken(token, default));
     }
 

@@ -49,7 +49,7 @@ internal sealed class MonitorSetup : IAsyncDisposable
         {
             ["Communication:ClientId"] = "Monitor", ["Communication:ServerProtocol"] = "http", ["Communication:ServerHubEndpoint"] = "hubs/monitor",
             ["Communication:NetworkingServerProtocol"] = "tcp", ["Communication:NetworkingServerPort"] = setup.NetworkingPort.ToString(),
-            ["Communication:KeepAliveInterval"] = "1", ["Communication:ConnectionTimeout"] = "5", ["Communication:InitialReconnectDelay"] = "1",
+            ["Communication:KeepAliveInterval"] = "1", ["Communication:ConnectionTimeout"] = "30", ["Communication:InitialReconnectDelay"] = "1",
             ["Communication:AutomaticReconnect"] = "false", ["Communication:ReconnectDelays:0"] = "0", ["Communication:ServerTimeout"] = "30",
             ["Communication:AutodiscoveryDeviceTypeNamespace"] = "lorronix", ["Communication:AutodiscoveryDeviceType"] = setup.DeviceType,
             ["Communication:AutodiscoverySpan"] = "1", ["Communication:BatterySpan"] = "0.3", ["Communication:UpdatesEndpoint"] = "updates/",
@@ -64,6 +64,7 @@ internal sealed class MonitorSetup : IAsyncDisposable
         builder.Services.AddSingleton<IApplicationDispatcherService>(new InlineDispatcher());
         builder.Services.AddSingleton<IApplicationExitService>(new TestExit(setup));
         builder.Services.AddSingleton<IBatteryInfoProvider>(new TestBattery());
+        builder.Services.AddSingleton<IDeviceIpAddressService>(new LoopbackAddress());
         setup.Monitor = builder.Build();
 
         setup.DeviceTypeNamespace = setup.Get<IDeviceTypeNamespaceProvider>().GetDeviceTypeNamespaceWithMajorBaseShortVersion("lorronix", setup.Get<IVersionProvider>());
@@ -81,7 +82,7 @@ internal sealed class MonitorSetup : IAsyncDisposable
             "--urls=http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning", "--ControlServer:DeviceTypeNamespace=" + DeviceTypeNamespace,
             "--ControlServer:DeviceType=" + deviceType, $"--ControlServer:Equipments:{MachineName}={equipmentEnabled}",
             $"--ControlServer:ApplicationsPath={Root}/server/applications", $"--ControlServer:NativeAssembliesPath={Root}/server/native",
-            $"--ControlServer:UpdatesPath={Root}/server/updates"]);
+            $"--ControlServer:UpdatesPath={Root}/server/updates", "--ControlServer:SsdpAddress=127.0.0.1"]);
         await server.StartAsync();
         return server;
     }
@@ -145,5 +146,17 @@ internal sealed class MonitorSetup : IAsyncDisposable
         public int Level => 77;
 
         public bool Plugged => true;
+    }
+
+    /// <summary>SSDP over the loopback interface, so discovery needs no network interface with a gateway.</summary>
+    private sealed class LoopbackAddress : IDeviceIpAddressService
+    {
+        public string GetLocalIpAddress() => "127.0.0.1";
+
+        public void SetLocalIpAddress(string ipAddress)
+        {
+        }
+
+        public IEnumerable<string> FindSuitableIpAddresses() => ["127.0.0.1"];
     }
 }

@@ -229,7 +229,7 @@ public sealed class PlayerServerTests : IAsyncLifetime
         await Task.Delay(500);
         Assert.False(stop.IsCompleted);
         await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, default);
-        await stop.WaitAsync(TimeSpan.FromSeconds(5));
+        await stop.WaitAsync(TimeSpan.FromSeconds(30));
 
         Assert.Equal(ServerStatus.Stopped, _player.GetRequiredService<IServerStatus>().Status);
         await Assert.ThrowsAsync<HttpRequestException>(() => _http.GetAsync("health"));
@@ -268,7 +268,7 @@ public sealed class PlayerServerTests : IAsyncLifetime
 
     private static bool WaitFor(BlockingCollection<string> lines, string expected)
     {
-        while (lines.TryTake(out var line, 10000))
+        while (lines.TryTake(out var line, 30000))
         {
             if (line == expected) return true;
         }

@@ -84,7 +84,10 @@ public sealed class PlayerTests : IDisposable
         var play = await Play(host);
         if (OperatingSystem.IsLinux())
         {
-            var process = Process.GetProcessesByName("UnityStandIn").Single(p => File.ReadAllText($"/proc/{p.Id}/cmdline").Contains(session.SessionId));
+            var process = Process.GetProcessesByName("UnityStandIn").Single(p =>
+            {
+                try { return File.ReadAllText($"/proc/{p.Id}/cmdline").Contains(session.SessionId); } catch (IOException) { return false; }
+            });
             var arguments = File.ReadAllText($"/proc/{process.Id}/cmdline").Split('\0');
             var environment = File.ReadAllText($"/proc/{process.Id}/environ").Split('\0');
             var server = host.Services.GetRequiredService<IOptions<ServerCommunicationOptions>>().Value;

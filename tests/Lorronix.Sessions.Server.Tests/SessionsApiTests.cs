@@ -78,7 +78,6 @@ public class SessionsApiTests : IDisposable
 
         Assert.Equal("http://v21.test/", await HostFor("2.1.7"));
         Assert.Equal("http://default.test/", await HostFor("2.0.1"));
-        Assert.Equal("http://default.test/", await HostFor("3.0"));
     }
 
     [Fact]

@@ -61,7 +61,6 @@ public class RuleTests
         await a.Sessions.JoinSession("s", "a");
 
         await a.Sessions.LeaveSession("s");
-        await Task.Delay(300);
         await a.Sessions.JoinSession("s", "a");
         await Task.Delay(1500);
 

@@ -88,7 +88,7 @@ public class SocketServerTests
         b.Connection.Close();
         await Task.Delay(300);
         Assert.NotNull(server.Get<ISessionManager>().GetSessionById("s"));
-        await Task.Delay(1500);
+        for (var i = 0; i < 100 && server.Get<ISessionManager>().GetSessionById("s") is not null; i++) await Task.Delay(100);
         Assert.Null(server.Get<ISessionManager>().GetSessionById("s"));
     }
 

@@ -26,7 +26,7 @@ public class PlayerStateProvider : BasePlayerStateProvider, IRecipient<SessionSt
     public void Receive(SessionStatusChangedMessage message)
     {
         // Left and Stopped both count as leaving, so the state provider resets the same
-        // way whether the user left on purpose or the connection dropped.
+        // way whether the user left or the session was stopped.
         if (message.SessionStatus is SessionStatus.Left or SessionStatus.Stopped)
         {
             OnSessionLeft();

@@ -12,8 +12,6 @@ internal sealed class MessageParamJsonConverter : JsonConverter<MessageParam>
 {
     private static readonly JsonSerializerOptions s_valueOptions = new();
 
-    public override bool CanConvert(Type typeToConvert) => typeof(MessageParam).IsAssignableFrom(typeToConvert);
-
     public override MessageParam Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
         using var document = JsonDocument.ParseValue(ref reader);

@@ -17,8 +17,6 @@ public interface IDialogParameters
     bool ContainsKey(string key);
 
     T GetValue<T>(string key);
-
-    bool TryGetValue<T>(string key, out T value);
 }
 
 public class DialogParameters : ParametersBase, IDialogParameters

@@ -7,8 +7,6 @@ public abstract class ParametersBase : IEnumerable<KeyValuePair<string, object?>
 {
     private readonly List<KeyValuePair<string, object?>> _entries = [];
 
-    public int Count => _entries.Count;
-
     public void Add(string key, object? value) => _entries.Add(new(key, value));
 
     public bool ContainsKey(string key) => _entries.Any(e => e.Key == key);

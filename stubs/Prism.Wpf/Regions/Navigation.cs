@@ -16,17 +16,13 @@ public class NavigationParameters : ParametersBase
 {
 }
 
-public class NavigationContext(IRegionNavigationService navigationService, NavigationParameters? parameters)
+public class NavigationContext(NavigationParameters? parameters)
 {
-    public IRegionNavigationService NavigationService { get; } = navigationService;
-
     public NavigationParameters Parameters { get; } = parameters ?? new NavigationParameters();
 }
 
 public interface IRegionNavigationService
 {
-    IRegion Region { get; }
-
     IRegionNavigationJournal Journal { get; }
 
     bool RequestNavigate(string source, NavigationParameters? parameters);
@@ -41,8 +37,6 @@ public interface IRegionNavigationJournal
 
 public interface IRegion
 {
-    string Name { get; }
-
     IRegionNavigationService NavigationService { get; }
 
     /// <summary>Leaves the active view and empties the region and its journal.</summary>

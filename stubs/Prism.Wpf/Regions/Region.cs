@@ -8,16 +8,12 @@ using Prism.Mvvm;
 
 namespace Prism.Regions;
 
-internal sealed class Region(string name, ContentControl host) : IRegion, IRegionNavigationService, IRegionNavigationJournal
+internal sealed class Region(ContentControl host) : IRegion, IRegionNavigationService, IRegionNavigationJournal
 {
     private readonly Stack<Entry> _backStack = new();
     private Entry? _current;
 
-    public string Name { get; } = name;
-
     public IRegionNavigationService NavigationService => this;
-
-    IRegion IRegionNavigationService.Region => this;
 
     public IRegionNavigationJournal Journal => this;
 
@@ -31,7 +27,7 @@ internal sealed class Region(string name, ContentControl host) : IRegion, IRegio
             return false;
         }
 
-        var context = new NavigationContext(this, parameters);
+        var context = new NavigationContext(parameters);
         var candidates = _backStack.Select(e => e.View).Append(_current?.View);
         var view = candidates.FirstOrDefault(v => v?.GetType() == viewType && IsNavigationTarget(v, context)) ?? CreateView(viewType);
 
@@ -53,8 +49,7 @@ internal sealed class Region(string name, ContentControl host) : IRegion, IRegio
         }
 
         Leave();
-        var previous = _backStack.Pop();
-        Enter(previous with { Context = new NavigationContext(this, previous.Context.Parameters) });
+        Enter(_backStack.Pop());
     });
 
     public void RemoveAll() => host.Dispatcher.Invoke(() =>

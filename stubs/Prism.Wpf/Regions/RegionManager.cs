@@ -67,7 +67,7 @@ public class RegionManager : IRegionManager, IRegionCollection
         {
             lock (regionManager._regions)
             {
-                regionManager._regions[name] = new Region(name, host);
+                regionManager._regions[name] = new Region(host);
             }
         }
     }

@@ -17,11 +17,6 @@ public enum ServiceHealth
 
   Regular,
 
-  /// <summary>
-  /// The name the views use for <see cref="Regular" />.
-  /// </summary>
-  Warning = Regular,
-
   Good,
 
   Excellent,

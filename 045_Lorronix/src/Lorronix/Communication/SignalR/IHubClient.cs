@@ -7,8 +7,6 @@ public interface IHubClient : IAsyncDisposable
 {
     bool IsConnected { get; }
 
-    string? ConnectionId { get; }
-
     event EventHandler<ConnectedEventArgs> OnConnected;
 
     event EventHandler<DisconnectedEventArgs> OnDisconnected;

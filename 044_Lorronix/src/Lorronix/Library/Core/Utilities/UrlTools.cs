@@ -11,7 +11,5 @@ public static class UrlTools
 
 public static class UrlToolsStringExtensions
 {
-    public static string PathEncode(this string path) => UrlTools.PathEncode(path);
-
     public static string PathDecode(this string path) => UrlTools.PathDecode(path);
 }
