@@ -36,9 +36,11 @@ public class CatalogueTests(StandIns standIns)
             [ { "id": 1, "identifier": "com.a", "status": "PublishedAsVotable", "name": { "en": "A" }, "encryptionKey": "key-a",
                 "thumbnailUrl": "{{standIns.ContentApi}}files/a.png", "thumbnailETag": "t1", "files": [
                 { "identifier": "a.apk", "platform": "Android", "engine": "Unity", "lorronixVersion": "3.2", "eTag": {{System.Text.Json.JsonSerializer.Serialize(eTag)}}, "size": 9 },
-                { "identifier": "a.virooapp", "platform": "Player", "lorronixVersion": "3.2", "eTag": {{System.Text.Json.JsonSerializer.Serialize(eTag)}}, "fileUrl": "{{standIns.ContentApi}}files/a.virooapp" } ] },
+                { "identifier": "a.virooapp", "platform": "Player", "engine": "Unity", "lorronixVersion": "3.2", "eTag": {{System.Text.Json.JsonSerializer.Serialize(eTag)}}, "size": 9, "fileUrl": "{{standIns.ContentApi}}files/a.virooapp" } ] },
               { "id": 2, "identifier": "com.b", "status": "PublishedAsVotable", "encryptionKey": "key-b", "files": [
-                { "identifier": "b.apk", "platform": "Android", "engine": "Unity", "lorronixVersion": "3.3", "eTag": "\"b\"", "size": 1 } ] } ]
+                { "identifier": "b.virooapp", "platform": "Player", "engine": "Unity", "lorronixVersion": "3.3", "eTag": "\"b\"", "size": 1 } ] },
+              { "id": 3, "identifier": "com.d", "status": "PublishedAsVotable", "encryptionKey": "key-d", "files": [
+                { "identifier": "d.apk", "platform": "Android", "engine": "Unity", "lorronixVersion": "3.3", "eTag": "\"d\"", "size": 1 } ] } ]
             """);
     }
 

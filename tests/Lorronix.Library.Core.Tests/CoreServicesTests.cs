@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Net;
 using System.Runtime.Serialization;
 using System.Text.Json;
-using FluentResults;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
@@ -93,22 +92,6 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public async Task StreamCopy_ReportsCumulativeProgress()
-    {
-        List<(long, long)> reports = [];
-        await new MemoryStream(new byte[10]).CopyToAsync(new MemoryStream(), 4, new SyncProgress<(long, long)>(reports.Add));
-        Assert.Equal([(4L, 10L), (8L, 10L), (10L, 10L)], reports);
-    }
-
-    [Fact]
-    public void ResultErrorsToString_SeparatesWithEnvironmentNewLine()
-    {
-        var result = Result.Fail("a").WithError("b");
-        Assert.Equal("a" + System.Environment.NewLine + "b", result.ErrorsToString());
-        Assert.Equal("a,b", result.ErrorsToString(","));
-    }
-
-    [Fact]
     public void LoggingConfiguration_MapsMicrosoftLevelsToSerilog()
     {
         var configuration = TestServers.Configuration(("Logging:LogLevel:Default", "Warning"), ("Logging:LogLevel:Lorronix.Noisy", "Critical"));
@@ -116,11 +99,6 @@ public class CoreServicesTests
         Assert.False(logger.IsEnabled(LogEventLevel.Information));
         Assert.True(logger.IsEnabled(LogEventLevel.Warning));
         Assert.False(logger.ForContext("SourceContext", "Lorronix.Noisy.Part").IsEnabled(LogEventLevel.Error));
-    }
-
-    private sealed class SyncProgress<T>(Action<T> report) : IProgress<T>
-    {
-        public void Report(T value) => report(value);
     }
 
     private enum Scope

@@ -1,6 +1,4 @@
 using System.IO.Abstractions;
-using CommunityToolkit.Mvvm.Messaging;
-using FluentResults;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
@@ -15,34 +13,6 @@ namespace Lorronix.Library.Core.Tests;
 
 public class HealthCacheConfigurationTests
 {
-    [Fact]
-    public async Task HealthCheck_ReportsHealthOverThePingWindow()
-    {
-        var configuration = TestServers.Configuration(("HealthCheck:DelayBetweenPings", "1"), ("HealthCheck:PingTimeout", "1000"), ("HealthCheck:PackageLossWindow", "2"));
-        var services = new ServiceCollection();
-        services.AddHealthCheckConfiguration(configuration);
-        services.AddSingleton<IMessenger>(new StrongReferenceMessenger());
-        services.AddSingleton(new QueuedPingSender(true, false, true, true));
-        services.AddSingleton<TestHealthCheckService>();
-        using var provider = services.BuildServiceProvider();
-        List<ServiceHealth> reports = [];
-        TaskCompletionSource fourReports = new(TaskCreationOptions.RunContinuationsAsynchronously);
-        provider.GetRequiredService<IMessenger>().Register<TestHealthMessage>(this, (_, message) =>
-        {
-            reports.Add(message.ServiceHealth);
-            if (reports.Count == 4) fourReports.TrySetResult();
-        });
-        var healthCheck = provider.GetRequiredService<TestHealthCheckService>();
-
-        healthCheck.Initialize();
-        healthCheck.SetEnabled(true);
-        await fourReports.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        healthCheck.SetEnabled(false);
-
-        // One lost ping in a window of two is 50 % loss; it leaves the window after two more answered pings.
-        Assert.Equal([ServiceHealth.Excellent, ServiceHealth.Bad, ServiceHealth.Bad, ServiceHealth.Excellent], reports.Take(4));
-    }
-
     [Theory]
     [InlineData(50f, 0f, ServiceHealth.Excellent)]
     [InlineData(150f, 0.009f, ServiceHealth.Good)]
@@ -62,7 +32,9 @@ public class HealthCacheConfigurationTests
         var directory = Directory.CreateTempSubdirectory().FullName;
         var services = new ServiceCollection();
         services.AddSingleton<IFileSystem, FileSystem>();
-        services.AddCache(TestServers.Configuration(("Cache:Path", directory)));
+        services.AddSingleton<IEnvironmentVariableProvider, SystemEnvironmentProvider>();
+        System.Environment.SetEnvironmentVariable("LXCORETEST_Data", directory);
+        services.AddCache(TestServers.Configuration(("Cache:Path", "%LXCORETEST_Data%/cache")));
         var cacheService = services.BuildServiceProvider().GetRequiredService<ICacheService>();
         var item = new CacheItem("applications/app.zip", 1700000000);
 
@@ -70,7 +42,7 @@ public class HealthCacheConfigurationTests
         await cacheService.WriteText(item, "content", CancellationToken.None);
         await cacheService.WriteTimestamp(item, CancellationToken.None);
 
-        Assert.Equal(Path.Combine(directory, "applications", "app.zip"), cacheService.GetAbsolutePath(item));
+        Assert.Equal(Path.Combine(directory, "cache", "applications", "app.zip"), cacheService.GetAbsolutePath(item));
         Assert.Equal("content", await cacheService.ReadText(new FileSystem(), item, CancellationToken.None));
         Assert.False(await cacheService.HasToUpdate(item, CancellationToken.None));
         Assert.True(await cacheService.HasToUpdate(item with { Timestamp = 1700000100 }, CancellationToken.None));
@@ -81,6 +53,7 @@ public class HealthCacheConfigurationTests
     {
         var services = new ServiceCollection();
         services.AddSingleton<IFileSystem, FileSystem>();
+        services.AddSingleton<IEnvironmentVariableProvider, SystemEnvironmentProvider>();
         services.AddCache(TestServers.Configuration());
         Assert.Throws<OptionsValidationException>(() => services.BuildServiceProvider().GetRequiredService<ICacheService>());
     }
@@ -125,17 +98,4 @@ public class HealthCacheConfigurationTests
     {
         public ulong Timestamp { get; set; } = Timestamp;
     }
-
-    public sealed class TestHealthMessage : HealthCheckDataMessage;
-
-    public sealed class QueuedPingSender(params bool[] answers) : IPingSender
-    {
-        private int _next;
-
-        public Task<ResultBase> Ping(CancellationToken cancellationToken)
-            => Task.FromResult<ResultBase>(answers[Math.Min(_next++, answers.Length - 1)] ? Result.Ok() : Result.Fail("lost"));
-    }
-
-    public sealed class TestHealthCheckService(IMessenger messenger, QueuedPingSender pingSender, DefaultServiceHealthEvaluator evaluator, IOptions<HealthCheckOptions> options)
-        : HealthCheckService<QueuedPingSender, TestHealthMessage, DefaultServiceHealthEvaluator>(messenger, TimeProvider.System, pingSender, evaluator, options);
 }

@@ -13,19 +13,13 @@ public class CloudContentTests
     private static readonly WebDavProperty s_identifier = new("http://nextcloud.org/ns", "metadata-identifier");
 
     [Fact]
-    public async Task Nextcloud_account_linked_by_login_flow_serves_versioned_files_with_etags()
+    public async Task Nextcloud_account_authorized_once_serves_versioned_files_with_etags()
     {
         await using var standIns = await StandIns.Start();
         await using var services = await LoggedIn(standIns);
 
-        // Login flow v2: the user signs in on the page the flow hands out while the client polls.
-        var nextcloudClient = services.GetRequiredService<INextcloudClient>();
-        var request = (await nextcloudClient.GetLoginRequestResponse(default)).Value;
-        var poll = nextcloudClient.PollForCredentials(request.Poll.Endpoint, request.Poll.Token, default);
-        using var browser = new HttpClient();
-        (await browser.PostAsync(request.Login, new FormUrlEncodedContent(new Dictionary<string, string> { ["user"] = "alice", ["password"] = "secret" }))).EnsureSuccessStatusCode();
-        var credentials = (await poll).Value;
-        Assert.True((await services.GetRequiredService<INextcloudService>().Authorize(credentials.LoginName, credentials.AppPassword, default)).IsSuccess);
+        // The login flow that hands out these credentials is tested with the Player (AccountTests).
+        Assert.True((await services.GetRequiredService<INextcloudService>().Authorize("alice", "secret", default)).IsSuccess);
 
         // Another start of the program finds the credentials in the identity account.
         await using var later = await LoggedIn(standIns);

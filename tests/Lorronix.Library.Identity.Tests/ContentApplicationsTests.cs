@@ -11,9 +11,9 @@ public class ContentApplicationsTests
           { "id": 1, "identifier": "com.a", "status": "PublishedAsVotable", "name": { "en": "A" }, "encryptionKey": "key-a",
             "userId": "u1", "user": { "firstName": "Ada", "lastName": "Lovelace" }, "organizationId": "o1", "organization": { "name": "Org" },
             "files": [
-              { "identifier": "a.exe.zip", "platform": "Windows", "engine": "Unity", "lorronixVersion": "3.2" },
-              { "identifier": "a.apk", "platform": "Android", "engine": "Unity", "engineVersion": "2022.3", "applicationVersion": "1.4",
-                "lorronixVersion": "3.2", "eTag": "\"e1\"", "size": 42, "fileUrl": "files/a.apk", "created": "2024-01-02T03:04:05Z", "modified": "2024-02-02T03:04:05Z" } ] },
+              { "identifier": "a.apk", "platform": "Android", "engine": "Unity", "lorronixVersion": "3.2" },
+              { "identifier": "a.zip", "platform": "Player", "engine": "Unity", "engineVersion": "2022.3", "applicationVersion": "1.4",
+                "lorronixVersion": "3.2", "eTag": "\"e1\"", "size": 42, "fileUrl": "files/a.zip", "created": "2024-01-02T03:04:05Z", "modified": "2024-02-02T03:04:05Z" } ] },
           { "id": 2, "identifier": "com.b", "status": "Draft", "encryptionKey": "key-b",
             "files": [ { "identifier": "b.apk", "platform": "Android" } ] },
           { "id": 3, "identifier": "com.c", "status": "PublishedAsVotable", "encryptionKey": "key-c",
@@ -34,7 +34,7 @@ public class ContentApplicationsTests
         Assert.Equal(LoginResultCode.Ok, await services.GetRequiredService<IIdentityService>().Login(StandIns.ContentUser, "content", default));
 
         var application = Assert.Single((await applicationsProvider.GetAll(default)).Value);
-        Assert.Equal(("com.a", "A", "1.4", ApplicationMetadata.EngineType.Unity, "2022.3", "\"e1\"", 42L, ".apk"),
+        Assert.Equal(("com.a", "A", "1.4", ApplicationMetadata.EngineType.Unity, "2022.3", "\"e1\"", 42L, ".zip"),
             (application.Identifier, application.Name["en"], application.ApplicationVersion, application.Engine, application.EngineVersion, application.ETag, application.Size, application.FileExtension));
         Assert.Equal(("Ada", "Org", new DateTime(2024, 2, 2, 3, 4, 5, DateTimeKind.Utc)),
             (application.CreatedByFirstName, application.CreatedByOrganization, application.Modified));

@@ -117,14 +117,14 @@ public sealed class HostedServicesTests : IAsyncDisposable
     [Fact]
     public async Task SessionContent_DropsCopiesLeftByTheOldNaming_ReportsOtherDuplicatedScenes_AndSyncsTheScenes()
     {
-        var messenger = await Start();
-        var files = _host.Services.GetRequiredService<IScenesFileService>();
-        var root = files.GetRootPath(false);
+        var root = Directory.CreateDirectory(Path.Combine(_data, "scenes")).FullName;
         var oldNamed = await Package(root, "Lobby.lorronix", "lobby", "2.4.0", "Lobby");
         System.IO.File.SetLastWriteTimeUtc(oldNamed, DateTime.UtcNow.AddDays(-1));
         await Package(root, "Lobby-lobby-2.4.lorronix", "lobby", "2.4.1", "Lobby");
         await Package(root, "hall-1.lorronix", "hall", "1.0.0", "Hall");
         await Package(root, "hall-2.lorronix", "hall", "1.0.5", "Hall");
+        var messenger = await Start();
+        var files = _host.Services.GetRequiredService<IScenesFileService>();
 
         messenger.Send(Content(new SceneSessionData("lobby", "Lobby-lobby-2.4.lorronix", "Lobby", "2.4")));
 

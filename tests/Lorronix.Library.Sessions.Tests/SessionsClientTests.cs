@@ -119,6 +119,8 @@ public sealed class SessionsClientTests : IDisposable
         Assert.True((await sessions.Join((await sessions.Get(id, default)).Value, default)).IsSuccess);
         Assert.True(sessions.IsInSession);
         Assert.Equal([SessionStatus.Joining, SessionStatus.Joined], _statuses);
+        // The counts reach this client once the server holds its connection.
+        await Wait.Until(() => sessions.CurrentConnections == 0);
 
         await using (var unity = new HubConnectionBuilder().WithUrl(new Uri(_server.Address, "hub"), o =>
         {

@@ -150,7 +150,7 @@ public class MonitorTests
 
         await setup.Command("CloseProcess", new { Name = "Monitor" });
         await MonitorSetup.Until(() => setup.Exits == 3);
-        Assert.Equal(1, setup.Statuses("NetworkingServer", "Closed"));
+        await MonitorSetup.Until(() => setup.Statuses("NetworkingServer", "Closed") == 1);
         Assert.False(communication.Connected);
     }
 

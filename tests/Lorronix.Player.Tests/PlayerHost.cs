@@ -109,6 +109,8 @@ public static class PlayerHost
         services.AddApplicationUpdater(configuration);
         services.AddApplicationUpdatesConfiguration(configuration);
         services.AddLoadableImageServices();
+        services.AddHealthCheckConfiguration(configuration);
+        services.AddNetworkingHealthCheckService(configuration);
         services.AddLocalization(configuration);
         services.AddSessions(configuration);
         services.AddSessionModeService(configuration, "SessionsConfiguration");

@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using CommunityToolkit.Mvvm.Messaging;
 using Lorronix.Applications.Application;
+using Lorronix.Applications.HealthCheck;
+using Lorronix.Applications.Localization;
 using Lorronix.Applications.Provider;
 using Lorronix.Applications.Server;
 using Lorronix.Applications.Server.Communication;
@@ -18,6 +20,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Options;
 
 namespace Lorronix.Player.Tests;
@@ -64,6 +67,44 @@ public sealed class PlayerTests : IDisposable
         }
 
         Assert.True(condition());
+    }
+
+    [Fact]
+    public async Task Health_check_pings_the_networking_server_at_the_pace_the_player_sets()
+    {
+        var pings = 0;
+        await using var networking = WebApplication.CreateBuilder(["--urls", "http://127.0.0.1:0"]).Build();
+        networking.MapGet("/health", () => Interlocked.Increment(ref pings));
+        await networking.StartAsync();
+        var host = await PlayerHost.Start(_server, _data, settings: new() { ["HealthCheck:NetworkingHealthUri"] = networking.Urls.First() + "/health" });
+
+        await host.Services.GetRequiredService<NetworkingHealthCheckInitializer>().Initialize(default);
+        await Task.Delay(1000);
+
+        // The first ping and the loop's first; the next waits DelayBetweenPings milliseconds.
+        Assert.InRange(pings, 1, 2);
+        await host.StopAsync();
+    }
+
+    [Fact]
+    public async Task Player_texts_follow_the_language_switch()
+    {
+        var host = await PlayerHost.Start(_server, _data);
+        var localization = host.Services.GetRequiredService<ILocalizationService>();
+        var localizer = host.Services.GetRequiredService<IStringLocalizer>();
+        try
+        {
+            Assert.Equal("Advanced information", localizer["Configuration_GlobalConfiguration"].Value);
+            localization.SetCurrentCulture("eu-ES");
+            Assert.Equal(("Informazio aurreratua", "Sesioa bukatu", "Hizkuntza"),
+                (localizer["Configuration_GlobalConfiguration"].Value, localizer["SessionInfo_StopSession"].Value, localizer["General_Language"].Value));
+        }
+        finally
+        {
+            CultureSwitcher.Switch("en-US", "en-US");
+        }
+
+        await host.StopAsync();
     }
 
     [Fact]

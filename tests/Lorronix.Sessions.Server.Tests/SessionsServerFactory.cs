@@ -3,7 +3,10 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Connections;
+using Microsoft.AspNetCore.Http.Connections.Features;
+using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
@@ -27,7 +30,11 @@ public class SessionsServerFactory(Dictionary<string, string?>? settings = null)
         builder.UseSetting("Database:ConnectionString", $"Data Source={_database}");
         foreach (var (key, value) in settings ?? [])
             builder.UseSetting(key, value);
-        builder.ConfigureServices(services => services.AddSingleton<ILogEventSink>(new Sink(Logs)));
+        builder.ConfigureServices(services =>
+        {
+            services.AddSingleton<ILogEventSink>(new Sink(Logs));
+            services.Configure<HubOptions>(options => options.AddFilter(new RequestGoneFilter()));
+        });
     }
 
     public async Task<HttpClient> ClientFor(string organizationId, string userId, string version = "1.2.3")
@@ -79,6 +86,18 @@ public class SessionsServerFactory(Dictionary<string, string?>? settings = null)
         base.Dispose(disposing);
         Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
         File.Delete(_database);
+    }
+
+    /// <summary>As on Kestrel when a client drops: the request is disposed before the hub hears of the disconnect.</summary>
+    private sealed class RequestGoneFilter : IHubFilter
+    {
+        public Task OnDisconnectedAsync(HubLifetimeContext context, Exception? exception, Func<HubLifetimeContext, Exception?, Task> next)
+        {
+            var gone = new DefaultHttpContext();
+            gone.Uninitialize();
+            context.Context.Features.Get<IHttpContextFeature>()!.HttpContext = gone;
+            return next(context, exception);
+        }
     }
 
     private sealed class Sink(ConcurrentQueue<LogEvent> logs) : ILogEventSink

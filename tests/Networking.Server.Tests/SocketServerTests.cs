@@ -235,6 +235,10 @@ public class SocketServerTests
         Assert.Equal(3, rejoined.SessionProperties["level"].UntypedValue);
         var data = (await again.Behaviours.InitializeBehaviours(register)).ObjectBehavioursData.Single().BehavioursData.Single();
         Assert.Equal(7, ((PositionMessage)again.Serializer.GetMessage((byte[])data.Messages.Single().UntypedValue!)).X);
+        // b has not rejoined: it has no connection, and sending to all leaves it out.
+        Assert.True((await again.Forwarder.Forward(new ChatMessage { Text = "all" }).WaitAsync(TimeSpan.FromSeconds(10))).Success);
+        // The console keys (S, L, I) log at Debug, which 022's settings show.
+        Assert.True(server.Get<ILogger<ServerConsoleDebug>>().IsEnabled(LogLevel.Debug));
     }
 
     [Fact]

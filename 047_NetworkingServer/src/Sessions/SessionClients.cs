@@ -84,17 +84,17 @@ public class SessionClients
     {
         // Materialized into an array so callers iterate over a snapshot while clients join or
         // leave.
-        return _sessionClients.Values.Select(v => v.ClientConnection).ToArray();
+        return _sessionClients.Values.Where(v => v.ClientConnection != null).Select(v => v.ClientConnection).ToArray();
     }
     
     public IEnumerable<IClientConnection> GetClientConnections(IEnumerable<string> clientIds)
     {
-        return _sessionClients.Where(kvp => clientIds.Contains(kvp.Key, StringComparer.Ordinal)).Select(kvp => kvp.Value.ClientConnection).ToArray();
+        return _sessionClients.Where(kvp => kvp.Value.ClientConnection != null && clientIds.Contains(kvp.Key, StringComparer.Ordinal)).Select(kvp => kvp.Value.ClientConnection).ToArray();
     }
 
     public IEnumerable<IClientConnection> GetClientConnectionsExcept(IEnumerable<string> clientIds)
     {
-        return _sessionClients.Where(kvp => !clientIds.Contains(kvp.Key, StringComparer.Ordinal)).Select(kvp => kvp.Value.ClientConnection).ToArray();
+        return _sessionClients.Where(kvp => kvp.Value.ClientConnection != null && !clientIds.Contains(kvp.Key, StringComparer.Ordinal)).Select(kvp => kvp.Value.ClientConnection).ToArray();
     }
     
     public IEnumerable<string> GetClientIds()

@@ -48,11 +48,9 @@ public static class ContentApplicationsServiceCollectionExtensions
 			// the first request.
 			services.AddOptionsWithValidateOnStart<ApplicationsProviderBackendOptions, ValidateApplicationsProviderBackendOptions>();
 
-			// Runs after the section binding, so Platform is always Android whatever configuration
-			// says.
 			services.Configure<ApplicationsProviderBackendOptions>(o =>
 			{
-				o.Platform = ApplicationMetadata.PlatformType.Android;
+				o.Platform = ApplicationMetadata.PlatformType.Player;
 			});
 
 			services.AddSingleton<IApplicationsProvider, ApplicationsProvider>();

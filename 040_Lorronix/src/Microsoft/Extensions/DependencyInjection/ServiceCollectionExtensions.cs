@@ -38,6 +38,14 @@ public static class ServiceCollectionExtensions
 		// Binds the "Cache" section; validation runs at host start, so bad cache settings stop
 		// startup instead of failing on first use.
 		services.Configure<CacheOptions>(configuration.GetSection("Cache"));
+		// Environment variables in the path are expanded, e.g. the exported "%ApplicationDataPath%".
+		services.AddOptions<CacheOptions>().PostConfigure<IEnvironmentVariableProvider>((options, environmentVariableProvider) =>
+		{
+			if (!string.IsNullOrEmpty(options.Path))
+			{
+				options.Path = environmentVariableProvider.ExpandEnvironmentVariables(options.Path);
+			}
+		});
 		services.AddSingleton<IValidateOptions<CacheOptions>, ValidateCacheOptions>();
 		services.AddOptionsWithValidateOnStart<CacheOptions, ValidateCacheOptions>();
 	}

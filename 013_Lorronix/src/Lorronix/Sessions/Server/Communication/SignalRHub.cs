@@ -20,6 +20,7 @@ public sealed class SignalRHub : Hub
 
         var connectionId = Context.ConnectionId;
         var connectionData = new ConnectionData(connectionId, Context.GetHttpContext(), Context.GetHttpContext().User);
+        Context.Items[nameof(ConnectionData)] = connectionData;
 
         // Add Connection to SignalR Group (aka, the Session)
         await Groups.AddToGroupAsync(connectionId, connectionData.SessionId);
@@ -33,7 +34,7 @@ public sealed class SignalRHub : Hub
         await base.OnDisconnectedAsync(exception);
 
         var connectionId = Context.ConnectionId;
-        var connectionData = new ConnectionData(connectionId, Context.GetHttpContext(), Context.GetHttpContext().User);
+        var connectionData = (ConnectionData)Context.Items[nameof(ConnectionData)]!;
 
         // Remove Connection from SignalR Group (aka, the Session)
         await Groups.RemoveFromGroupAsync(connectionId, connectionData.SessionId);

@@ -77,9 +77,9 @@ internal sealed class ScenesFileService : IHostedService, IScenesFileService
         _scenesMap.Clear();
         foreach (var metadata in sceneFileInfos.Select(m => m.Item2))
         {
-            // Add throws on a repeated key, so two files with the same identifier and short
-            // version stop the rebuild.
-            Add(metadata);
+            // Of two files with the same identifier and short version the first is mapped; the
+            // duplicate check reports the other.
+            _scenesMap.TryAdd((metadata.Identifier, metadata.GetLorronixShortVersion()), metadata);
         }
     }
     
