@@ -237,6 +237,11 @@ public class SocketServerTests
         Assert.Equal(7, ((PositionMessage)again.Serializer.GetMessage((byte[])data.Messages.Single().UntypedValue!)).X);
         // b has not rejoined: it has no connection, and sending to all leaves it out.
         Assert.True((await again.Forwarder.Forward(new ChatMessage { Text = "all" }).WaitAsync(TimeSpan.FromSeconds(10))).Success);
+        // A client of another session leaving s is answered; the log of s's clients lists b without a connection.
+        await using var d = await TestClient.Connect(server);
+        await d.Sessions.CreateSession("d");
+        await d.Sessions.JoinSession("d", "d");
+        Assert.Empty((await d.Sessions.LeaveSession("s").WaitAsync(TimeSpan.FromSeconds(10))).ClientId);
         // The console keys (S, L, I) log at Debug, which 022's settings show.
         Assert.True(server.Get<ILogger<ServerConsoleDebug>>().IsEnabled(LogLevel.Debug));
     }

@@ -128,7 +128,7 @@ public class SessionClients
         stringBuilder.AppendLine("Registered SessionClients map:");
         foreach (var kvp in _sessionClients)
         {
-            stringBuilder.Append(kvp.Key).Append(" -> ").AppendLine(kvp.Value.ClientConnection.Connection?.Endpoint);
+            stringBuilder.Append(kvp.Key).Append(" -> ").AppendLine(kvp.Value.ClientConnection?.Connection?.Endpoint);
         }
 
         return stringBuilder.ToString();
