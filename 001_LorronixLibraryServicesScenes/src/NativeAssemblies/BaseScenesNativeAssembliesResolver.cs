@@ -65,7 +65,14 @@ public abstract class BaseScenesNativeAssembliesResolver : IScenesNativeAssembli
     {
         if (_fileSystem.Directory.Exists(CurrentDirectoryPath))
         {
-            _fileSystem.Directory.Delete(CurrentDirectoryPath, true);
+            try
+            {
+                _fileSystem.Directory.Delete(CurrentDirectoryPath, true);
+            }
+            catch (IOException ex)
+            {
+                logger.LogWarning(ex, "Could not delete scene native assemblies directory: {CurrentDirectoryPath}", CurrentDirectoryPath);
+            }
         }
 
         CurrentDirectoryPath = null;
