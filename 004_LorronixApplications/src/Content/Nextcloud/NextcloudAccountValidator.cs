@@ -26,8 +26,8 @@ public class NextcloudAccountValidator(
     {
         bool authorized = false;
 
-        // Loops until authorization succeeds; failures are retried at once with no delay, and only
-        // cancellation ends the loop otherwise.
+        // Loops until authorization succeeds; failures are retried after a one-second pause, and
+        // only cancellation ends the loop otherwise.
         do
         {
             // A fresh client is resolved on every attempt, so each retry starts a new login
@@ -56,6 +56,11 @@ public class NextcloudAccountValidator(
             // Reports false for a failed login request or poll as well as for a rejected
             // authorization.
             messenger.Send(new NextcloudAccountValidationAuthorizationResultMessage(authorized));
+
+            if (!authorized)
+            {
+                await Task.Delay(TimeSpan.FromSeconds(1), cancellationToken);
+            }
         } while (!authorized);
     }
 }
