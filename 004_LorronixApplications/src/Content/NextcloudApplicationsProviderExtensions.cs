@@ -75,9 +75,9 @@ public static class NextcloudApplicationsProviderExtensions
             string? value = nextcloudApplicationsProvider.GetMetadataValue(fileMetadata, Constants.Metadata.GetLastModifiedProperty);
 
             DateTime? result = null;
-            // Same culture-dependent parse and UTC adjustment as the creation date, so both dates
-            // stay comparable.
-            if (DateTime.TryParse(value, CultureInfo.CurrentUICulture, DateTimeStyles.AdjustToUniversal, out var parsedDate))
+            // Invariant culture matches the protocol's English date text; same UTC adjustment as
+            // the creation date, so both dates stay comparable.
+            if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out var parsedDate))
             {
                 result = parsedDate;
             }
