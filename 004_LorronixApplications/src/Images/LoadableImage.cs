@@ -100,12 +100,13 @@ internal sealed class LoadableImage : ILoadableImage
 
     public async Task Load(CancellationToken cancellationToken)
     {
+        CancellationTokenSource? cancellationTokenSource = null;
         try
         {
             // Any earlier in-flight load is cancelled first, so only the newest load can complete.
             TryCancelLoad();
             // Linked, so both the caller's token and TryCancelLoad can stop the download.
-            _cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+            cancellationTokenSource = _cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
 
             State = LoadableImageState.Loading;
             Bytes = null;
@@ -135,6 +136,12 @@ internal sealed class LoadableImage : ILoadableImage
         }
         catch (OperationCanceledException)
         {
+            // A newer load has replaced this one; leave its state untouched.
+            if (!ReferenceEquals(cancellationTokenSource, _cancellationTokenSource))
+            {
+                return;
+            }
+
             Bytes = null;
             State = LoadableImageState.NotLoaded;
             OnLoadCanceled?.Invoke(this, new LoadableImageEventArgs(this));
