@@ -99,7 +99,7 @@ public sealed class ApplicationThumbnailService : IApplicationThumbnailService
         {
             // Differing ETags mean the cached image is stale; with equal ETags the cached copy is
             // reused and nothing is downloaded.
-            if (!cloudApplicationData.ThumbnailETag!.Equals(
+            if (!string.Equals(cloudApplicationData.ThumbnailETag,
                     localApplicationData.ThumbnailETag, StringComparison.Ordinal))
             {
                 await DownloadAndSaveToCache(applicationData, cancellationToken);
