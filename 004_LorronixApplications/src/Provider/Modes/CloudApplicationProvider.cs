@@ -44,7 +44,7 @@ public class CloudApplicationProvider : IModeApplicationProvider
                     EngineVersion = applicationServiceData.EngineVersion,
                     LorronixVersion = applicationServiceData.LorronixVersion,
                     ETag = applicationServiceData.ETag,
-                    Size = applicationServiceData.Size.Value,
+                    Size = applicationServiceData.Size.GetValueOrDefault(),
                     Created = applicationServiceData.Created,
                     Modified = applicationServiceData.Modified,
                     FileExtension = applicationServiceData.FileExtension,
