@@ -68,8 +68,15 @@ public class LocalApplicationProvider : IModeApplicationProvider
             return null;
         }
 
-        // A newly created entry is returned but not added to _applications here.
-        return await CreateOrUpdateApplicationData(applicationData, metadata, cancellationToken);
+        // A newly created entry is added to _applications before it is returned.
+        ApplicationData updatedData = await CreateOrUpdateApplicationData(applicationData, metadata, cancellationToken);
+
+        if (applicationData is null)
+        {
+            _applications.Add(updatedData);
+        }
+
+        return updatedData;
     }
 
     private async Task<ApplicationData> CreateOrUpdateApplicationData(ApplicationData? applicationData,
