@@ -49,7 +49,7 @@ namespace Lorronix.Applications.Updates
             {
                 // The extension comes from the URL path, so a URL ending in ".zip" is the only
                 // thing that triggers extraction.
-                var extension = Path.GetExtension(applicationData.Url.AbsoluteUri);
+                var extension = Path.GetExtension(applicationData.Url.AbsolutePath);
 
                 // Download application
                 var tempFilePath = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}{extension}");
