@@ -42,7 +42,8 @@ internal sealed class DefaultApplicationService : IApplicationService
         InitServices();
 
         // Start does not finish until the login dialog callback completes this source; it gets
-        // true only once the user is authorized and the server has started, otherwise false.
+        // true only once the user is authorized and the server has started, otherwise false; it
+        // faults if authorization or server start throws.
         TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
 
         _dialogService.Show("Login", async dialogResult =>
@@ -51,6 +52,8 @@ internal sealed class DefaultApplicationService : IApplicationService
             {
                 case ButtonResult.OK:
                     {
+                        try
+                        {
                         _busyDialogService.ShowBusyDialog(_stringLocalizer.GetString("General_LoadingApplication"));
 
                         bool authorized = await WaitForContentServiceAuthorization(cancellationToken);
@@ -75,6 +78,12 @@ internal sealed class DefaultApplicationService : IApplicationService
                         // The busy dialog is cleared only after the task has been completed, so
                         // Start may resume while it is still visible.
                         _busyDialogService.ClearDialog();
+                        }
+                        catch (Exception ex)
+                        {
+                            _busyDialogService.ClearDialog();
+                            tcs.TrySetException(ex);
+                        }
 
                         break;
                     }
