@@ -104,6 +104,12 @@ namespace Lorronix.Player.Library.Scenes
 
         public override Task<SceneData?> GetScene(string identifier, CancellationToken cancellationToken)
         {
+            if (!_sessionService.IsInSession)
+            {
+                _logger.LogError("Scene cannot be obtained if there is no active session");
+                return Task.FromResult<SceneData?>(null);
+            }
+
             return Task.FromResult<SceneData?>(BuildSceneData(identifier));
         }
 

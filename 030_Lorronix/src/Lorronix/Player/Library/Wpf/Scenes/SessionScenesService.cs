@@ -143,6 +143,12 @@ internal sealed class SessionScenesService : BaseScenesService, IRecipient<Dupli
     /// <inheritdoc/>
     public override Task<SceneData> GetScene(string identifier, string version, CancellationToken cancellationToken)
     {
+        if (!_sessionService.IsInSession)
+        {
+            _logger.LogError("Scene cannot be obtained if there is no active session");
+            return Task.FromResult<SceneData>(null!);
+        }
+
         // Throws through BuildSceneData when no active session scene matches the identifier and
         // version.
         return Task.FromResult(BuildSceneData(identifier, version));
