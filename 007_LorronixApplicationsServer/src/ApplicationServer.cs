@@ -52,7 +52,12 @@ public abstract partial class ApplicationServer : IServer
     public void Build(string url)
     {
         // The web application is created only once, and later calls reuse it.
-        _webApplication ??= InternalBuild(_environmentProvider.GetCommandLineArgs(), url);
+        if (_webApplication != null)
+        {
+            return;
+        }
+
+        _webApplication = InternalBuild(_environmentProvider.GetCommandLineArgs(), url);
         
         // The built application serves as the builder, the route builder and the service host, so
         // one instance is passed for all three.
