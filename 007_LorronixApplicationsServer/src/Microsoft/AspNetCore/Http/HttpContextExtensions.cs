@@ -21,6 +21,6 @@ public static class HttpContextExtensions
             return IPAddress.Loopback;
         }
 
-        return ipAddress.MapToIPv4();
+        return ipAddress.IsIPv4MappedToIPv6 ? ipAddress.MapToIPv4() : ipAddress;
     }
 }
