@@ -72,7 +72,15 @@ public class ServerLauncherService : IServerLauncherService
         
         _logger.LogDebug("Starting server...");
         ServerStatus = ServerStatus.Starting;
-        await _server.Start(cancellationToken);
+        try
+        {
+            await _server.Start(cancellationToken);
+        }
+        catch
+        {
+            ServerStatus = ServerStatus.Stopped;
+            throw;
+        }
         ServerStatus = ServerStatus.Started;
         _logger.LogDebug("Server started");
     }
