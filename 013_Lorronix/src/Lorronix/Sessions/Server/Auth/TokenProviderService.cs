@@ -30,7 +30,11 @@ internal sealed class TokenProviderService : ITokenProviderService
             Expires = DateTime.UtcNow.AddDays((double)_tokenConfiguration.Expires!),
             NotBefore = DateTime.UtcNow.AddDays((double)_tokenConfiguration.NotBefore!),
             SigningCredentials = credentials,
-            Claims = claims.ToDictionary(c => c.Type, c => (object)c.Value, StringComparer.Ordinal)
+            Claims = claims.GroupBy(c => c.Type, StringComparer.Ordinal)
+                .ToDictionary(
+                    g => g.Key,
+                    g => g.Count() == 1 ? (object)g.First().Value : g.Select(c => c.Value).ToArray(),
+                    StringComparer.Ordinal)
         };
 
         return _jsonWebTokenHandler.CreateToken(tokenDescriptor);
