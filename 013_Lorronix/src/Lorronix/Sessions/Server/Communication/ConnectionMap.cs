@@ -7,52 +7,70 @@ internal sealed class ConnectionMap : IConnectionMap
     private readonly ConcurrentDictionary<string, ConcurrentDictionary<string, ICollection<UserConnection>>> _organizations =
         new(StringComparer.Ordinal);
 
+    private readonly object _lock = new();
+
     public int GetOrganizationConnectionCount(string organizationId, string clientId)
     {
-        if (_organizations.TryGetValue(organizationId, out var sessions))
+        lock (_lock)
         {
-            return sessions.Sum(c => c.Value.Count(u => u.ClientId.Equals(clientId, StringComparison.Ordinal)));
-        }
+            if (_organizations.TryGetValue(organizationId, out var sessions))
+            {
+                return sessions.Sum(c => c.Value.Count(u => u.ClientId.Equals(clientId, StringComparison.Ordinal)));
+            }
 
-        return 0;
+            return 0;
+        }
     }
 
     public IEnumerable<string> GetSessionConnectionsIds(string sessionId)
     {
-        return _organizations.SelectMany(c => c.Value)
-            .Where(c => c.Key.Equals(sessionId, StringComparison.Ordinal))
-            .SelectMany(c => c.Value)
-            .Select(u => u.ConnectionId);
+        lock (_lock)
+        {
+            return _organizations.SelectMany(c => c.Value)
+                .Where(c => c.Key.Equals(sessionId, StringComparison.Ordinal))
+                .SelectMany(c => c.Value)
+                .Select(u => u.ConnectionId)
+                .ToList();
+        }
     }
 
     public int GetSessionConnectionCount(string sessionId)
     {
-        return _organizations.SelectMany(c => c.Value)
-            .Where(c => c.Key.Equals(sessionId, StringComparison.Ordinal))
-            .Sum(c => c.Value.Count);
+        lock (_lock)
+        {
+            return _organizations.SelectMany(c => c.Value)
+                .Where(c => c.Key.Equals(sessionId, StringComparison.Ordinal))
+                .Sum(c => c.Value.Count);
+        }
     }
 
     public int GetSessionConnectionCount(string sessionId, string clientId)
     {
-        return _organizations.SelectMany(c => c.Value)
-            .Where(c => c.Key.Equals(sessionId, StringComparison.Ordinal))
-            .Sum(c => c.Value.Count(u => u.ClientId.Equals(clientId, StringComparison.Ordinal)));
+        lock (_lock)
+        {
+            return _organizations.SelectMany(c => c.Value)
+                .Where(c => c.Key.Equals(sessionId, StringComparison.Ordinal))
+                .Sum(c => c.Value.Count(u => u.ClientId.Equals(clientId, StringComparison.Ordinal)));
+        }
     }
 
     public (UserConnection, string, string) GetConnection(string connectionId)
     {
-        foreach (var orgKeyValue in _organizations)
+        lock (_lock)
         {
-            var organizationId = orgKeyValue.Key;
-            foreach (var sessionKeyVal in orgKeyValue.Value)
+            foreach (var orgKeyValue in _organizations)
             {
-                var sessionId = sessionKeyVal.Key;
-
-                var connection = sessionKeyVal.Value.FirstOrDefault(c => c.ConnectionId.Equals(connectionId, StringComparison.Ordinal));
-
-                if (connection != null)
+                var organizationId = orgKeyValue.Key;
+                foreach (var sessionKeyVal in orgKeyValue.Value)
                 {
-                    return (connection, organizationId, sessionId);
+                    var sessionId = sessionKeyVal.Key;
+
+                    var connection = sessionKeyVal.Value.FirstOrDefault(c => c.ConnectionId.Equals(connectionId, StringComparison.Ordinal));
+
+                    if (connection != null)
+                    {
+                        return (connection, organizationId, sessionId);
+                    }
                 }
             }
         }
@@ -62,12 +80,18 @@ internal sealed class ConnectionMap : IConnectionMap
 
     public void AddConnection(string connectionId, string organizationId, string sessionId, string userId, string clientId)
     {
-        AddOrRemoveConnection(connectionId, organizationId, sessionId, userId, clientId, true);
+        lock (_lock)
+        {
+            AddOrRemoveConnection(connectionId, organizationId, sessionId, userId, clientId, true);
+        }
     }
 
     public void RemoveConnection(string connectionId, string organizationId, string sessionId, string userId, string clientId)
     {
-        AddOrRemoveConnection(connectionId, organizationId, sessionId, userId, clientId, false);
+        lock (_lock)
+        {
+            AddOrRemoveConnection(connectionId, organizationId, sessionId, userId, clientId, false);
+        }
     }
 
     private void AddOrRemoveConnection(string connectionId, string organizationId, string sessionId, string userId,
