@@ -1,4 +1,5 @@
 using System.Security.Claims;
+using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.IdentityModel.JsonWebTokens;
@@ -33,7 +34,7 @@ public class TokenController : ControllerBase
                 $$"""
                 {
                     "{{string.Empty}}": {
-                        "id": "{{(string.IsNullOrEmpty(model.OrganizationId) ? string.Empty : model.OrganizationId)}}"
+                        "id": "{{JsonEncodedText.Encode(string.IsNullOrEmpty(model.OrganizationId) ? string.Empty : model.OrganizationId).Value}}"
                     }
                 }
                 """),
