@@ -28,11 +28,11 @@ internal sealed class ApplicationService : IApplicationService
       var applications = await _sessionsDbContext.Set<global::Lorronix.Sessions.Persistence.Model.Application>()
                                                  .Where(x => sessionIds.Any(id => id == x.SessionId))
                                                  .ToArrayAsync(cancellationToken);
-      // Throws instead of returning an empty result when nothing matches, including when
+      // Returns an empty result when nothing matches, including when
       // sessionIds is empty.
       if (!applications.Any())
       {
-         throw new Exception("No applications found for the given session IDs.");
+         return Array.Empty<Application>();
       }
 
       return _applicationMapper.ToApplication(applications);
