@@ -38,8 +38,7 @@ public static partial class ApplicationBuilderExtensions
 
             var originalBodyStream = httpContext.Response.Body;
 
-            if (httpContext.IsSessionCreateRequest() &&
-                httpContext.Response.IsSuccessStatusCode())
+            if (httpContext.IsSessionCreateRequest())
             {
                 try
                 {
@@ -51,22 +50,25 @@ public static partial class ApplicationBuilderExtensions
 
                     stream.Position = 0; //Resets stream.
 
-                    var jsonOptions = httpContext.RequestServices
-                        .GetRequiredService<IOptions<JsonOptions>>()
-                        .Value;
+                    if (httpContext.Response.IsSuccessStatusCode())
+                    {
+                        var jsonOptions = httpContext.RequestServices
+                            .GetRequiredService<IOptions<JsonOptions>>()
+                            .Value;
 
-                    var sessionCreateResponse =
-                        await JsonSerializer.DeserializeAsync<SessionCreateResponseModel>(
-                            stream,
-                            jsonOptions.SerializerOptions,
-                            httpContext.RequestAborted);
+                        var sessionCreateResponse =
+                            await JsonSerializer.DeserializeAsync<SessionCreateResponseModel>(
+                                stream,
+                                jsonOptions.SerializerOptions,
+                                httpContext.RequestAborted);
 
-                    var httpActivityFeature = httpContext.Features.Get<IHttpActivityFeature>();
-                    httpActivityFeature!.Activity!.SetTag("Lorronix.Session.Id",
-                        sessionCreateResponse!.SessionId);
+                        var httpActivityFeature = httpContext.Features.Get<IHttpActivityFeature>();
+                        httpActivityFeature!.Activity!.SetTag("Lorronix.Session.Id",
+                            sessionCreateResponse!.SessionId);
 
 
-                    stream.Position = 0;
+                        stream.Position = 0;
+                    }
 
                     await stream.CopyToAsync(originalBodyStream, httpContext.RequestAborted);
                 }
@@ -89,10 +91,18 @@ public static partial class ApplicationBuilderExtensions
             .Value;
 
         httpContext.Request.EnableBuffering();
-        var sessionCreateRequest =
-            await JsonSerializer.DeserializeAsync<SessionCreateRequestModel>(httpContext.Request.Body,
-                jsonOptions.SerializerOptions,
-                httpContext.RequestAborted);
+        SessionCreateRequestModel? sessionCreateRequest;
+        try
+        {
+            sessionCreateRequest =
+                await JsonSerializer.DeserializeAsync<SessionCreateRequestModel>(httpContext.Request.Body,
+                    jsonOptions.SerializerOptions,
+                    httpContext.RequestAborted);
+        }
+        catch (JsonException)
+        {
+            sessionCreateRequest = null;
+        }
 
         httpContext.Request.Body.Seek(0, SeekOrigin.Begin);
 
