@@ -202,6 +202,12 @@ public static partial class EndpointRouteBuilderExtensions
     {
         endpointRouteBuilder.MapGet("/debug/sessions/delete", async (HttpRequest request) =>
             {
+                var fetchSite = request.Headers["Sec-Fetch-Site"].ToString();
+                if (fetchSite.Length > 0 && fetchSite != "same-origin" && fetchSite != "none")
+                {
+                    return Results.StatusCode(StatusCodes.Status403Forbidden);
+                }
+
                 var sessionId = (string)request.Query["sessionId"];
                 if (string.IsNullOrEmpty(sessionId))
                 {
