@@ -302,6 +302,7 @@ public partial class SessionsViewModel
         }
         catch (OperationCanceledException)
         {
+            _busyDialogService.ClearDialog();
         }
     }
 
@@ -647,12 +648,8 @@ public partial class SessionsViewModel
                 _stringLocalizer.GetString("General_Ok"),
                 dialogResult =>
                 {
-                    // Only OK finishes the wait; any other close leaves the task pending unless
-                    // the token is cancelled.
-                    if (dialogResult.Result == ButtonResult.OK)
-                    {
-                        tcs.TrySetResult(true);
-                    }
+                    // Any close of the dialog finishes the wait.
+                    tcs.TrySetResult(dialogResult.Result == ButtonResult.OK);
                 });
 
             await tcs.Task;
