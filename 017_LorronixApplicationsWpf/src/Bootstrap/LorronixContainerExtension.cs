@@ -45,9 +45,9 @@ internal sealed class LorronixContainerExtension
         if (this.ServiceProvider is null)
         {
             // No provider yet, so only descriptors can answer. A type counts as registered when it
-            // is the implementation type of a descriptor. Instance registrations carry none, so
-            // they never match here.
-            return this.Services.Any(s => s.IsKeyedService ? s.KeyedImplementationType == type : s.ImplementationType == type);
+            // is the service type of a descriptor. Instance registrations carry one too, so they
+            // match here.
+            return this.Services.Any(s => s.ServiceType == type);
         }
         // IServiceProviderIsService answers without constructing anything. The fallback below
         // actually resolves an instance.
