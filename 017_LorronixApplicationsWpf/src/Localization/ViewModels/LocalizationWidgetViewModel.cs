@@ -57,10 +57,17 @@ public partial class LocalizationWidgetViewModel : ObservableObject
         if (_applicationLocaleUserOptions.Locale is null || !_applicationLocaleUserOptions.Locale.Equals(value!.Name))
         {
             _applicationLocaleUserOptions.Locale = value!.Name;
-            await _userSettingsWriterService.WritePlayerLocaleSettings(
-                _applicationLocaleUserOptions,
-                CancellationToken.None
-            );
+            try
+            {
+                await _userSettingsWriterService.WritePlayerLocaleSettings(
+                    _applicationLocaleUserOptions,
+                    CancellationToken.None
+                );
+            }
+            catch (Exception)
+            {
+                // The settings could not be saved; the culture stays applied for this session.
+            }
         }
         // The list is reloaded after the switch, since culture display names can depend on the
         // current culture.
