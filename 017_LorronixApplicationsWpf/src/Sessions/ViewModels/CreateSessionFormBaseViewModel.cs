@@ -142,10 +142,10 @@ public abstract partial class CreateSessionFormBaseViewModel : ObservableObject,
                                                       .Replace(Application.Constants.General.PathSeparator, "/");
                 string applicationFileName = Application.Constants.General.ApplicationScenesDirectoryName;
                 // A scene belongs to this application if its key contains the application
-                // directory or the scenes directory name. The key is used as a regex pattern, and
+                // directory and the scenes directory name. The key is used as a regex pattern, and
                 // the one-second timeout stops a pathological match from hanging the load.
                 Dictionary<string, IReadOnlyDictionary<WebDavProperty, string>> scenes =
-                    sceneFiles.Where(s => Regex.IsMatch(s.Key, applicationDirectoryPath + "/", default, TimeSpan.FromSeconds(1)) ||
+                    sceneFiles.Where(s => Regex.IsMatch(s.Key, applicationDirectoryPath + "/", default, TimeSpan.FromSeconds(1)) &&
                                           Regex.IsMatch(s.Key, "/" + applicationFileName + "/", default, TimeSpan.FromSeconds(1)))
                               .ToDictionary(static s => s.Key, static s => s.Value);
 
@@ -162,8 +162,8 @@ public abstract partial class CreateSessionFormBaseViewModel : ObservableObject,
         [
             .. applicationViewModelList.OrderBy(static s => s.Name, StringComparer.Ordinal)
         ];
-        // Appends to the current collection without clearing it, so calling this twice without
-        // navigating away lists applications twice.
+        // Replaces the current collection, so each load lists only the applications it created.
+        applications.Clear();
         applications.AddRange(sortedApplications);
 
         SelectedApplication = Applications.FirstOrDefault();
@@ -254,9 +254,9 @@ public abstract partial class CreateSessionFormBaseViewModel : ObservableObject,
         string fileLastModified = GetMetadataValue(fileMetadata, Metadata.GetLastModifiedProperty);
         DateTime? result = null;
 
-        // Parsed with the UI culture and converted to UTC; an unparseable or missing value gives
-        // null instead of throwing.
-        if (DateTime.TryParse(fileLastModified, CultureInfo.CurrentUICulture,
+        // Parsed with the invariant culture, which matches the protocol's English date text, and
+        // converted to UTC; an unparseable or missing value gives null instead of throwing.
+        if (DateTime.TryParse(fileLastModified, CultureInfo.InvariantCulture,
                 DateTimeStyles.AdjustToUniversal, out DateTime fileLastModifiedDateTime))
         {
             result = fileLastModifiedDateTime;
