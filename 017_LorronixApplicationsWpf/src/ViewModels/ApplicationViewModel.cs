@@ -630,8 +630,9 @@ public partial class ApplicationViewModel : ObservableObject, IAsyncDisposable
       Matchers.Key(new JobKey(Identifier, "ApplicationDownloadJobGroup")));
 
     // This callback completes the foreground task successfully when the scheduler reports a job
-    // whose name equals this identifier.
-    _schedulerListener = new SchedulerListener(SchedulerListenerName, _ => Task.CompletedTask, jobKey =>
+    // whose name equals this identifier. Its name carries the identifier, so each application
+    // replaces only its own listener.
+    _schedulerListener = new SchedulerListener(SchedulerListenerName + Identifier, _ => Task.CompletedTask, jobKey =>
     {
       if (jobKey.Name.Equals(Identifier, StringComparison.Ordinal))
       {
@@ -669,9 +670,9 @@ public partial class ApplicationViewModel : ObservableObject, IAsyncDisposable
 
     var scheduler = await _schedulerFactory.GetScheduler(cancellationToken);
     // Removal is by name. The job listener is named after the identifier, and the scheduler
-    // listener uses the shared constant.
+    // listener after the shared constant and the identifier.
     scheduler.ListenerManager.RemoveJobListener(Identifier);
-    scheduler.ListenerManager.RemoveSchedulerListener(SchedulerListenerName);
+    scheduler.ListenerManager.RemoveSchedulerListener(SchedulerListenerName + Identifier);
 
     var jobFireInstance = await _schedulerFactory.GetJobFireInstance(Identifier, "ApplicationDownloadJobGroup", cancellationToken);
 
@@ -704,6 +705,18 @@ public partial class ApplicationViewModel : ObservableObject, IAsyncDisposable
   public async ValueTask DisposeAsync()
   {
     UnsubscribeToImageEvents();
+
+    if (_localizationService != null)
+    {
+      _localizationService.OnCultureChanged -= OnCultureChanged;
+    }
+
+    if (_loadableImageRegistry != null)
+    {
+      _loadableImageRegistry.OnLoadableImageRemoved -= OnLoadableImageRemoved;
+      _loadableImageRegistry.OnLoadableImageAdded -= OnLoadableImageAdded;
+    }
+
     // Detaching scheduler listeners stops callbacks into this instance after disposal.
     await UnsubscribeJobEvents(CancellationToken.None);
 
