@@ -254,7 +254,7 @@ public abstract partial class BaseActiveSessionsViewModel : ObservableObject
             var tcs = new TaskCompletionSource<bool>();
 
             // Cancelling the token ends the wait below without closing the dialog. With
-            // CancellationToken.None, the wait lasts until OK is pressed.
+            // CancellationToken.None, the wait lasts until the dialog is closed.
             cancellationToken.Register(tcs.SetCanceled);
 
             await _dialogService.ShowPositiveDialog(
@@ -263,10 +263,7 @@ public abstract partial class BaseActiveSessionsViewModel : ObservableObject
                 _stringLocalizer.GetString("General_Ok"),
                 dialogResult =>
                 {
-                    if (dialogResult.Result == ButtonResult.OK)
-                    {
-                        tcs.SetResult(true);
-                    }
+                    tcs.TrySetResult(dialogResult.Result == ButtonResult.OK);
                 });
 
             // This waits until the user acknowledges the error, so callers resume only after the
