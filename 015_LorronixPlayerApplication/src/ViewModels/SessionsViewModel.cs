@@ -195,7 +195,14 @@ public partial class SessionsViewModel
 
         // Applications are loaded before a deep-link join, because TryJoinSession looks the
         // session's application up in this list.
-        await SessionApplications.UpdateApplications();
+        try
+        {
+            await SessionApplications.UpdateApplications();
+        }
+        catch (Exception ex)
+        {
+            await _dialogService.ShowPositiveDialog(_stringLocalizer.GetString("General_ErrorTitle"), ex.Message, _stringLocalizer.GetString("General_Ok"));
+        }
 
         SessionApplications.ClearFilters();
 

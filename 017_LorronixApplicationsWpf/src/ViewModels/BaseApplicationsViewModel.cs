@@ -137,7 +137,16 @@ public abstract partial class BaseApplicationsViewModel<TApplication> : Observab
 
         // The provider is refreshed only when it holds no applications yet, so returning to the
         // screen reuses cached data and skips the busy dialog.
-        await UpdateApplications(_applicationProvider.Applications is null || !_applicationProvider.Applications.Any());
+        try
+        {
+            await UpdateApplications(_applicationProvider.Applications is null || !_applicationProvider.Applications.Any());
+        }
+        catch (Exception ex)
+        {
+            string title = _stringLocalizer.GetString("General_ErrorTitle");
+
+            await _dialogService.ShowPositiveDialog(title, ex.Message, _stringLocalizer.GetString("General_Ok"));
+        }
     }
 
     /// <summary>
