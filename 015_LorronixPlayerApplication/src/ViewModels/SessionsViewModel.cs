@@ -541,7 +541,7 @@ public partial class SessionsViewModel
 
     private async Task TryJoinSession(IndexSessionData session, CancellationToken cancellationToken)
     {
-        var application = SessionApplications.Applications.FirstOrDefault(a =>
+        var application = SessionApplications.AllApplications.FirstOrDefault(a =>
             a.Identifier.Equals(session.Application.Identifier, StringComparison.Ordinal));
 
         if (application == null)

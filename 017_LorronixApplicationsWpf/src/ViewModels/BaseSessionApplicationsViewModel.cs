@@ -49,6 +49,7 @@ public abstract partial class BaseSessionApplicationsViewModel<TSessionApplicati
     
     public ObservableCollection<TSessionApplicationViewModel> Applications { get; set; } = [];
     private ObservableCollection<TSessionApplicationViewModel> _originalApplications = [];
+    public IEnumerable<TSessionApplicationViewModel> AllApplications => _originalApplications;
     
     protected abstract ApplicationEnvironments Environment { get; }
     
@@ -86,11 +87,10 @@ public abstract partial class BaseSessionApplicationsViewModel<TSessionApplicati
         string updateContentTextIdentifier, 
         bool updateCanBeSkipped)
     {
-        // Lookup is case-sensitive and runs against the filtered Applications list, so an
-        // application hidden by the current query or filter is reported as not found even though
-        // it was loaded.
+        // Lookup is case-sensitive and runs against the full list of loaded applications, so the
+        // current query or filter does not hide an application from it.
         TSessionApplicationViewModel? application = 
-            Applications.FirstOrDefault(
+            _originalApplications.FirstOrDefault(
                 a => a.Identifier.Equals(identifier, StringComparison.Ordinal));
         
         if (application is null)
