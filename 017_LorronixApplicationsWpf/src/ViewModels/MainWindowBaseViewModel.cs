@@ -99,9 +99,10 @@ public abstract partial class MainWindowBaseViewModel : MainWindowLightBaseViewM
         _messenger.UnregisterAll(this);
 
         Cts?.Cancel();
-        // Cts is disposed here but not nulled. Dispose(bool) may cancel it again later, which
-        // throws ObjectDisposedException on a disposed source.
+        // Cts is disposed and nulled here, so a later Dispose(bool) does not touch the disposed
+        // source.
         Cts?.Dispose();
+        Cts = null;
     }
 
     public override void OnNavigatedTo(NavigationContext navigationContext)
