@@ -29,6 +29,8 @@ public partial class LorronixWebView : IRecipient<BrowserGetCookiesMessage>, IRe
 
     private CoreWebView2Environment? _coreWebView2Environment;
 
+    private Task<CoreWebView2Environment>? _coreWebView2EnvironmentTask;
+
     private readonly IContainerProvider _containerProvider;
 
     public LorronixWebView()
@@ -168,8 +170,8 @@ public partial class LorronixWebView : IRecipient<BrowserGetCookiesMessage>, IRe
 
         var cookies = await this.WebView.CoreWebView2.CookieManager.GetCookiesAsync(message.Uri?.OriginalString);
 
-        // Duplicate cookie names would make ToDictionary throw, leaving the reply task unfinished.
-        tcs.SetResult(cookies.ToDictionary(c => c.Name, c => c.Value, StringComparer.Ordinal));
+        // Cookies sharing a name with different path or domain keep the first value returned.
+        tcs.SetResult(cookies.GroupBy(c => c.Name, StringComparer.Ordinal).ToDictionary(g => g.Key, g => g.First().Value, StringComparer.Ordinal));
     }
 
     public async void Receive(BrowserDeleteCookiesMessage message)
@@ -213,7 +215,7 @@ public partial class LorronixWebView : IRecipient<BrowserGetCookiesMessage>, IRe
     /// </summary>
     private async Task EnsureWebView()
     {
-        this._coreWebView2Environment ??= await GetEnvironment();
+        this._coreWebView2Environment ??= await (this._coreWebView2EnvironmentTask ??= GetEnvironment());
 
         await this.WebView.EnsureCoreWebView2Async(this._coreWebView2Environment);
     }
