@@ -154,7 +154,7 @@ internal sealed class AesGcmApplicationEncryptionService(
             var chunkIndex = 0;
 
             // A zero-byte read ends the loop, so an empty package yields a header with no chunks.
-            while (await source.ReadAsync(buffer.AsMemory(0, buffer.Length), cancellationToken) is { } bytesRead and > 0)
+            while (await source.ReadAtLeastAsync(buffer.AsMemory(0, buffer.Length), buffer.Length, false, cancellationToken) is { } bytesRead and > 0)
             {
                 // Each chunk is encrypted on its own with the same password, and a copy of just
                 // the bytes read is passed in.
@@ -222,7 +222,7 @@ internal sealed class AesGcmApplicationEncryptionService(
                 // Each read takes up to ChunkSize + 44 bytes, so chunk boundaries line up only
                 // while every encrypted chunk except the last has exactly that length.
                 var data = new byte[ChunkSize + 44];
-                var bytesReadChunk = await source.ReadAsync(data.AsMemory(0, data.Length), cancellationToken);
+                var bytesReadChunk = await source.ReadAtLeastAsync(data.AsMemory(0, data.Length), data.Length, false, cancellationToken);
 
                 // A wrong password or a damaged chunk stops decryption here. Chunks written before
                 // that stay in the destination.
