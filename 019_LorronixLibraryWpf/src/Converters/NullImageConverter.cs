@@ -31,7 +31,21 @@ public partial class NullImageConverter : IValueConverter
 
             // Pack URIs are resolved from application resources. The stream is disposed after
             // EndInit, which OnLoad makes possible.
-            using (var stream = Application.GetResourceStream(new Uri(uriPath)).Stream)
+            if (!Uri.TryCreate(uriPath, UriKind.Absolute, out var packUri)) return DependencyProperty.UnsetValue;
+
+            System.Windows.Resources.StreamResourceInfo resourceInfo;
+            try
+            {
+                resourceInfo = Application.GetResourceStream(packUri);
+            }
+            catch (Exception ex) when (ex is IOException || ex is ArgumentException)
+            {
+                return DependencyProperty.UnsetValue;
+            }
+
+            if (resourceInfo?.Stream == null) return DependencyProperty.UnsetValue;
+
+            using (var stream = resourceInfo.Stream)
             {
                 var bitmap = new BitmapImage();
 
