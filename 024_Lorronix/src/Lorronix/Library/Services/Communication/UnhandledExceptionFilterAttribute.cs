@@ -29,7 +29,7 @@ public class UnhandledExceptionFilterAttribute : ActionFilterAttribute, IExcepti
 
             _logger.LogTrace("{Exception}", stringBuilder.ToString());
 
-            context.Result = new BadRequestObjectResult(stringBuilder.ToString());
+            context.Result = new BadRequestObjectResult("An unexpected error occurred.");
         }
     }
 }
