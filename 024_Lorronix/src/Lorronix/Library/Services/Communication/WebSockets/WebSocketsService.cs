@@ -15,14 +15,17 @@ public class WebSocketsService : IWebSocketsService
         while (true)
         {
             var result = await reader.ReadAsync(cancellationToken);
+            if (!result.Buffer.IsEmpty)
+            {
+                await Process(result.Buffer.ToArray());
+            }
+
+            reader.AdvanceTo(result.Buffer.End);
+
             if (webSocket.CloseStatus != null)
             {
                 break;
             }
-
-            await Process(result.Buffer.ToArray());
-
-            reader.AdvanceTo(result.Buffer.End);
         }
 
         await reader.CompleteAsync();
