@@ -28,7 +28,7 @@ public class ProxyServerTransformer : IOpenApiDocumentTransformer
             ChangeUrl(document.Servers, _httpContextAccessor.HttpContext.Request.Headers, ForwardedHeadersDefaults.XForwardedProtoHeaderName,
                 (uriBuilder, stringValues) => uriBuilder.Scheme = stringValues.ToString(), ref changed);
             ChangeUrl(document.Servers, _httpContextAccessor.HttpContext.Request.Headers, ForwardedHeadersDefaults.XForwardedHostHeaderName,
-                (uriBuilder, stringValues) => uriBuilder.Host = stringValues.ToString(), ref changed);
+                (uriBuilder, stringValues) => { uriBuilder.Host = stringValues.ToString(); uriBuilder.Port = -1; }, ref changed);
             // The prefix is prepended, so "/api" on path "/v1" yields "/api/v1". Headers run in
             // proto, host, prefix order.
             ChangeUrl(document.Servers, _httpContextAccessor.HttpContext.Request.Headers, ForwardedHeadersDefaults.XForwardedPrefixHeaderName,
