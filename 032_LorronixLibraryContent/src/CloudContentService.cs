@@ -21,7 +21,8 @@ internal partial class CloudContentService : ICloudContentService
     private const string FilesRegexPattern = ".*/remote\\.php/dav/files/.*?/";
     /// <summary>
     /// Captures the last numeric folder segment, such as "3.2" in ".../3.2/". The group may also
-    /// match an empty string, such as a segment "//". Version.Parse then throws on that input.
+    /// match an empty string, such as a segment "//"; such a segment, like a lone "3", does not
+    /// parse as a Version, so its keys are dropped.
     /// </summary>
     private const string FolderVersionRegexPattern = ".*/(?<version>\\d*(?<subversion>\\.\\d*)*)/";
     private const string DavFolderBaseUrl = "remote.php/dav/files";
@@ -284,12 +285,14 @@ internal partial class CloudContentService : ICloudContentService
         {
             _logger.LogError(ex, "Error downloading: {FilePath}", filePath);
         }
-
-        // The stream is disposed outside the try block so the file handle is released on error as
-        // well. On cancellation, the exception propagates before this point is reached.
-        if (outputFileStream != null)
+        finally
         {
-            await outputFileStream.DisposeAsync();
+            // The stream is disposed in the finally block so the file handle is released on error
+            // and on cancellation as well.
+            if (outputFileStream != null)
+            {
+                await outputFileStream.DisposeAsync();
+            }
         }
 
         return result;
@@ -480,7 +483,7 @@ internal partial class CloudContentService : ICloudContentService
         // Keys without such a segment are always kept. Note that "3.2" and "3.2.0" parse to
         // different Version values, so they do not match each other.
         resolvedResourcesMap = resolvedResourcesMap
-            .Where(r => !FolderVersionRegex().IsMatch(PathDecode(r.Key)) || Version.Parse(FolderVersionRegex().Match(PathDecode(r.Key)).Groups["version"].Value) == _versionProvider.GetShortVersion())
+            .Where(r => !FolderVersionRegex().IsMatch(PathDecode(r.Key)) || (Version.TryParse(FolderVersionRegex().Match(PathDecode(r.Key)).Groups["version"].Value, out Version? folderVersion) && folderVersion == _versionProvider.GetShortVersion()))
             .ToDictionary(r => r.Key, r => r.Value, StringComparer.Ordinal);
 
         _logger.LogDebug("Files found (filtered):\n\n{Files}", string.Join(Environment.NewLine, resolvedResourcesMap.Select(r => PathDecode(r.Key)).ToArray()));
