@@ -210,11 +210,14 @@ internal sealed partial class WebDavService : IWebDavService
             result = Result.Fail(new Error("Error downloading: " + filePath).CausedBy(exception));
         }
 
-        // Runs after both the success and the failure branch, so the local file is closed either
-        // way. A partly written file stays on disk after a failure.
-        if (outputFileStream is not null)
+        finally
         {
-            await outputFileStream.DisposeAsync();
+            // Runs after both the success and the failure branch, so the local file is closed either
+            // way. A partly written file stays on disk after a failure.
+            if (outputFileStream is not null)
+            {
+                await outputFileStream.DisposeAsync();
+            }
         }
 
         return result;
