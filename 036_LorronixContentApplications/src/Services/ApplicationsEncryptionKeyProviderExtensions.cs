@@ -6,7 +6,7 @@ public static class ApplicationsEncryptionKeyProviderExtensions
 {
     /// <summary>
     /// Wraps a single id as a one-element batch and returns only the first key; if the batch call
-    /// succeeds with no entries, First throws rather than returning a failure.
+    /// succeeds with no entries, a failure is returned.
     /// </summary>
     public static async System.Threading.Tasks.Task<Result<string>> Get(this IApplicationsEncryptionKeyProvider applicationsEncryptionKeyProvider, int id, CancellationToken cancellationToken)
     {
@@ -15,6 +15,11 @@ public static class ApplicationsEncryptionKeyProviderExtensions
         if (!result.IsSuccess)
         {
             return Result.Fail(result.Errors);
+        }
+
+        if (!result.Value.Any())
+        {
+            return Result.Fail<string>("No encryption key found for the application.");
         }
 
         return Result.Ok<string>(result.Value.First().EncryptionKey);
@@ -31,6 +36,11 @@ public static class ApplicationsEncryptionKeyProviderExtensions
         if (!result.IsSuccess)
         {
             return Result.Fail(result.Errors);
+        }
+
+        if (!result.Value.Any())
+        {
+            return Result.Fail<string>("No encryption key found for the application.");
         }
 
         return Result.Ok<string>(result.Value.First().EncryptionKey);
