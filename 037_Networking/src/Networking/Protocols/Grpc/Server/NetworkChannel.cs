@@ -63,7 +63,11 @@ internal sealed class NetworkChannel : INetworkChannel
         }
 
         var channel = Channel.CreateUnbounded<Message>();
-        this._map.TryAdd(clientId, channel);
+        if (!this._map.TryAdd(clientId, channel))
+        {
+            _logger.LogError("Client {ClientId} is already subscribed: {Peer}", clientId, context.ServerCallContext?.Peer);
+            yield break;
+        }
         var subscription = _subscriber.Subscribe(Handler(clientId));
 
         _clientsMap.TryToJoin(clientId, context, this);
@@ -87,6 +91,9 @@ internal sealed class NetworkChannel : INetworkChannel
 
             if (context.CancellationToken.IsCancellationRequested)
             {
+                _clientsMap.TryToRemove(clientId);
+                subscription.Dispose();
+                this._map.TryRemove(clientId, out _);
                 break;
             }
         }
