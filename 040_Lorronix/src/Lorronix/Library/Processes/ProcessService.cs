@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
 using System.IO.Abstractions;
 using System.Linq;
 using Microsoft.Extensions.Logging;
@@ -9,8 +10,8 @@ using Lorronix.Library.Processes.Events;
 namespace Lorronix.Library.Processes;
 
 /// <summary>
-/// Tracks launched programs by name; the map is a plain Dictionary with no locking, and exit events
-/// arrive on other threads.
+/// Tracks launched programs by name; the map is a plain Dictionary guarded by a lock, because exit
+/// events arrive on other threads.
 /// </summary>
 internal sealed class ProcessService : IProcessService
 {
@@ -25,6 +26,7 @@ internal sealed class ProcessService : IProcessService
 	/// Names are compared by ordinal, so "App" and "app" are separate entries.
 	/// </summary>
 	private readonly Dictionary<string, IProcess> _processMap = new(StringComparer.Ordinal);
+	private readonly object _processMapLock = new();
 
 
 	public ProcessService(IFileSystem fileSystem, IProcessFactory processFactory, ILogger<ProcessService> logger, IOptions<ProcessOptions> processOptionsAccessor)
@@ -42,7 +44,26 @@ internal sealed class ProcessService : IProcessService
 
 	public bool ProcessExistsByName(string name)
 	{
-		return _processMap.ContainsKey(name);
+		lock (_processMapLock)
+		{
+			return _processMap.ContainsKey(name);
+		}
+	}
+
+	private bool TryGetProcess(string name, [NotNullWhen(true)] out IProcess? process)
+	{
+		lock (_processMapLock)
+		{
+			return _processMap.TryGetValue(name, out process);
+		}
+	}
+
+	private List<string> GetProcessNames()
+	{
+		lock (_processMapLock)
+		{
+			return new List<string>(_processMap.Keys);
+		}
 	}
 
 
@@ -50,21 +71,25 @@ internal sealed class ProcessService : IProcessService
 	{
 		// Names are unique; a second launch under a live name returns false without starting
 		// anything.
-		if (_processMap.ContainsKey(name))
+		IProcess process;
+		lock (_processMapLock)
 		{
-			_logger.LogInformation("Trying to launch process: {Name} that has already been launched. Aborting.", name);
-			return false;
+			if (_processMap.ContainsKey(name))
+			{
+				_logger.LogInformation("Trying to launch process: {Name} that has already been launched. Aborting.", name);
+				return false;
+			}
+
+
+			// Always created as a GUI process, so Close tries CloseMainWindow first.
+			process = _processFactory.Create(path, arguments, environmentVariables, hidden, true);
+
+			_logger.LogInformation("Launching process: {Name} [Path = {Path}] [Arguments = {Arguments}] [Hidden = {Hidden}]", name, path, arguments,
+				hidden);
+			// The entry is added and the handler attached before Start, so a very early exit still
+			// finds its name in the map.
+			_processMap.Add(name, process);
 		}
-
-
-		// Always created as a GUI process, so Close tries CloseMainWindow first.
-		IProcess process = _processFactory.Create(path, arguments, environmentVariables, hidden, true);
-
-		_logger.LogInformation("Launching process: {Name} [Path = {Path}] [Arguments = {Arguments}] [Hidden = {Hidden}]", name, path, arguments,
-			hidden);
-		// The entry is added and the handler attached before Start, so a very early exit still
-		// finds its name in the map.
-		_processMap.Add(name, process);
 
 		process.OnExited += ProcessExit;
 
@@ -77,7 +102,10 @@ internal sealed class ProcessService : IProcessService
 			// If Start throws, the entry and handler are removed so the name can be used again,
 			// and the exception is passed on.
 			process.OnExited -= ProcessExit;
-			_processMap.Remove(name);
+			lock (_processMapLock)
+			{
+				_processMap.Remove(name);
+			}
 			throw;
 		}
 
@@ -90,11 +118,16 @@ internal sealed class ProcessService : IProcessService
 
 		// The map is searched by value because the event only carries the sender; the exit code is
 		// read before the entry is removed.
-		string name = _processMap.FirstOrDefault(et => et.Value == sender).Key;
-		int exitCode = _processMap.FirstOrDefault(et => et.Value == sender).Value.ExitCode;
+		string name;
+		int exitCode;
+		lock (_processMapLock)
+		{
+			name = _processMap.FirstOrDefault(et => et.Value == sender).Key;
+			exitCode = _processMap.FirstOrDefault(et => et.Value == sender).Value.ExitCode;
 
-		_logger.LogInformation("Process exited: {Name}", name);
-		_processMap.Remove(name);
+			_logger.LogInformation("Process exited: {Name}", name);
+			_processMap.Remove(name);
+		}
 
 		OnProcessExited(this, new ProcessExitedEventArgs(name, exitCode));
 	}
@@ -107,7 +140,7 @@ internal sealed class ProcessService : IProcessService
 
 	public bool CloseProcess(string name, int waitMilliseconds)
 	{
-		if (_processMap.TryGetValue(name, out IProcess? value))
+		if (TryGetProcess(name, out IProcess? value))
 		{
 			IProcess process = value;
 			try
@@ -140,7 +173,7 @@ internal sealed class ProcessService : IProcessService
 
 	public bool KillProcess(string name)
 	{
-		if (_processMap.TryGetValue(name, out IProcess? value))
+		if (TryGetProcess(name, out IProcess? value))
 		{
 			IProcess process = value;
 			try
@@ -170,7 +203,7 @@ internal sealed class ProcessService : IProcessService
 	{
 		var closedAll = true;
 		// Keys are copied first because exit handlers can remove entries while the loop runs.
-		foreach (string processName in new List<string>(_processMap.Keys))
+		foreach (string processName in GetProcessNames())
 		{
 			// Uses &= so every process is still tried after one fails; the result is true only if
 			// all closed.
@@ -183,7 +216,7 @@ internal sealed class ProcessService : IProcessService
 	public bool KillAll()
 	{
 		var killedAll = true;
-		foreach (string processName in new List<string>(_processMap.Keys))
+		foreach (string processName in GetProcessNames())
 		{
 			killedAll &= KillProcess(processName);
 		}
