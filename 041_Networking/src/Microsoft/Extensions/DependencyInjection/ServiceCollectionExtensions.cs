@@ -19,7 +19,7 @@ public static class ServiceCollectionExtensions
             .AddSingleton(provider =>
             {
                 var serialization = provider.GetRequiredService<IMessageSerializationProvider>();
-                var logger = provider.GetRequiredService<ILogger<KeepAliveService>>();
+                var logger = provider.GetRequiredService<ILoggerFactory>();
                 var options = provider.GetRequiredService<IOptions<KeepAliveOptions>>().Value;
                 return new KeepAliveServiceFactory(serialization, logger, options);
             })
@@ -30,7 +30,7 @@ public static class ServiceCollectionExtensions
                 var logger = provider.GetRequiredService<ILogger<TcpConnection>>();
                 var dispatcher = provider.GetRequiredService<IDispatcher>();
 
-                return new TcpConnectionFactory(factory, serialization, logger, connection =>
+                return new TcpConnectionFactory(factory, serialization, provider.GetRequiredService<ILoggerFactory>(), connection =>
                 {
                     // Every callback the connection raises is posted through the app's
                     // IDispatcher, so its code runs wherever the dispatcher chooses rather than on
