@@ -198,6 +198,7 @@ public class TcpConnection : INetworkConnection
         {
             _logger.LogError(ex, "Error receiving Data [begin]");
             SendEvent(() => RaiseError(ex));
+            Close();
         }
     }
 
@@ -244,6 +245,7 @@ public class TcpConnection : INetworkConnection
         {
             _logger.LogError(ex, "Error receiving Data");
             SendEvent(() => RaiseError(ex));
+            Close();
         }
         catch (ObjectDisposedException ex)
         {
