@@ -36,8 +36,8 @@ internal sealed class IdentityAttributeProvider : IIdentityAttributeProvider, II
     {
         // With duplicate claim types the first one wins; claim type matching is case-sensitive.
         var value = _jwtSecurityToken?.Claims.FirstOrDefault(c => c.Type.Equals(name, StringComparison.Ordinal))?.Value;
-        // A missing claim gives a null value, which converts to null and falls through to default.
-        if (Convert.ChangeType(value, typeof(T), _cultureInfoProvider.CurrentUICulture) is T typedValue)
+        // A missing claim gives a null value, which skips conversion and falls through to default.
+        if (value is not null && Convert.ChangeType(value, typeof(T), _cultureInfoProvider.CurrentUICulture) is T typedValue)
         {
             return typedValue;
         }
