@@ -84,7 +84,7 @@ internal sealed class IdentityBrowserClient : IIdentityBrowserClient
             ClientId = _identityClientOptions.ClientId,
             Scope = _identityClientOptions.Scope!,
             RedirectUri = _identityBrowserClientOptions.RedirectUrl!.OriginalString,
-            PostLogoutRedirectUri = _identityBrowserClientOptions.LogoutRedirectUrl!.OriginalString,
+            PostLogoutRedirectUri = _identityBrowserClientOptions.LogoutRedirectUrl?.OriginalString!,
             HttpClientFactory = _ => _httpClientFactory.CreateClient("IdentityHttpClient"),
             LoggerFactory = _loggerFactory,
             Browser = browser,
