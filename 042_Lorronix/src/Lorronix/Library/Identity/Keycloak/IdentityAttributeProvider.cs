@@ -39,7 +39,7 @@ internal sealed class IdentityAttributeProvider : IIdentityAttributeProvider
         string? value = this._jwtSecurityToken?.Claims.FirstOrDefault(c => c.Type.Equals(name, StringComparison.Ordinal))?.Value;
 
         // A missing claim or missing token gives a null value, and the result is default(T).
-        if (Convert.ChangeType(value, typeof(T), this._cultureInfoProvider.CurrentUICulture) is T result)
+        if (value is not null && Convert.ChangeType(value, typeof(T), this._cultureInfoProvider.CurrentUICulture) is T result)
         {
             return result;
         }
