@@ -72,7 +72,10 @@ public abstract class PlayerServerBase :
     {
         base.Configure(applicationBuilder, configuration, endpointRouteBuilder, hostEnvironment, serviceProvider);
 
-        applicationBuilder.UseDeveloperExceptionPage();
+        if (hostEnvironment.IsDevelopment())
+        {
+            applicationBuilder.UseDeveloperExceptionPage();
+        }
 
         ServerCommunicationOptions serverCommunicationOptions = serviceProvider.GetRequiredService<IOptions<ServerCommunicationOptions>>().Value;
 
