@@ -87,7 +87,7 @@ public static class LoggerSettingsConfigurationExtensions
     private static string MicrosoftLogLevelToSerilogLogLevel(LogLevel logLevel)
     {
         // Names differ at both ends: Trace becomes Verbose and Critical becomes Fatal.
-        // LogLevel.None has no Serilog counterpart and lands in the throwing arm.
+        // LogLevel.None has no Serilog counterpart and maps to a level above Fatal, which disables logging.
         var serilogEventLevel = logLevel switch
         {
             LogLevel.Trace       => LogEventLevel.Verbose,
@@ -96,6 +96,7 @@ public static class LoggerSettingsConfigurationExtensions
             LogLevel.Warning     => LogEventLevel.Warning,
             LogLevel.Error       => LogEventLevel.Error,
             LogLevel.Critical    => LogEventLevel.Fatal,
+            LogLevel.None        => LogEventLevel.Fatal + 1,
             _                    => throw new NotSupportedException()
         };
 
