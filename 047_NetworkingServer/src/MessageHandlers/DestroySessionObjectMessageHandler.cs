@@ -48,7 +48,7 @@ internal sealed class DestroySessionObjectMessageHandler : ServerMessageHandler<
         destroySessionObjectResponse.ErrorCode =
             destroySessionObjectResponse.DestroySessionObjectsData.Select(d => d.ErrorCode).Distinct().Sum();
 
-        if (destroySessionObjectResponse.Success)
+        if (destroySessionObjectResponse.DestroySessionObjectsData.Any(d => d.Success))
         {
             session.SendMessageToAll(destroySessionObjectResponse);
         }
