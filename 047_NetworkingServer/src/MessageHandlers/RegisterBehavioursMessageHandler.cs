@@ -29,6 +29,11 @@ namespace Networking.Server.MessageHandlers
         public override void HandleValid(IClientConnection connection, RegisterBehavioursMessage message)
         {
             Session session = _sessionManager.GetSessionForClient(connection);
+            if (session == null)
+            {
+                HandleInvalid(connection, message, ServerMessageHandlerStatus.NotInSession);
+                return;
+            }
 
             // See if we already have the session object:
             string sessionObjectId = message.SessionObjectId;
