@@ -53,7 +53,10 @@ internal sealed class ServerBackgroundService : BackgroundService, IAsyncDisposa
             clientConnection.Connection.OnMessageReceived += Connection_OnMessageReceived;
             clientConnection.Connection.OnError += Connection_OnError;
             clientConnection.Connection.OnDisconnected += Connection_OnDisconnected;
-            _clientConnections.Add(clientConnection);
+            lock (_clientConnections)
+            {
+                _clientConnections.Add(clientConnection);
+            }
 
             logger.LogInformation("Client added: {ConnectionEndpoint}", clientConnection.Connection.Endpoint);
 
@@ -76,13 +79,17 @@ internal sealed class ServerBackgroundService : BackgroundService, IAsyncDisposa
         _logger.LogInformation("Client disconnected: {ConnectionEndpoint}", (sender as INetworkConnection)!.Endpoint);
         // Unregistering detaches these handlers, so later events from the same connection no
         // longer reach this service.
-        UnRegisterClientConnection(_networkConnectionMap[(sender as INetworkConnection)!]);
+        var clientConnection = Get((sender as INetworkConnection)!);
+        if (clientConnection != null)
+            UnRegisterClientConnection(clientConnection);
     }
 
     private void Connection_OnError(object? sender, ConnectionErrorEventArgs e)
     {
         _logger.LogWarning(e.Exception, "Connection error: {ConnectionEndpoint}", (sender as INetworkConnection)!.Endpoint);
-        UnRegisterClientConnection(_networkConnectionMap[(sender as INetworkConnection)!]);
+        var clientConnection = Get((sender as INetworkConnection)!);
+        if (clientConnection != null)
+            UnRegisterClientConnection(clientConnection);
     }
 
     private void Connection_OnMessageReceived(object? sender, MessageReceivedEventArgs e)
@@ -131,7 +138,12 @@ internal sealed class ServerBackgroundService : BackgroundService, IAsyncDisposa
 
             // Remove returns false if the client was already removed, so this line is logged at
             // most once per removal.
-            if (_clientConnections.Remove(connection))
+            bool removed;
+            lock (_clientConnections)
+            {
+                removed = _clientConnections.Remove(connection);
+            }
+            if (removed)
             {
                 _logger.LogInformation("Client removed: {ConnectionEndpoint}", connection.Connection.Endpoint);
             }
