@@ -23,7 +23,7 @@ namespace Networking.Server
     public class ServerListener : BackgroundService, IAsyncDisposable
     {
         /// <summary>
-        /// Guarded by a lock on itself when connections are added, but read without that lock by
+        /// Guarded by a lock on itself when connections are added or removed, but read without that lock by
         /// ConnectedClientCount, shutdown and Dispose.
         /// </summary>
         private readonly ICollection<IClientConnection> _clientConnections = new List<IClientConnection>();
@@ -121,13 +121,18 @@ namespace Networking.Server
         private void UnRegisterClientConnection(IClientConnection connection)
         {
             _logger.LogInformation("Unregister Client Connection {ClientId}", connection.Connection.Endpoint);
-            // Locks the connection itself rather than the list, so this does not serialize with
-            // additions made under the list lock.
+            // Locks the connection itself; the removal from the list also takes the list lock so it
+            // serializes with additions made under that lock.
             lock (connection)
             {
                 connection.Close();
                 _sessionManager.RemoveFromAllSessions(connection);
-                if (_clientConnections.Remove(connection))
+                bool removed;
+                lock (_clientConnections)
+                {
+                    removed = _clientConnections.Remove(connection);
+                }
+                if (removed)
                 {
                     _logger.LogInformation("Client {ClientId} removed.", connection.Connection.Endpoint);
                 }
