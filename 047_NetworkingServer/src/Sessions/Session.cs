@@ -244,8 +244,8 @@ internal sealed class Session : ISession
         so.SessionBehaviours.TryAdd(sessionBehaviour.BehaviourId, sessionBehaviour);
         _objectForBehaviour.TryAdd(sessionBehaviour.BehaviourId, objectId);
 
-        // The increment is not atomic, so concurrent adds to one session can get the same int id.
-        int intId = _nextFreeObjectIntId++;
+        // The increment is atomic, so concurrent adds to one session get distinct int ids.
+        int intId = Interlocked.Increment(ref _nextFreeObjectIntId) - 1;
         _guidToIntTranslation.Register(sessionBehaviour.BehaviourId, intId);
         _logger.LogInformation("Created Behaviour: {BehaviourId} on Session Object: {SessionObjectId}",
             sessionBehaviour.BehaviourId, so.Id);
