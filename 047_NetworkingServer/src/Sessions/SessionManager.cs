@@ -37,7 +37,10 @@ internal sealed class SessionManager(
     /// </summary>
     public void AddSession(ISession session)
     {
-        _sessions.Add(session);
+        lock (_sessions)
+        {
+            _sessions.Add(session);
+        }
         _analyticsService.SessionAdded(session.SessionId);
     }
 
@@ -46,7 +49,10 @@ internal sealed class SessionManager(
     /// </summary>
     public void RemoveSession(ISession session)
     {
-        _sessions.Remove(session);
+        lock (_sessions)
+        {
+            _sessions.Remove(session);
+        }
 
         // The lifetime reported to analytics is measured from the session's Date, so it assumes
         // Date is in UTC.
@@ -55,16 +61,30 @@ internal sealed class SessionManager(
     }
 
     /// <inheritdoc />
-    public IEnumerable<ISession> GetSessions() => _sessions;
+    public IEnumerable<ISession> GetSessions()
+    {
+        lock (_sessions)
+        {
+            return _sessions.ToArray();
+        }
+    }
 
     /// <inheritdoc />
-    public ISession GetSessionById(string sessionId) =>
-        _sessions.Find(s => s.SessionId.Equals(sessionId, StringComparison.Ordinal));
+    public ISession GetSessionById(string sessionId)
+    {
+        lock (_sessions)
+        {
+            return _sessions.Find(s => s.SessionId.Equals(sessionId, StringComparison.Ordinal));
+        }
+    }
 
     /// <inheritdoc />
     public ISession GetSessionForClient(IClientConnection clientConnection)
     {
-        return _sessions.Find(s => s.SessionClients.IsRegistered(clientConnection));
+        lock (_sessions)
+        {
+            return _sessions.Find(s => s.SessionClients.IsRegistered(clientConnection));
+        }
     }
 
     /// <inheritdoc />
@@ -72,7 +92,11 @@ internal sealed class SessionManager(
     {
         // Matching sessions are copied to an array first, because the removal and cleanup calls
         // that follow can change the session list.
-        var sessionsToCheckForCleanup = _sessions.Where(session => session.Contains(clientConnection)).ToArray();
+        ISession[] sessionsToCheckForCleanup;
+        lock (_sessions)
+        {
+            sessionsToCheckForCleanup = _sessions.Where(session => session.Contains(clientConnection)).ToArray();
+        }
         foreach (var session in sessionsToCheckForCleanup)
         {
             session.RemoveFromSession(clientConnection, out _);
@@ -113,7 +137,7 @@ internal sealed class SessionManager(
             {
                 // Clears the entry on every path, so a session that empties again later can
                 // schedule a fresh removal.
-                _sessionsBeingDestroyed.Remove(session);
+                _sessionsBeingDestroyed.Remove(new KeyValuePair<ISession, CancellationTokenSource>(session, cancellationTokenSource));
             }
         }
 
@@ -150,13 +174,21 @@ internal sealed class SessionManager(
         var sessions = await _sessionsPersistenceService.Load(stream);
 
         // Restored sessions replace every current session rather than merging with them.
-        _sessions.Clear();
-        _sessions.AddRange(sessions);
+        lock (_sessions)
+        {
+            _sessions.Clear();
+            _sessions.AddRange(sessions);
+        }
     }
 
     /// <inheritdoc />
     public async Task Save(Stream stream)
     {
-        await _sessionsPersistenceService.Save(_sessions, stream);
+        List<ISession> snapshot;
+        lock (_sessions)
+        {
+            snapshot = _sessions.ToList();
+        }
+        await _sessionsPersistenceService.Save(snapshot, stream);
     }
 }
