@@ -278,8 +278,9 @@ public class SessionService : ISessionService,
 
     void IRecipient<SessionClosedMessage>.Receive(SessionClosedMessage message)
     {
-        // Turns a close into a Stopped status message, handled by Receive above. This reads
-        // Session, so it throws when no session is joined.
+        // Turns a close into a Stopped status message, handled by Receive above. It is ignored
+        // when no session is joined.
+        if (!IsInSession) return;
         _messenger.Send(new SessionStatusChangedMessage(Session.SessionId, IsSessionOwner(Session), SessionStatus.Stopped));
     }
 
