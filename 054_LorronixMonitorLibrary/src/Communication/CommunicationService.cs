@@ -113,7 +113,14 @@ namespace Lorronix.Monitor.Library.Communication
 
             if (IsGroup(e.Name))
             {
-                await NotifyExited(e.Name, CancellationToken.None);
+                try
+                {
+                    await NotifyExited(e.Name, CancellationToken.None);
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogError(ex, "Could not notify exit of {Name}", e.Name);
+                }
             }
         }
 
