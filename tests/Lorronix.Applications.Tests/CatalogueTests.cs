@@ -38,7 +38,7 @@ public class CatalogueTests(StandIns standIns)
                 { "identifier": "a.apk", "platform": "Android", "engine": "Unity", "lorronixVersion": "3.2", "eTag": {{System.Text.Json.JsonSerializer.Serialize(eTag)}}, "size": 9 },
                 { "identifier": "a.virooapp", "platform": "Player", "engine": "Unity", "lorronixVersion": "3.2", "eTag": {{System.Text.Json.JsonSerializer.Serialize(eTag)}}, "size": 9, "fileUrl": "{{standIns.ContentApi}}files/a.virooapp" } ] },
               { "id": 2, "identifier": "com.b", "status": "PublishedAsVotable", "encryptionKey": "key-b", "files": [
-                { "identifier": "b.virooapp", "platform": "Player", "engine": "Unity", "lorronixVersion": "3.3", "eTag": "\"b\"", "size": 1 } ] },
+                { "identifier": "b.virooapp", "platform": "Player", "engine": "Unity", "lorronixVersion": "3.3", "eTag": "\"b\"" } ] },
               { "id": 3, "identifier": "com.d", "status": "PublishedAsVotable", "encryptionKey": "key-d", "files": [
                 { "identifier": "d.apk", "platform": "Android", "engine": "Unity", "lorronixVersion": "3.3", "eTag": "\"d\"", "size": 1 } ] } ]
             """);
@@ -56,6 +56,7 @@ public class CatalogueTests(StandIns standIns)
         await catalogue.Update(default);
 
         Assert.Equal(["com.a", "com.b"], catalogue.Applications.Select(a => a.Identifier));
+        Assert.Equal(0, catalogue.Get("com.b").CloudData!.Size);
         Assert.Equal(("A", "3.2", null), (catalogue.Get("com.a").Name["en"], catalogue.Get("com.a").CloudData!.LorronixVersion, catalogue.Get("com.a").LocalData));
         Assert.Equal(["com.a"], history.GetRanApplications(ApplicationEnvironments.Cloud).Select(h => h.Identifier));
     }

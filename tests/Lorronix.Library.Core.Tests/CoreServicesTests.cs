@@ -94,11 +94,12 @@ public class CoreServicesTests
     [Fact]
     public void LoggingConfiguration_MapsMicrosoftLevelsToSerilog()
     {
-        var configuration = TestServers.Configuration(("Logging:LogLevel:Default", "Warning"), ("Logging:LogLevel:Lorronix.Noisy", "Critical"));
+        var configuration = TestServers.Configuration(("Logging:LogLevel:Default", "Warning"), ("Logging:LogLevel:Lorronix.Noisy", "Critical"), ("Logging:LogLevel:Lorronix.Quiet", "None"));
         using var logger = new LoggerConfiguration().ReadFrom.LoggingConfiguration(configuration).CreateLogger();
         Assert.False(logger.IsEnabled(LogEventLevel.Information));
         Assert.True(logger.IsEnabled(LogEventLevel.Warning));
         Assert.False(logger.ForContext("SourceContext", "Lorronix.Noisy.Part").IsEnabled(LogEventLevel.Error));
+        Assert.False(logger.ForContext("SourceContext", "Lorronix.Quiet.Part").IsEnabled(LogEventLevel.Fatal));
     }
 
     private enum Scope

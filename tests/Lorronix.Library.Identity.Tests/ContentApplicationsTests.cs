@@ -42,5 +42,6 @@ public class ContentApplicationsTests
         var keyProvider = services.GetRequiredService<IApplicationsEncryptionKeyProvider>();
         Assert.Equal(["key-a", "key-c"], (await keyProvider.Get([1, 3], default)).Value.Select(k => k.EncryptionKey));
         Assert.Equal([(2, "key-b")], (await keyProvider.Get(["com.b", ""], default)).Value.Select(k => (k.Id, k.EncryptionKey)));
+        Assert.True((await keyProvider.Get("com.unknown", default)).IsFailed);
     }
 }

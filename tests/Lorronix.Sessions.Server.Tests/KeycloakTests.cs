@@ -60,6 +60,7 @@ public class KeycloakTests : IDisposable
         Assert.Equal("App", found["sessions"]![0]!["applicationName"]!.GetValue<string>());
         Assert.Equal("Missing00", found["notFoundSessionIds"]![0]!.GetValue<string>());
         Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/admin/sessions?sessionIds=Missing01")).StatusCode);
     }
 
     [Fact]

@@ -90,6 +90,7 @@ public class SessionsApiTests : IDisposable
 
         Assert.Matches("^[A-Za-z]+The[A-Za-z]+[0-9]{2}$", generated);
         Assert.Equal(HttpStatusCode.BadRequest, duplicate.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("/api/sessions", new StringContent("{", System.Text.Encoding.UTF8, "application/json"))).StatusCode);
     }
 
     [Fact]

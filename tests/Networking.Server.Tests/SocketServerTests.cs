@@ -117,6 +117,11 @@ public class SocketServerTests
         Assert.True((await a.Objects.DestroyObjects(["o"])).Success);
         Assert.Equal("o", (await b.Next<DestroySessionObjectResponse>(r => r.Success)).DestroySessionObjectsData.Single().SessionObjectId);
         Assert.Equal(1, (await a.Objects.DestroyObjects(["o"])).ErrorCode);
+
+        // A partly failed destroy still tells the others of the object it did destroy.
+        await a.Objects.CreateObject("p", false, true, new Dictionary<MessageParam, MessageParam>());
+        Assert.Equal(1, (await a.Objects.DestroyObjects(["p", "o"])).ErrorCode);
+        Assert.Equal("p", (await b.Next<DestroySessionObjectResponse>(r => r.DestroySessionObjectsData.Any(d => d.Success))).DestroySessionObjectsData.Single(d => d.Success).SessionObjectId);
     }
 
     [Fact]
