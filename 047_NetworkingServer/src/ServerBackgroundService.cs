@@ -20,7 +20,7 @@ namespace Networking.Server;
 internal sealed class ServerBackgroundService : BackgroundService, IAsyncDisposable, IServerConnectedClientsProvider, IClientConnectionProvider
 {
     private readonly ISessionManager _sessionManager;
-    private readonly ServerMessageHandlerDispatcher _serverMessageHandler;
+    private readonly ServerMessageHandlerDispatcher _serverMessageHandlerDispatcher;
     private readonly IServerListener _serverListener;
     private readonly IMessageSerializationProvider _messageSerializationProvider;
     private readonly ILogger<ServerBackgroundService> _logger;
@@ -33,14 +33,14 @@ internal sealed class ServerBackgroundService : BackgroundService, IAsyncDisposa
 
     public ServerBackgroundService(
         ISessionManager sessionManager,
-        ServerMessageHandlerDispatcher serverMessageHandler,
+        ServerMessageHandlerDispatcher serverMessageHandlerDispatcher,
         IServerListener serverListener,
         IMessageSerializationProvider messageSerializationProvider,
         IMessageProcessor messageProcessor,
         ILogger<ServerBackgroundService> logger)
     {
         _sessionManager = sessionManager;
-        _serverMessageHandler = serverMessageHandler;
+        _serverMessageHandlerDispatcher = serverMessageHandlerDispatcher;
         _serverListener = serverListener;
         _messageSerializationProvider = messageSerializationProvider;
         _logger = logger;
@@ -98,9 +98,8 @@ internal sealed class ServerBackgroundService : BackgroundService, IAsyncDisposa
         // back to the connection raising the event.
         try
         {
-            var receivedMessage = e.Message;
-            var message = _messageSerializationProvider.GetMessage(receivedMessage);
-            _serverMessageHandler.OnReceive(_networkConnectionMap[(sender as INetworkConnection)!], message);
+            var message = _messageSerializationProvider.GetMessage(e.Message);
+            _serverMessageHandlerDispatcher.OnReceive(_networkConnectionMap[(sender as INetworkConnection)!], message);
         }
         catch (Exception ex)
         {

@@ -70,12 +70,12 @@ public class ServerConsoleDebug : BackgroundService
         {
             _logger.LogDebug("\tSession: {SessionId}", session.SessionId);
 
-            var serverSessions = session.SessionObjects.Select(so => so.Value);
-            foreach (var serverSession in serverSessions)
+            var sessionObjects = session.SessionObjects.Select(so => so.Value);
+            foreach (var sessionObject in sessionObjects)
             {
-                _logger.LogDebug("\t\tObject: [{SessionObjectId}] Auth: [{SessionObjectAuthorizedClientId}]", serverSession.Id, serverSession.AuthorizedClientId);
+                _logger.LogDebug("\t\tObject: [{SessionObjectId}] Auth: [{SessionObjectAuthorizedClientId}]", sessionObject.Id, sessionObject.AuthorizedClientId);
 
-                var behaviors = serverSession.SessionBehaviours.Select(s => s.Value);
+                var behaviors = sessionObject.SessionBehaviours.Select(s => s.Value);
                 foreach (var behavior in behaviors)
                 {
                     _logger.LogDebug("\t\t\tBehaviour: [{SessionBehaviourId}] Persist: [{SessionBehaviourPersistType}]", behavior.BehaviourId, behavior.PersistType);

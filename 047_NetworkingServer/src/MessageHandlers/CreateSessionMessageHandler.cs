@@ -55,7 +55,7 @@ internal sealed class CreateSessionMessageHandler : ServerMessageHandler<CreateS
                 connection.Connection.Endpoint, sessionWithSameID.SessionId
             );
 
-            response = new CreateSessionResponse { Success = false, ErrorCode = 1 };
+            response = new CreateSessionResponse { Success = false, ErrorCode = (int)CreateSessionResponse.ErrorType.SessionAlreadyExists };
         }
 
         SendResponseMessage(connection, response);

@@ -83,36 +83,36 @@ namespace Networking.Server.MessageHandlers
 			// in the same request are still created and sent in a separate response.
 			if (alreadyCreatedObjects.Count > 0)
 			{
-				var m = new CreateSessionObjectResponse
+				var failureResponse = new CreateSessionObjectResponse
 				{
 					Success = false,
-					ErrorCode = 1,
+					ErrorCode = (int)CreateSessionObjectResponse.ErrorType.ObjectIdAlreadyExists,
 					Id = message.Id,
 					CreateSessionObjectsData = alreadyCreatedObjects
 				};
-				SendResponseMessage(connection, m);
+				SendResponseMessage(connection, failureResponse);
 			}
 
 			if (otherClientsCreatedObjects.Count > 0)
 			{
-				var m = new CreateSessionObjectResponse
+				var othersResponse = new CreateSessionObjectResponse
 				{
 					Success = true,
 					Id = message.Id,
 					CreateSessionObjectsData = otherClientsCreatedObjects
 				};
-				session.SendMessageExcept(m, [connection]);
+				session.SendMessageExcept(othersResponse, [connection]);
 			}
 
 			if (ownObjects.Count > 0)
 			{
-				var m = new CreateSessionObjectResponse
+				var ownResponse = new CreateSessionObjectResponse
 				{
 					Success = true,
 					Id = message.Id,
 					CreateSessionObjectsData = ownObjects
 				};
-				SendResponseMessage(connection, m);
+				SendResponseMessage(connection, ownResponse);
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace Networking.Server.MessageHandlers
 				SendResponseMessage(connection, new CreateSessionObjectResponse
 				{
 					Success = false,
-					ErrorCode = 3,
+					ErrorCode = (int)CreateSessionObjectResponse.ErrorType.NotInSession,
 					Id = message.Id,
 				});
 			}

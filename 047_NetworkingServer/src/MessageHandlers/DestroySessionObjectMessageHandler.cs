@@ -73,7 +73,7 @@ internal sealed class DestroySessionObjectMessageHandler : ServerMessageHandler<
             sessionObjects.Add(new DestroySessionObjectResponseData
             {
                 SessionObjectId = sessionObjectId,
-                ErrorCode = 2,
+                ErrorCode = (int)DestroySessionObjectResponse.ErrorTypes.Unauthorized,
                 Success = false
             });
         }
@@ -92,7 +92,7 @@ internal sealed class DestroySessionObjectMessageHandler : ServerMessageHandler<
         sessionObjects.Add(new DestroySessionObjectResponseData
         {
             SessionObjectId = sessionObjectId,
-            ErrorCode = 1,
+            ErrorCode = (int)DestroySessionObjectResponse.ErrorTypes.ObjectDoesNotExist,
             Success = false
         });
     }
@@ -103,7 +103,7 @@ internal sealed class DestroySessionObjectMessageHandler : ServerMessageHandler<
         if (status == ServerMessageHandlerStatus.NotInSession)
         {
             SendResponseMessage(connection,
-                new DestroySessionObjectResponse { Id = message.Id, Success = false, ErrorCode = 8 }
+                new DestroySessionObjectResponse { Id = message.Id, Success = false, ErrorCode = (int)DestroySessionObjectResponse.ErrorTypes.NotInSession }
             );
         }
         else

@@ -6,6 +6,7 @@ using Networking.Connection;
 using Networking.Messages;
 using Networking.Messages.Attributes;
 using Networking.Messages.Senders;
+using Networking.Serialization;
 using Networking.Server.Sessions;
 
 
@@ -29,12 +30,12 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 		var clientId = session.SessionClients.GetClientIdFor(connection);
 		// Holds one entry per requested object, in request order, including objects that were not
 		// found.
-		var investigatedClientIds = new List<InitializeObjectBehavioursResponseData>();
-		var m = new InitializeBehavioursResponse
+		var objectsBehavioursData = new List<InitializeObjectBehavioursResponseData>();
+		var response = new InitializeBehavioursResponse
 		{
 			Success = true,
 			Id = message.Id,
-			ObjectBehavioursData = investigatedClientIds
+			ObjectBehavioursData = objectsBehavioursData
 		};
 
 
@@ -45,7 +46,7 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 			// behaviours are processed.
 			if (session.GetSessionObject(sessionObjectId) == null)
 			{
-				investigatedClientIds.Add(HandleSessionObjectNotFound(sessionObjectId));
+				objectsBehavioursData.Add(HandleSessionObjectNotFound(sessionObjectId));
 				continue;
 			}
 
@@ -58,7 +59,7 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 			};
 			// The entry is added before its list is filled; both share the same list, so
 			// behaviours added later still appear in the response.
-			investigatedClientIds.Add(initializeObjectBehavioursResponseData);
+			objectsBehavioursData.Add(initializeObjectBehavioursResponseData);
 
 			foreach (var behaviourData in objectData.BehavioursData)
 			{
@@ -75,7 +76,7 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 			}
 		}
 
-		SendResponseMessage(connection, m);
+		SendResponseMessage(connection, response);
 	}
 
 	private static InitializeBehavioursResponseData GenerateSessionBehaviourData(string clientId, ISession session, string objectId, BehaviourRegisterData behaviourRegisterData)
@@ -84,7 +85,7 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 		var intBehaviourId = session.GetIntForBehaviourId(behaviourRegisterData.BehaviourId);
 		// An id of -1 means the behaviour still has no integer mapping after being added, so it is
 		// reported as not registered with error code 1.
-		if (intBehaviourId == -1) return GenerateBehaviourNotRegisteredMessageData(behaviourRegisterData);
+		if (intBehaviourId == GuidToIntTranslation.IntNotFoundValue) return GenerateBehaviourNotRegisteredMessageData(behaviourRegisterData);
 		var sessionBehaviour = session.GetSessionBehaviour(objectId, behaviourRegisterData.BehaviourId);
 		return GenerateBehaviourRegisteredMessageData(clientId, intBehaviourId, sessionBehaviour);
 	}
@@ -128,7 +129,7 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 		{
 			BehaviourId = behaviourData.BehaviourId,
 			Success = false,
-			ErrorCode = 1
+			ErrorCode = (int)InitializeBehavioursResponseData.ErrorType.BehaviourNotRegistered
 		};
 	}
 
@@ -141,7 +142,7 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 		return new InitializeObjectBehavioursResponseData
 		{
 			Success = false,
-			ErrorCode = 1,
+			ErrorCode = (int)InitializeObjectBehavioursResponseData.ErrorType.SessionObjectNotFound,
 			SessionObjectId = objectId,
 		};
 	}
@@ -151,7 +152,7 @@ sealed class InitializeBehavioursMessageHandler : ServerMessageHandler<Initializ
 	{
 		if (status == ServerMessageHandlerStatus.NotInSession)
 		{
-			SendResponseMessage(connection, new InitializeBehavioursResponse { Success = false, ErrorCode = 2, Id = message.Id });
+			SendResponseMessage(connection, new InitializeBehavioursResponse { Success = false, ErrorCode = (int)InitializeBehavioursResponse.ErrorType.NotInSession, Id = message.Id });
 		}
 		else
 		{

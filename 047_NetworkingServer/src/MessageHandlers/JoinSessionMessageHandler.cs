@@ -38,7 +38,7 @@ internal sealed class JoinSessionMessageHandler : ServerMessageHandler<JoinSessi
                 connection.Connection.Endpoint, message.SessionId
             );
             SendResponseMessage(connection,
-                new JoinSessionResponse { Success = false, ErrorCode = 1 });
+                new JoinSessionResponse { Success = false, ErrorCode = (int)JoinSessionResponse.ErrorType.SessionDoesNotExist });
             return;
         }
 
@@ -92,18 +92,18 @@ internal sealed class JoinSessionMessageHandler : ServerMessageHandler<JoinSessi
 
         _sessionManager.AddClientToSession(joinSession, message.ClientId, connection);
 
-        List<JoinSessionResponse.SessionClient> sessionsClients = new();
+        List<JoinSessionResponse.SessionClient> responseClients = new();
         JoinSessionResponse.SessionClient[] sessionClientResponse = sessionClients.GetClientIds()
             .Where(clientId => !clientId.Equals(message.ClientId, StringComparison.Ordinal))
             .Select(clientId => new JoinSessionResponse.SessionClient { IsNew = false, IsSelf = false, ClientId = clientId })
             .ToArray();
-        sessionsClients.AddRange(sessionClientResponse);
-        sessionsClients.Add(new JoinSessionResponse.SessionClient { IsNew = true, IsSelf = true, ClientId = message.ClientId });
+        responseClients.AddRange(sessionClientResponse);
+        responseClients.Add(new JoinSessionResponse.SessionClient { IsNew = true, IsSelf = true, ClientId = message.ClientId });
 
         JoinSessionResponse joinSessionResponse = new()
         {
             Success = true,
-            Clients = sessionsClients,
+            Clients = responseClients,
             SessionProperties = GetSessionProperties(joinSession)
         };
 
@@ -125,7 +125,7 @@ internal sealed class JoinSessionMessageHandler : ServerMessageHandler<JoinSessi
 
         sessionClients.UpdateClientConnection(message.ClientId, connection);
 
-        List<JoinSessionResponse.SessionClient> sessionsClients =
+        List<JoinSessionResponse.SessionClient> responseClients =
         [
             new JoinSessionResponse.SessionClient { IsNew = false, IsSelf = true, ClientId = message.ClientId }
         ];
@@ -134,13 +134,13 @@ internal sealed class JoinSessionMessageHandler : ServerMessageHandler<JoinSessi
             .Where(clientId => !clientId.Equals(message.ClientId, StringComparison.Ordinal))
             .Select(clientId => new JoinSessionResponse.SessionClient { IsNew = false, IsSelf = false, ClientId = clientId })
             .ToArray();
-        sessionsClients.AddRange(sessionClientResponse);
+        responseClients.AddRange(sessionClientResponse);
 
 
         JoinSessionResponse joinSessionResponse = new()
         {
             Success = true,
-            Clients = sessionsClients,
+            Clients = responseClients,
             SessionProperties = GetSessionProperties(joinSession)
         };
 
@@ -158,7 +158,7 @@ internal sealed class JoinSessionMessageHandler : ServerMessageHandler<JoinSessi
         JoinSessionResponse joinSessionResponse = new()
         {
             Success = false,
-            ErrorCode = 2,
+            ErrorCode = (int)JoinSessionResponse.ErrorType.AlreadyInSession,
         };
 
         SendResponseMessage(connection, joinSessionResponse);
@@ -167,11 +167,10 @@ internal sealed class JoinSessionMessageHandler : ServerMessageHandler<JoinSessi
 
     private static Dictionary<string, MessageParam> GetSessionProperties(ISession session)
     {
-        Dictionary<string, MessageParam> properties = session.Properties
+        return session.Properties
             .ToDictionary(kvp => kvp.Key, kvp => (MessageParam)kvp.Value,
                 StringComparer.Ordinal
             );
-        return properties;
     }
 
     public override void HandleInvalid(IClientConnection connection, JoinSessionMessage message,

@@ -41,7 +41,7 @@ internal sealed class LeaveSessionObjectAuthorityMessageHandler : ServerMessageH
                     new SessionObjectAuthorityData
                     {
                         Success = false,
-                        ErrorCode = 1,
+                        ErrorCode = (int)SessionObjectAuthorityResponse.ErrorTypes.ObjectNotFound,
                         SessionObjectId = sessionObjectId,
                         Authority = false,
                         Owner = string.Empty
@@ -50,30 +50,28 @@ internal sealed class LeaveSessionObjectAuthorityMessageHandler : ServerMessageH
                 continue;
             }
 
-            ServerSessionObject sessionObject = serverSessionObject;
-
-            if (!sessionObject.AuthorizedClientId.Equals(clientId, StringComparison.Ordinal))
+            if (!serverSessionObject.AuthorizedClientId.Equals(clientId, StringComparison.Ordinal))
             {
                 list.Add(
                     new SessionObjectAuthorityData
                     {
                         Success = false,
-                        ErrorCode = 2,
+                        ErrorCode = (int)SessionObjectAuthorityResponse.ErrorTypes.NotCurrentOwner,
                         SessionObjectId = sessionObjectId,
                         Authority = false,
-                        Owner = sessionObject.AuthorizedClientId
+                        Owner = serverSessionObject.AuthorizedClientId
                     }
                 );
                 continue;
             }
 
-            sessionObject.AuthorizedClientId = string.Empty;
+            serverSessionObject.AuthorizedClientId = string.Empty;
             list.Add(new SessionObjectAuthorityData
             {
                 Success = true,
                 SessionObjectId = sessionObjectId,
                 Authority = false,
-                Owner = sessionObject.AuthorizedClientId
+                Owner = serverSessionObject.AuthorizedClientId
             });
         }
 
@@ -92,7 +90,7 @@ internal sealed class LeaveSessionObjectAuthorityMessageHandler : ServerMessageH
         {
             SendResponseMessage(connection,
                 new SessionObjectAuthorityResponse
-                    { Id = message.Id, Success = false, ErrorCode = 8 }
+                    { Id = message.Id, Success = false, ErrorCode = (int)SessionObjectAuthorityResponse.ErrorTypes.NotInSession }
             );
         }
         else

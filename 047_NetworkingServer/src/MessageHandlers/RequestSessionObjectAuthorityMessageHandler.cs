@@ -40,7 +40,7 @@ internal sealed class RequestSessionObjectAuthorityMessageHandler : ServerMessag
                     Authority = false,
                     Success = false,
                     Owner = string.Empty,
-                    ErrorCode = 1
+                    ErrorCode = (int)SessionObjectAuthorityResponse.ErrorTypes.ObjectNotFound
                 });
                 continue;
             }
@@ -54,7 +54,7 @@ internal sealed class RequestSessionObjectAuthorityMessageHandler : ServerMessag
                     Authority = false,
                     Owner = serverSessionObject.AuthorizedClientId,
                     Success = false,
-                    ErrorCode = 16
+                    ErrorCode = (int)SessionObjectAuthorityResponse.ErrorTypes.AuthorityIsAlreadySet
                 });
                 continue;
             }
@@ -84,7 +84,7 @@ internal sealed class RequestSessionObjectAuthorityMessageHandler : ServerMessag
             {
                 Id = message.Id,
                 Success = false,
-                ErrorCode = 16,
+                ErrorCode = (int)SessionObjectAuthorityResponse.ErrorTypes.AuthorityIsAlreadySet,
                 SessionObjectsAuthorityData = errorData
             };
             SendResponseMessage(connection, denied);
@@ -120,7 +120,7 @@ internal sealed class RequestSessionObjectAuthorityMessageHandler : ServerMessag
             {
                 Id = message.Id,
                 Success = false,
-                ErrorCode = 1,
+                ErrorCode = (int)SessionObjectAuthorityResponse.ErrorTypes.ObjectNotFound,
                 SessionObjectsAuthorityData = objectsDoesNotExistsData
             };
             SendResponseMessage(connection, doesNotExists);
@@ -134,7 +134,7 @@ internal sealed class RequestSessionObjectAuthorityMessageHandler : ServerMessag
         {
             SendResponseMessage(connection,
                 new SessionObjectAuthorityResponse
-                    { Id = message.Id, Success = false, ErrorCode = 8 }
+                    { Id = message.Id, Success = false, ErrorCode = (int)SessionObjectAuthorityResponse.ErrorTypes.NotInSession }
             );
         }
         else

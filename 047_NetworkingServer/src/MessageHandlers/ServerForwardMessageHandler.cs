@@ -40,14 +40,14 @@ sealed class ServerForwardMessageHandler : ServerMessageHandler<ServerForwardMes
 		{
 			var serverForwardMessage = _serverMessageSerializationProvider.ReadMessage(message.MessageBytes);
 			var targetClientIds = serverForwardMessage.GetTargetClientIds();
-			var excludeClienIds = serverForwardMessage.GetExcludedClientIds();
+			var excludedClientIds = serverForwardMessage.GetExcludedClientIds();
 			// Persistence is stored before sending and uses the same target and exclude lists, so
 			// a client that registers the behaviour later gets the same saved messages that live
 			// targets got.
 			if (forwardedServerMessage.GetAttributes().Any(t => t == typeof(RequiresPersistenceAttribute)))
 			{
 				var messageType = _messageSerializationProvider.GetMessageType(message.MessageBytes);
-				session.ManagePersistence(message.GetBehaviourId(), messageType, message.MessageBytes, targetClientIds, excludeClienIds);
+				session.ManagePersistence(message.GetBehaviourId(), messageType, message.MessageBytes, targetClientIds, excludedClientIds);
 			}
 			// A non-empty target list takes precedence over any exclude list; the exclude list is
 			// used only when no targets are given.
@@ -56,9 +56,9 @@ sealed class ServerForwardMessageHandler : ServerMessageHandler<ServerForwardMes
 				var targetClientConnections = session.SessionClients.GetClientConnections(targetClientIds);
 				session.SendMessageTo(forwardMessage, targetClientConnections);
 			}
-			else if (excludeClienIds.Any())
+			else if (excludedClientIds.Any())
 			{
-				var targetClientConnections = session.SessionClients.GetClientConnectionsExcept(excludeClienIds);
+				var targetClientConnections = session.SessionClients.GetClientConnectionsExcept(excludedClientIds);
 				// If every member is excluded, nothing is sent, but the sender still gets a
 				// success response.
 				if (targetClientConnections.Any())
@@ -85,9 +85,7 @@ sealed class ServerForwardMessageHandler : ServerMessageHandler<ServerForwardMes
 	{
 		if (status == ServerMessageHandlerStatus.NotInSession)
 		{
-			// Error code 2 means the sender is not in a session; the other handlers use the same
-			// code.
-			SendErrorResponseMessage<ForwardMessageResponse>(connection, 2);
+			SendErrorResponseMessage<ForwardMessageResponse>(connection, (int)ForwardMessageResponse.ErrorType.NotInSession);
 		}
 		else
 		{

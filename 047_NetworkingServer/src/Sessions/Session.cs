@@ -20,7 +20,7 @@ internal sealed class Session : ISession
     /// Only ever incremented, so int ids freed by removed behaviours are not reused within this
     /// session.
     /// </summary>
-    private int _nextFreeObjectIntId;
+    private int _nextFreeBehaviourIntId;
     private readonly ILogger _logger;
 
     public string SessionId { get; }
@@ -233,22 +233,21 @@ internal sealed class Session : ISession
             return false;
         }
 
-        var so = sessionObject;
         // A duplicate behaviour id on the same object is rejected without taking a new int id.
-        if (so.SessionBehaviours.ContainsKey(behaviourId))
+        if (sessionObject.SessionBehaviours.ContainsKey(behaviourId))
         {
             return false;
         }
 
         var sessionBehaviour = new SessionBehaviour(behaviourId, persistType);
-        so.SessionBehaviours.TryAdd(sessionBehaviour.BehaviourId, sessionBehaviour);
+        sessionObject.SessionBehaviours.TryAdd(sessionBehaviour.BehaviourId, sessionBehaviour);
         _objectForBehaviour.TryAdd(sessionBehaviour.BehaviourId, objectId);
 
         // The increment is atomic, so concurrent adds to one session get distinct int ids.
-        int intId = Interlocked.Increment(ref _nextFreeObjectIntId) - 1;
+        int intId = Interlocked.Increment(ref _nextFreeBehaviourIntId) - 1;
         _guidToIntTranslation.Register(sessionBehaviour.BehaviourId, intId);
         _logger.LogInformation("Created Behaviour: {BehaviourId} on Session Object: {SessionObjectId}",
-            sessionBehaviour.BehaviourId, so.Id);
+            sessionBehaviour.BehaviourId, sessionObject.Id);
         return true;
     }
 
@@ -328,13 +327,12 @@ internal sealed class Session : ISession
             return;
         }
 
-        var so = sessionObject;
-        if (!so.SessionBehaviours.TryGetValue(behaviourId, out var sessionBehaviour))
+        if (!sessionObject.SessionBehaviours.TryGetValue(behaviourId, out var sessionBehaviour))
         {
             var stringBuilder = new StringBuilder();
             stringBuilder.Append("Behaviour for guid ").Append(behaviourId).Append(" not registered in ")
-                .AppendLine(nameof(so.SessionBehaviours)).AppendLine("Registered SessionBehaviours map:");
-            foreach (var kvp in so.SessionBehaviours)
+                .AppendLine(nameof(sessionObject.SessionBehaviours)).AppendLine("Registered SessionBehaviours map:");
+            foreach (var kvp in sessionObject.SessionBehaviours)
             {
                 stringBuilder.Append(kvp.Key).Append(" -> ").AppendLine(kvp.Value.BehaviourId);
             }
@@ -343,11 +341,8 @@ internal sealed class Session : ISession
             return;
         }
 
-        var timeNow = DateTimeOffset.Now;
-        // This holds milliseconds despite the variable name; for example 1.5 s after the epoch
-        // gives 1500.
-        var unixSeconds = timeNow.ToUnixTimeMilliseconds();
-        var message = new Persistence.SavedMessage(containedBytes, unixSeconds, targetClientIds, excludedClientIds);
+        var creationTimeMs = DateTimeOffset.Now.ToUnixTimeMilliseconds();
+        var message = new Persistence.SavedMessage(containedBytes, creationTimeMs, targetClientIds, excludedClientIds);
         sessionBehaviour.SaveMessage(messageType, message);
     }
 

@@ -26,9 +26,9 @@ public class SessionBehaviour
         if (PersistType == PersistenceType.Last)
         {
             // remove all the old ones
-            if (SavedMessages.TryGetValue(messageType, out var iter))
+            if (SavedMessages.TryGetValue(messageType, out var savedMessages))
             {
-                ((ConcurrentQueue<SavedMessage>)iter).Clear();
+                ((ConcurrentQueue<SavedMessage>)savedMessages).Clear();
             }
         }
 

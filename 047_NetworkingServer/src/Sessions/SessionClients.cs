@@ -61,10 +61,9 @@ public class SessionClients
     {
         // Returns the first matching id, or null if none matches, since a default KeyValuePair has
         // a null key. The match uses the == operator on the connection.
-        var clientId = _sessionClients
+        return _sessionClients
             .FirstOrDefault(x => x.Value.ClientConnection == clientConnection)
             .Key;
-        return clientId;
     }
 
     public bool UpdateClientConnection(string clientId, IClientConnection clientConnection)
@@ -136,10 +135,10 @@ public class SessionClients
     
     private SessionClient? GetSessionClient(string clientId)
     {
-        if (!_sessionClients.TryGetValue(clientId, out var session))
+        if (!_sessionClients.TryGetValue(clientId, out var sessionClient))
             return null;
 
-        return session;
+        return sessionClient;
     }
     
     private readonly struct SessionClient

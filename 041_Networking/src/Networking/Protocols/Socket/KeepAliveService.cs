@@ -18,7 +18,7 @@ public class KeepAliveService(
     {
         logger.LogTrace("ResetDeadTimer: {Endpoint}", tcpConnection.Endpoint);
         _deadTimer?.Dispose();
-        _deadTimer = new Timer(OnDeadTimerEnds, null, keepAliveOptions.DeadTime * 1000, -1);
+        _deadTimer = new Timer(OnDeadTimerEnds, null, keepAliveOptions.DeadTime * 1000, Timeout.Infinite);
     }
 
     public void ResetKeepAliveTimer()

@@ -57,10 +57,9 @@ public static class ServiceCollectionExtensions
             ILoggerFactory loggerFactory = provider.GetRequiredService<ILoggerFactory>();
             MessageHandlerDispatcherOptions options = provider.GetRequiredService<IOptions<MessageHandlerDispatcherOptions>>()
                .Value;
-            ServerMessageHandlerDispatcher handler = new(
+            return new ServerMessageHandlerDispatcher(
                provider, messageHandlers, messageTypeProvider, sessionManager, loggerFactory, options
             );
-            return handler;
          });
       return services;
    }

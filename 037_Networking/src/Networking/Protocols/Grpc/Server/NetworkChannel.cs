@@ -13,7 +13,7 @@ internal sealed class NetworkChannel : INetworkChannel
     private readonly ILogger<NetworkChannel> _logger;
     private readonly MessagePipe.IPublisher<(string clientId, CallContext callContext, Message message)> _publisher;
     private readonly MessagePipe.ISubscriber<(string clientId, CallContext callContext, Message message)> _subscriber;
-    private readonly ConcurrentDictionary<string, Channel<Message>> _map = new(StringComparer.Ordinal);
+    private readonly ConcurrentDictionary<string, Channel<Message>> _clientChannels = new(StringComparer.Ordinal);
 
     public NetworkChannel(ClientsMap clientsMap,
         ILogger<NetworkChannel> logger,
@@ -63,7 +63,7 @@ internal sealed class NetworkChannel : INetworkChannel
         }
 
         var channel = Channel.CreateUnbounded<Message>();
-        if (!this._map.TryAdd(clientId, channel))
+        if (!this._clientChannels.TryAdd(clientId, channel))
         {
             _logger.LogError("Client {ClientId} is already subscribed: {Peer}", clientId, context.ServerCallContext?.Peer);
             yield break;
@@ -83,7 +83,7 @@ internal sealed class NetworkChannel : INetworkChannel
                 _logger.LogWarning(ex, "Unhandled");
                 _clientsMap.TryToRemove(clientId);
                 subscription.Dispose();
-                this._map.TryRemove(clientId, out _);
+                this._clientChannels.TryRemove(clientId, out _);
                 yield break;
             }
 
@@ -93,7 +93,7 @@ internal sealed class NetworkChannel : INetworkChannel
             {
                 _clientsMap.TryToRemove(clientId);
                 subscription.Dispose();
-                this._map.TryRemove(clientId, out _);
+                this._clientChannels.TryRemove(clientId, out _);
                 break;
             }
         }
@@ -107,7 +107,7 @@ internal sealed class NetworkChannel : INetworkChannel
             {
                 return;
             }
-            await _map[clientId].Writer.WriteAsync(data.message, CancellationToken.None);
+            await _clientChannels[clientId].Writer.WriteAsync(data.message, CancellationToken.None);
         };
     }
 }

@@ -11,14 +11,14 @@ internal static class MessageProcessor
     /// <returns>A byte array that can be passed to the ExtractMessages(...) method below as a single valid and complete message</returns>
     public static byte[] GenerateMessage(ArraySegment<byte> data)
     {
-        var digestLength = data.Count + HeaderSize;
-        var digestLengthBytes = BitConverter.GetBytes(digestLength).AsSpan();
+        var frameLength = data.Count + HeaderSize;
+        var frameLengthBytes = BitConverter.GetBytes(frameLength).AsSpan();
         
-        var digest = new byte[digestLength];
-        digestLengthBytes.CopyTo(digest);
-        data.CopyTo(digest, HeaderSize);
+        var frame = new byte[frameLength];
+        frameLengthBytes.CopyTo(frame);
+        data.CopyTo(frame, HeaderSize);
 
-        return digest;
+        return frame;
     }
 
     /// <summary>
@@ -37,19 +37,19 @@ internal static class MessageProcessor
             if (data.Length-index > HeaderSize)
             {
                 // Read how big the incoming message is supposed to be
-                var digestLength = BitConverter.ToInt32(data.Slice(index, HeaderSize));
+                var frameLength = BitConverter.ToInt32(data.Slice(index, HeaderSize));
 
                 // A length that does not even cover its own header cannot describe a message
-                if (digestLength < HeaderSize)
-                    throw new InvalidDataException($"Invalid message length prefix: {digestLength}");
+                if (frameLength < HeaderSize)
+                    throw new InvalidDataException($"Invalid message length prefix: {frameLength}");
 
                 // If we have enough bytes in the buffer then we need to process the data
-                if (data.Length-index >= digestLength)
+                if (data.Length-index >= frameLength)
                 {
-                    var digest = data.Slice(index+HeaderSize, digestLength-HeaderSize);
+                    var payload = data.Slice(index+HeaderSize, frameLength-HeaderSize);
 
-                    callback(digest.ToArray());
-                    index+=digestLength;
+                    callback(payload.ToArray());
+                    index+=frameLength;
                 }
                 else
                     // There are not enough bytes to process a complete message in the buffer, so we need to let the user know how many bytes were

@@ -84,9 +84,9 @@ public class ProtobufServerMessageSerializationProvider : ProtobufMessageSeriali
 	protected override void WriteMessage<TMessage>(Stream stream, ProtoWriter.State writer, TMessage message)
 	{
 		var messageTypeValue = messageTypeProvider.GetValueForType(message.GetType());
-		// Minus one means the type is not registered; only forwarded messages may pass, written
-		// back as their raw bytes.
-		if (messageTypeValue == -1)
+		// An unregistered type has no value; only forwarded messages may pass, written back as
+		// their raw bytes.
+		if (messageTypeValue == MessageTypeProviderConstants.NotFoundValue)
 		{
 			if (message is ServerForwardMessage serverForwardMessage)
 			{
