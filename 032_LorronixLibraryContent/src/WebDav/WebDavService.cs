@@ -190,8 +190,8 @@ internal sealed partial class WebDavService : IWebDavService
             {
                 // Falls back to the PROPFIND content length when the copy reports no total (0 or
                 // less). For example, 2048 read of a 4096 content length reports 50.
-                var totalBytes0 = value.TotalBytes > 0 ? value.TotalBytes : contentLength;
-                var progressValue = (float)value.BytesRead / totalBytes0 * 100;
+                var totalBytes = value.TotalBytes > 0 ? value.TotalBytes : contentLength;
+                var progressValue = (float)value.BytesRead / totalBytes * 100;
                 progress?.Report(progressValue);
             });
 

@@ -34,8 +34,8 @@ internal sealed class FileDownloader(
     /// </summary>
     public bool HasFreeSpace(string path, long requiredSize)
     {
-        IFileInfo pluginsDestinationDirectory = _fileSystem.FileInfo.New(path);
-        IDriveInfo driveInfo = _fileSystem.DriveInfo.New(pluginsDestinationDirectory.Directory!.Root.FullName);
+        IFileInfo destinationFile = _fileSystem.FileInfo.New(path);
+        IDriveInfo driveInfo = _fileSystem.DriveInfo.New(destinationFile.Directory!.Root.FullName);
         return driveInfo.AvailableFreeSpace > requiredSize;
     }
 

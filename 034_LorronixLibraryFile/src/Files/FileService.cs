@@ -17,8 +17,7 @@ internal sealed class FileService(IOptions<FileOptions> fileOptionsAccessor) : I
     {
         using ZipArchive zipArchive = new ZipArchive(stream, ZipArchiveMode.Read, leaveOpen);
 
-        FluentResults.Result result = InternalExtractToDirectory(zipArchive, destinationDirectoryPath, overwriteFiles);
-        return result;
+        return InternalExtractToDirectory(zipArchive, destinationDirectoryPath, overwriteFiles);
     }
 
     private FluentResults.Result InternalExtractToDirectory(ZipArchive zipArchive, String destinationDirectoryPath, Boolean overwriteFiles)
@@ -87,15 +86,14 @@ internal sealed class FileService(IOptions<FileOptions> fileOptionsAccessor) : I
     {
         Double totalSize = 0;
         Double totalCompressedSize = 0;
-        foreach (ZipArchiveEntry z in zipArchive.Entries)
+        foreach (ZipArchiveEntry entry in zipArchive.Entries)
         {
-            totalSize += z.Length;
-            totalCompressedSize += z.CompressedLength;
+            totalSize += entry.Length;
+            totalCompressedSize += entry.CompressedLength;
         }
 
         // An archive whose entries have no compressed bytes divides by zero, giving NaN or
         // infinity. NaN fails the less-than check, and so does infinity for any finite maximum.
-        Double ratio = totalSize / totalCompressedSize;
-        return ratio;
+        return totalSize / totalCompressedSize;
     }
 }

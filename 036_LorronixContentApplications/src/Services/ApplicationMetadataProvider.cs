@@ -43,9 +43,7 @@ internal sealed class ApplicationMetadataProvider : IApplicationMetadataProvider
         {
 	    // Encrypted packages go to the encryption service, and its errors are returned as they
 	    // are.
-	    var res = await _applicationEncryptionService.ReadMetadata(applicationFileStream, cancellationToken); 
-
-	    return res;
+	    return await _applicationEncryptionService.ReadMetadata(applicationFileStream, cancellationToken);
         }
 
         if (string.Equals(extension, ".apk", StringComparison.Ordinal))

@@ -218,9 +218,7 @@ namespace Lorronix.Library.Sessions.Services
         {
             try
             {
-                var disconnectResult = await _sessionNotificationClient.Connect(sessionId, cancellationToken);
-
-                return disconnectResult;
+                return await _sessionNotificationClient.Connect(sessionId, cancellationToken);
             }
             catch (Exception exception)
             {

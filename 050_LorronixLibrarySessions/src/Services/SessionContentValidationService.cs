@@ -34,19 +34,19 @@ internal sealed class SessionContentValidationService : ISessionContentValidatio
         if (duplicatedScenes.Length > 0)
         {
             var sceneGroupsLogSb = new StringBuilder();
-            var errorLogSb = new StringBuilder();
-            errorLogSb.AppendLine(_stringLocalizer["Session_CreateSessionErrorDuplicatedScenes"]);
+            var errorMessageBuilder = new StringBuilder();
+            errorMessageBuilder.AppendLine(_stringLocalizer["Session_CreateSessionErrorDuplicatedScenes"]);
 
             foreach (var group in duplicatedScenes)
             {
                 // The log names the shared identifier, while the user message lists only file
                 // names, e.g. " - a.scene, b.scene".
                 sceneGroupsLogSb.Append("[Identifier = ").Append(group.Key).Append("] [Scenes: ").AppendJoin(", ", group.Select(g => g.FileName)).AppendLine("]");
-                errorLogSb.Append(" - ").AppendJoin(", ", group.Select(g => g.FileName)).AppendLine();
+                errorMessageBuilder.Append(" - ").AppendJoin(", ", group.Select(g => g.FileName)).AppendLine();
             }
 
             _logger.LogWarning("The following duplicate scenes have been found:\n{SceneGroups}", sceneGroupsLogSb.ToString());
-            errorMessage = errorLogSb.ToString();
+            errorMessage = errorMessageBuilder.ToString();
             return false;
         }
 

@@ -129,11 +129,11 @@ public class SessionService : ISessionService,
                 sessions = sessions.Where(s => !string.IsNullOrEmpty(s.UserId) && string.Equals(currentUserId, s.UserId, StringComparison.Ordinal));
             }
 
-            foreach (var sessionModel in sessions)
+            foreach (var sessionData in sessions)
             {
                 foreach (var processor in _sessionIndexDataProcessors)
                 {
-                    processor.Process(sessionModel);
+                    processor.Process(sessionData);
                 }
             }
 
@@ -218,15 +218,15 @@ public class SessionService : ISessionService,
     {
         try
         {
-            var tryResult = await _sessionConsumerService.Join(session, cancellationToken);
-            if (tryResult.IsSuccess)
+            var joinResult = await _sessionConsumerService.Join(session, cancellationToken);
+            if (joinResult.IsSuccess)
             {
                 // Session is set before the hook so overrides can read the joined session.
                 Session = session;
                 OnSessionJoined(session);
             }
 
-            return tryResult;
+            return joinResult;
         }
         catch (Exception ex)
         {
@@ -240,15 +240,15 @@ public class SessionService : ISessionService,
         // Leaving while not in a session is a no-op success.
         if (!IsInSession) return Result.Ok();
 
-        var tryResult = await _sessionConsumerService.Leave(cancellationToken);
-        if (tryResult.IsSuccess)
+        var leaveResult = await _sessionConsumerService.Leave(cancellationToken);
+        if (leaveResult.IsSuccess)
         {
             // The hook runs before Session is cleared so it still gets the session that was left.
             OnSessionLeft(Session);
             Session = null;
         }
 
-        return tryResult;
+        return leaveResult;
     }
 
     private void LogUnhandledError(Exception e)

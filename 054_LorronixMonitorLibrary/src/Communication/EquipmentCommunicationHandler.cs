@@ -53,8 +53,8 @@ namespace Lorronix.Monitor.Library.Communication
             {
                 var deviceResult = new DeviceResult(host, port, _commandLineOptions.ServerMachineName);
 
-                var equipmentIsEnabled = false;
-                var isActiveOrDefault = false;
+                var isFound = false;
+                var isEnabled = false;
 
                 var searching = true;
 
@@ -64,14 +64,14 @@ namespace Lorronix.Monitor.Library.Communication
                 {
                     OnScanStarted?.Invoke(this, EventArgs.Empty);
 
-                    (equipmentIsEnabled, isActiveOrDefault) = await GetEquipment(host, port, cancellationToken);
+                    (isFound, isEnabled) = await GetEquipment(host, port, cancellationToken);
 
                     // A single result is reported, built from the configured host, port and server
                     // machine name.
-                    var results = new List<(DeviceResult, bool, bool)> { (deviceResult, equipmentIsEnabled, isActiveOrDefault) };
+                    var results = new List<(DeviceResult, bool, bool)> { (deviceResult, isFound, isEnabled) };
                     OnScanFinished?.Invoke(this, new ScanFinishedEventArgs(results));
 
-                    if (!equipmentIsEnabled || !isActiveOrDefault)
+                    if (!isFound || !isEnabled)
                     {
                         // Waits AutodiscoverySpan seconds in one-second steps, sending the
                         // remaining seconds each step; the span must be set.

@@ -102,10 +102,10 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
                     }
 
                     string applicationId = applicationIdParameter.ToString();
-                    (bool hasToUpdate, string expectedFileId, ulong size, string executableFilename) = await _applicationResolver.HasToUpdate(applicationId, cancellationToken);
+                    (bool hasToUpdate, string filePath, ulong serverTimestamp, string executableFilename) = await _applicationResolver.HasToUpdate(applicationId, cancellationToken);
                     // Returns without a status message or a log entry when the resolver gives no
-                    // file id or no executable name.
-                    if (string.IsNullOrEmpty(expectedFileId) || string.IsNullOrEmpty(executableFilename))
+                    // file path or no executable name.
+                    if (string.IsNullOrEmpty(filePath) || string.IsNullOrEmpty(executableFilename))
                     {
                         return;
                     }
@@ -113,7 +113,7 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
                     {
                         // Runs before the path is built so the executable exists at that path when
                         // the process is launched.
-                        await _applicationDownloader.Download(applicationId, expectedFileId, size, cancellationToken);
+                        await _applicationDownloader.Download(applicationId, filePath, serverTimestamp, cancellationToken);
                     }
 
                     var applicationFilePath = _fileSystem.Path.Combine(_applicationResolver.GetAbsolutePath(applicationId), executableFilename);

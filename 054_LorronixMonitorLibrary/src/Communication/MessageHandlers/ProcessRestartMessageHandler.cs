@@ -53,7 +53,7 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
                     _logger.LogInformation("Restarting (machine)...");
                     // Subscribed before launch so an early exit of the shutdown process is not
                     // missed; the handler unsubscribes itself when that process ends.
-                    _processService.OnProcessExited += OnRestartLaunched;
+                    _processService.OnProcessExited += OnRestartProcessExited;
                     _processService.LaunchProcess("Restart", "shutdown", "/r /t 5", true);
                 }
             });
@@ -66,11 +66,11 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
         /// <summary>
         /// When the command process ends, the application exits if the command was accepted.
         /// </summary>
-        private void OnRestartLaunched(object? sender, ProcessExitedEventArgs e)
+        private void OnRestartProcessExited(object? sender, ProcessExitedEventArgs e)
         {
             if (e.Name.Equals("Restart", StringComparison.Ordinal))
             {
-                _processService.OnProcessExited -= OnRestartLaunched;
+                _processService.OnProcessExited -= OnRestartProcessExited;
                 CheckProcessLaunchSuccessful(e.Name, e.ExitCode, _applicationExitService.Exit);
             }
         }

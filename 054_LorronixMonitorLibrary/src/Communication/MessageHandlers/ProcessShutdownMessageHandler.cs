@@ -53,7 +53,7 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
                     _logger.LogInformation("Shutting down (machine)...");
                     // Subscribed before launch; the handler unsubscribes itself when the shutdown
                     // process ends.
-                    _processService.OnProcessExited += OnShutdownLaunched;
+                    _processService.OnProcessExited += OnShutdownProcessExited;
                     _processService.LaunchProcess("Shutdown", "shutdown", "/s /t 5", true);
                 }
             });
@@ -66,11 +66,11 @@ namespace Lorronix.Monitor.Library.Communication.MessageHandlers
         /// <summary>
         /// When the command process ends, the application exits if the command was accepted.
         /// </summary>
-        private void OnShutdownLaunched(object? sender, ProcessExitedEventArgs e)
+        private void OnShutdownProcessExited(object? sender, ProcessExitedEventArgs e)
         {
             if (e.Name.Equals("Shutdown", StringComparison.Ordinal))
             {
-                _processService.OnProcessExited -= OnShutdownLaunched;
+                _processService.OnProcessExited -= OnShutdownProcessExited;
                 CheckProcessLaunchSuccessful(e.Name, e.ExitCode, _applicationExitService.Exit);
             }
         }

@@ -6,9 +6,7 @@ public static class HttpRequestExtensions
     {
         string applicationPath = httpRequest.Scheme + Uri.SchemeDelimiter + httpRequest.Host.Value;
 
-        var trackingUrlBuilder = new Uri(new Uri(applicationPath), contentPath);
-
-        return trackingUrlBuilder.ToString();
+        return new Uri(new Uri(applicationPath), contentPath).ToString();
     }
 
     public static string? GetLorronixClientId(this HttpRequest httpRequest)

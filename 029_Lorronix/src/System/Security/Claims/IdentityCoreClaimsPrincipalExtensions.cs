@@ -128,7 +128,7 @@ public static class IdentityCoreClaimsPrincipalExtensions
         // Matching is ordinal and case-sensitive. Claims are read across all identities of the
         // principal, so the first match in that order wins and later duplicates are ignored.
         // Returns null when there is no match.
-        return claimsPrincipal.Claims.FirstOrDefault(kvp => kvp.Type.Equals(name, StringComparison.Ordinal))?.Value;
+        return claimsPrincipal.Claims.FirstOrDefault(claim => claim.Type.Equals(name, StringComparison.Ordinal))?.Value;
     }
 
     /// <summary>
@@ -171,8 +171,8 @@ public static class IdentityCoreClaimsPrincipalExtensions
         // Never returns null. When no claim matches, the array is empty, and multi-valued claims
         // come back in claim order.
         return claimsPrincipal.Claims
-            .Where(kvp => kvp.Type.Equals(name, StringComparison.Ordinal))
-            .Select(kvp => kvp.Value)
+            .Where(claim => claim.Type.Equals(name, StringComparison.Ordinal))
+            .Select(claim => claim.Value)
             .ToArray();
     }
 }

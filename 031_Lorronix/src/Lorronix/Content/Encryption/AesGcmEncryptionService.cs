@@ -21,11 +21,10 @@ public class AesGcmEncryptionService : IEncryptionService
 
             var key = KeyDerivation.DeriveKey(password, salt, KeySize);
             var nonce = RandomNumberGenerator.GetBytes(AesGcmConstants.NonceSize);
-            var plainTextBytes = data;
-            var cipherText = new byte[plainTextBytes.Length];
+            var cipherText = new byte[data.Length];
             var tag = new byte[AesGcmConstants.TagSize];
 
-            InternalEncrypt(key, nonce, plainTextBytes, cipherText, tag);
+            InternalEncrypt(key, nonce, data, cipherText, tag);
 
             // Output layout is salt | nonce | tag | ciphertext, which Decrypt reads back in that
             // order. For example, 100 bytes of data give 16 + 12 + 16 + 100 = 144 bytes.

@@ -107,8 +107,6 @@ public static class CacheServiceExtensions
 
 		// File.Create truncates any existing file, so earlier cached content is lost as soon as
 		// the stream opens.
-		FileSystemStream stream = fileSystem.File.Create(path);
-
-		return stream;
+		return fileSystem.File.Create(path);
 	}
 }

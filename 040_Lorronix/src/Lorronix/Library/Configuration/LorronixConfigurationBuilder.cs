@@ -33,9 +33,7 @@ public static class LorronixConfigurationBuilder
 
         EnsureUserDataPath(ref userDataPath);
 
-        IConfigurationBuilder finalConfigurationBuilder = InternalBuildWithUserDataPath(configurationBuilder, applicationDataPath, userConfigurationPath, serializer);
-
-        return finalConfigurationBuilder;
+        return InternalBuildWithUserDataPath(configurationBuilder, applicationDataPath, userConfigurationPath, serializer);
     }
 
     private static IConfigurationBuilder InternalBuild(string environmentName,

@@ -81,7 +81,7 @@ public static class DeviceHelper
 
         bool isWindows = OperatingSystem.IsWindows();
 
-        UnicastIPAddressInformation? expected = default;
+        UnicastIPAddressInformation? bestAddress = default;
 
         // Only non-loopback IPv4 addresses count. On Windows a DHCP-assigned, DNS-eligible address
         // replaces any earlier pick; otherwise the first address found is kept.
@@ -95,14 +95,14 @@ public static class DeviceHelper
 
             // IsDnsEligible and PrefixOrigin properties are only available on Windows
             if (isWindows && unicastAddress is { IsDnsEligible: true, PrefixOrigin: PrefixOrigin.Dhcp })
-                expected = unicastAddress; // The best IP Address possible
+                bestAddress = unicastAddress; // The best IP Address possible
             else
-                expected ??= unicastAddress; // the second best IP Address possible. (Or the first one but it's the only one, it will assign this one)
+                bestAddress ??= unicastAddress; // the second best IP Address possible. (Or the first one but it's the only one, it will assign this one)
         }
 
         // Discard if no ip address is valid
-        if (expected == null) return default;
+        if (bestAddress == null) return default;
 
-        return expected.Address.ToString();
+        return bestAddress.Address.ToString();
     }
 }

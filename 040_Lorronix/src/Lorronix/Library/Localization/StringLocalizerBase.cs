@@ -45,9 +45,9 @@ public abstract class StringLocalizerBase : IStringLocalizer
         List<LocalizedString> strings = [];
 
         // Throws KeyNotFoundException for a culture that was not loaded, unlike the indexers.
-        foreach (KeyValuePair<string, string> strKv in _stringsByCulture[cultureInfo])
+        foreach (KeyValuePair<string, string> entry in _stringsByCulture[cultureInfo])
         {
-            strings.Add(new LocalizedString(strKv.Key, strKv.Value));
+            strings.Add(new LocalizedString(entry.Key, entry.Value));
         }
 
         return strings;

@@ -33,7 +33,6 @@ internal sealed class StringLocalizerFactory : IStringLocalizerFactory, ILorroni
     /// </summary>
     public IStringLocalizer Create(CultureInfo cultureInfo)
     {
-        StringLocalizer stringLocalizer = new(cultureInfo);
-        return stringLocalizer;
+        return new StringLocalizer(cultureInfo);
     }
 }

@@ -122,8 +122,8 @@ internal sealed class ProcessService : IProcessService
 		int exitCode;
 		lock (_processMapLock)
 		{
-			name = _processMap.FirstOrDefault(et => et.Value == sender).Key;
-			exitCode = _processMap.FirstOrDefault(et => et.Value == sender).Value.ExitCode;
+			name = _processMap.FirstOrDefault(entry => entry.Value == sender).Key;
+			exitCode = _processMap.FirstOrDefault(entry => entry.Value == sender).Value.ExitCode;
 
 			_logger.LogInformation("Process exited: {Name}", name);
 			_processMap.Remove(name);
@@ -140,9 +140,8 @@ internal sealed class ProcessService : IProcessService
 
 	public bool CloseProcess(string name, int waitMilliseconds)
 	{
-		if (TryGetProcess(name, out IProcess? value))
+		if (TryGetProcess(name, out IProcess? process))
 		{
-			IProcess process = value;
 			try
 			{
 				_logger.LogInformation("Trying to close process: {Name}", name);
@@ -173,9 +172,8 @@ internal sealed class ProcessService : IProcessService
 
 	public bool KillProcess(string name)
 	{
-		if (TryGetProcess(name, out IProcess? value))
+		if (TryGetProcess(name, out IProcess? process))
 		{
-			IProcess process = value;
 			try
 			{
 				_logger.LogInformation("Trying to kill process: {Name}", name);

@@ -457,7 +457,7 @@ namespace Microsoft.Extensions.DependencyInjection
             services.AddHttpClient<TService, TImplementation>(
                 clientName, (httpClient, serviceProvider) =>
                 {
-                    var communicationOptions = serviceProvider
+                    var communicationContext = serviceProvider
                         .GetRequiredService<IOptions<CommunicationContext>>()
                         .Value;
 
@@ -469,10 +469,10 @@ namespace Microsoft.Extensions.DependencyInjection
                     // created. A client created before a token is present therefore carries no
                     // Authorization header, and a later token change only reaches clients created
                     // afterwards.
-                    if (string.IsNullOrEmpty(communicationOptions.Token) == false)
+                    if (string.IsNullOrEmpty(communicationContext.Token) == false)
                     {
                         httpClient.DefaultRequestHeaders.Authorization =
-                            new AuthenticationHeaderValue("Bearer", communicationOptions.Token);
+                            new AuthenticationHeaderValue("Bearer", communicationContext.Token);
                     }
 
                     // The callback receives the HttpClient already prepared with base address and

@@ -19,9 +19,9 @@ internal sealed class ConnectionAbortService : IConnectionAbortService
 
     public void InitConnectionMonitoring(HubCallerContext context)
     {
-        var mCBMFeature = context.Features.Get<IConnectionHeartbeatFeature>();
+        var heartbeatFeature = context.Features.Get<IConnectionHeartbeatFeature>();
 
-        mCBMFeature?.OnHeartbeat(_ =>
+        heartbeatFeature?.OnHeartbeat(_ =>
         {
             if (_abortPendingConnections.Contains(context.ConnectionId))
             {

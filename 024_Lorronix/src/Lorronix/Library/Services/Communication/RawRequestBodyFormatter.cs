@@ -20,9 +20,9 @@ public class RawRequestBodyFormatter : InputFormatter
 
     public override async Task<InputFormatterResult> ReadRequestBodyAsync(InputFormatterContext context)
     {
-        var body = context.HttpContext.Request;
+        var request = context.HttpContext.Request;
 
-        using (var reader = new System.IO.StreamReader(body.Body))
+        using (var reader = new System.IO.StreamReader(request.Body))
         {
             return await InputFormatterResult.SuccessAsync(await reader.ReadToEndAsync(CancellationToken.None));
         }

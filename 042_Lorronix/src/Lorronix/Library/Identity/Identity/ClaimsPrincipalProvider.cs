@@ -38,14 +38,14 @@ internal sealed class ClaimsPrincipalProvider : IClaimsPrincipalProvider, IClaim
         {
             ClaimsPrincipal = claimsPrincipal;
 
-            IEnumerable<string>? resourceAccessRoleList =
+            IEnumerable<string>? realmRoles =
                 ClaimsPrincipal.GetRoles();
 
-            if (resourceAccessRoleList is not null)
+            if (realmRoles is not null)
             {
                 // Roles are added as an extra identity with the standard role claim type, so
                 // IsInRole checks work.
-                ClaimsPrincipal.AddIdentity(new ClaimsIdentity(resourceAccessRoleList.Select(r => new Claim("http://schemas.microsoft.com/ws/2008/06/identity/claims/role", r)).ToArray()));
+                ClaimsPrincipal.AddIdentity(new ClaimsIdentity(realmRoles.Select(r => new Claim("http://schemas.microsoft.com/ws/2008/06/identity/claims/role", r)).ToArray()));
             }
         }
         else

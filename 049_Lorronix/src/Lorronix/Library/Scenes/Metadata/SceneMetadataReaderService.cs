@@ -46,7 +46,6 @@ internal sealed class SceneMetadataReaderService(
 		using var metadataEntryStream = zipArchive.Entries
 			.First(e => e.FullName.Equals(Constants.MetadataFileName, StringComparison.OrdinalIgnoreCase))
 			.Open();
-		var metadata = metadataSerializer.Deserialize<SceneMetadata>(metadataEntryStream);
-		return metadata;
+		return metadataSerializer.Deserialize<SceneMetadata>(metadataEntryStream);
 	}
 }

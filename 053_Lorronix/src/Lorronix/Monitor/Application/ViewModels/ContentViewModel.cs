@@ -180,8 +180,7 @@ public partial class ContentViewModel
     private void ProcessOneDeviceFound(IEnumerable<(DeviceResult, bool, bool)> devices, int secondsRemaining)
     {
         // The caller only comes here with exactly one element, so the default tuple is never used.
-        var device = devices.FirstOrDefault();
-        var (hostResult, isFound, isReady) = device;
+        var (hostResult, isFound, isReady) = devices.FirstOrDefault();
         if (isFound)
         {
             if (isReady)

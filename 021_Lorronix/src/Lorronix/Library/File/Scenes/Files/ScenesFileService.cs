@@ -294,8 +294,7 @@ internal sealed class ScenesFileService : IHostedService, IScenesFileService
     private static string GetShortVersion(string version)
     {
         // "2.5.1" gives "2.5"; a malformed string or one with a single component throws.
-        var versionObject = Version.Parse(version);
-        return versionObject.ToString(2);
+        return Version.Parse(version).ToString(2);
     }
     
     private void EnsureDirectory(string directoryPath)

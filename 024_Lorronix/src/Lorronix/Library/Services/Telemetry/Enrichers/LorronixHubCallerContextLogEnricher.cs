@@ -16,19 +16,19 @@ internal sealed class LorronixHubCallerContextLogEnricher(IServiceProvider servi
     public void Enrich(IEnrichmentTagCollector collector)
     {
         // Null outside a hub method invocation, or when no accessor is registered.
-        HubCallerContext? httpContext = serviceProvider.GetService<IHubCallerContextAccessor>()?.HubCallerContext;
-        if (httpContext is null)
+        HubCallerContext? hubCallerContext = serviceProvider.GetService<IHubCallerContextAccessor>()?.HubCallerContext;
+        if (hubCallerContext is null)
         {
             return;
         }
 
-        string? organizationId = httpContext.User?.GetOrganizationId();
+        string? organizationId = hubCallerContext.User?.GetOrganizationId();
         if (!string.IsNullOrEmpty(organizationId))
         {
             collector.Add("Lorronix.Organization.Id", organizationId);
         }
 
-        string? userId = httpContext.User?.GetUserId();
+        string? userId = hubCallerContext.User?.GetUserId();
         if (!string.IsNullOrEmpty(userId))
         {
             collector.Add("Lorronix.User.Id", userId);
@@ -36,19 +36,19 @@ internal sealed class LorronixHubCallerContextLogEnricher(IServiceProvider servi
 
         // Headers come from the HTTP request that opened the connection, so they reflect the
         // values sent at connect time, not per invocation.
-        string? clientId = httpContext.GetHttpContext()?.Request.GetLorronixClientId();
+        string? clientId = hubCallerContext.GetHttpContext()?.Request.GetLorronixClientId();
         if (!string.IsNullOrEmpty(clientId))
         {
             collector.Add("Lorronix.Client.Id", clientId);
         }
 
-        string? clientBrand = httpContext.GetHttpContext()?.Request.GetLorronixClientBrand();
+        string? clientBrand = hubCallerContext.GetHttpContext()?.Request.GetLorronixClientBrand();
         if (!string.IsNullOrEmpty(clientBrand))
         {
             collector.Add("Lorronix.Client.Brand", clientBrand);
         }
 
-        string? version = httpContext.GetHttpContext()?.Request.GetLorronixVersion();
+        string? version = hubCallerContext.GetHttpContext()?.Request.GetLorronixVersion();
         if (!string.IsNullOrEmpty(version))
         {
             collector.Add("Lorronix.Version", version);

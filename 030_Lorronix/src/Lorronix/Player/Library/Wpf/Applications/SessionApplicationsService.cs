@@ -54,13 +54,13 @@ internal sealed class SessionApplicationsService : BaseApplicationsService, IRec
             message.ValidationResult.Groups);
 
         // Only file names are shown, so paths do not clutter the dialog.
-        var messageIdentifiers = message.ValidationResult.Groups
+        var duplicatedApplicationNames = message.ValidationResult.Groups
             .SelectMany(g => g.Applications.Select(s => _fileSystem.Path.GetFileName(s.ApplicationMetadata.Name)))
             .ToArray();
 
         var messageContent = _stringLocalizer.GetString(
             "Sessions_DuplicatedApplicationIdentifiersContent",
-            string.Join('\n', messageIdentifiers),
+            string.Join('\n', duplicatedApplicationNames),
             string.Join('\n', backedUpApplications));
 
         await _dialogService.ShowPositiveDialog(

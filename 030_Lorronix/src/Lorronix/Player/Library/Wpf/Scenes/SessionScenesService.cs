@@ -61,7 +61,7 @@ internal sealed class SessionScenesService : BaseScenesService, IRecipient<Dupli
     {
         // Old duplicated scenes are backed up before the dialog is shown, so the returned names
         // describe files already moved aside.
-        var newScenes = BackupOldDuplicatedScenes(message.ValidationResult.Groups);
+        var backedUpScenes = BackupOldDuplicatedScenes(message.ValidationResult.Groups);
 
         // Every scene in every duplicate group is listed by file name only, one per line in the
         // dialog text.
@@ -69,7 +69,7 @@ internal sealed class SessionScenesService : BaseScenesService, IRecipient<Dupli
             .SelectMany(g => g.Scenes.Select(s => _fileSystem.Path.GetFileName(s.SceneMetadata.Name)))
             .ToArray();
 
-        var content = _stringLocalizer.GetString("Sessions_DuplicatedSceneIdentifiersContent", string.Join('\n', sessionScenes), string.Join('\n', newScenes));
+        var content = _stringLocalizer.GetString("Sessions_DuplicatedSceneIdentifiersContent", string.Join('\n', sessionScenes), string.Join('\n', backedUpScenes));
 
         // The session is ended only after the user dismisses the dialog; the dialog result is
         // ignored, so there is no way to cancel.
