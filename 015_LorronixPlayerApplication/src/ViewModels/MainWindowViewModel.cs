@@ -246,14 +246,13 @@ namespace Lorronix.Player.Application.ViewModels
         {
             // Only the three known view names map to an index; any other name throws rather than
             // leaving the selection unchanged.
-            int index = message.ViewName switch
+            SelectedIndex = message.ViewName switch
             {
                 "Applications" => ApplicationsIndex,
                 "Sessions" => SessionsIndex,
                 "CreateSession" => NewSessionIndex,
                 _ => throw new NotSupportedException($"View name not handled: {message.ViewName}"),
             };
-            SelectedIndex = index;
         }
 
         #endregion

@@ -69,14 +69,13 @@ namespace Lorronix.Player.Application.ViewModels
         [RelayCommand]
         public void CreateSession(bool join)
         {
-            var buttonResultOk = ButtonResult.OK;
             var parameters = new DialogParameters
             {
                 { "SessionCreateMode", SessionMode },
                 { "SessionCreateAndJoin", join }
             };
 
-            RaiseRequestClose(new DialogResult(buttonResultOk, parameters));
+            RaiseRequestClose(new DialogResult(ButtonResult.OK, parameters));
         }
 
         #endregion

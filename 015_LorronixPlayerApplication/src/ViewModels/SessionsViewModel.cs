@@ -568,11 +568,11 @@ public partial class SessionsViewModel
             // A cloud session always goes through the update check so the local application
             // matches before joining. A local session is checked only when the application is
             // not yet downloaded.
-            var isSessionStarting = session.Mode == SessionMode.Cloud;
+            var isCloudSession = session.Mode == SessionMode.Cloud;
 
             var isApplicationNotDownloaded = session.Mode == SessionMode.Local && !application.IsDownloaded;
 
-            if (isSessionStarting || isApplicationNotDownloaded)
+            if (isCloudSession || isApplicationNotDownloaded)
             {
                 var handleApplicationUpdatesResult = await SessionApplications.HandleApplicationUpdates(
                     session.Application.Identifier,

@@ -458,10 +458,10 @@ public abstract class LorronixPrismApplication : PrismApplicationBase
             var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
             // The other instance is found by process name, so a different program with the same
             // executable name could be matched.
-            var firstWindow = System.Diagnostics.Process.GetProcessesByName(currentProcess.ProcessName).FirstOrDefault(p => p.Id != currentProcess.Id);
-            if (firstWindow != null)
+            var otherInstance = System.Diagnostics.Process.GetProcessesByName(currentProcess.ProcessName).FirstOrDefault(p => p.Id != currentProcess.Id);
+            if (otherInstance != null)
             {
-                WindowHelper.BringProcessToFront(firstWindow);
+                WindowHelper.BringProcessToFront(otherInstance);
             }
 
             // Shutdown is requested here, and OnStartup also returns early when the mutex is not

@@ -31,8 +31,7 @@ internal sealed class EncryptedUserSettingsService : IEncryptedUserSettingsServi
         // decryption returns garbled text.
         var valueBytes = Encoding.Unicode.GetBytes(value);
         var protectedBytes = ProtectedData.Protect(valueBytes, entropy, DataProtectionScope.CurrentUser);
-        var protectedBase64 = Convert.ToBase64String(protectedBytes);
-        return protectedBase64;
+        return Convert.ToBase64String(protectedBytes);
     }
 
     [SupportedOSPlatform("windows")]
@@ -44,7 +43,6 @@ internal sealed class EncryptedUserSettingsService : IEncryptedUserSettingsServi
         // protected by another user or is corrupt.
         var protectedBytes = Convert.FromBase64String(value);
         var unprotectedBytes = ProtectedData.Unprotect(protectedBytes, entropy, DataProtectionScope.CurrentUser);
-        var unprotectedString = Encoding.Unicode.GetString(unprotectedBytes);
-        return unprotectedString;
+        return Encoding.Unicode.GetString(unprotectedBytes);
     }
 }

@@ -446,8 +446,8 @@ public partial class ApplicationViewModel : ObservableObject, IAsyncDisposable
     DisplayDate = IsDownloaded ? _applicationData.LocalData.Modified : _applicationData.CloudData.Modified;
     LorronixVersion = IsDownloaded ? _applicationData.LocalData.LorronixVersion : _applicationData.CloudData.LorronixVersion;
 
-    var localSize = IsDownloaded ? _applicationData.LocalData.Size : _applicationData.CloudData.Size;
-    DisplayFileSize = GetHumanReadableSize(localSize);
+    var fileSize = IsDownloaded ? _applicationData.LocalData.Size : _applicationData.CloudData.Size;
+    DisplayFileSize = GetHumanReadableSize(fileSize);
 
     CloudDate = _applicationData.CloudData?.Modified;
 

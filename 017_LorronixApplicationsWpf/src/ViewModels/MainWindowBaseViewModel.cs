@@ -40,7 +40,7 @@ public abstract partial class MainWindowBaseViewModel : MainWindowLightBaseViewM
                                                 IRecipient<NextcloudAccountValidationAuthorizationResultMessage>
 {
     private IdentityBrowser? _browser;
-    private TaskCompletionSource<(BrowserResultType resultType, string? error)>? _browserTcs;
+    private TaskCompletionSource<(BrowserResultType resultType, string? response)>? _browserTcs;
     private bool? _identityRemembered;
 
     [ObservableProperty]
@@ -73,7 +73,7 @@ public abstract partial class MainWindowBaseViewModel : MainWindowLightBaseViewM
                                       IHost host,
                                       IIdentityAccountValidator identityAccountValidator,
                                       IIdentityService identityService,
-                                      IIdentityTokenStorage identityStoredTokenProvider,
+                                      IIdentityTokenStorage identityTokenStorage,
                                       IMessenger messenger,
                                       INextcloudAccountValidator nextcloudAccountValidator,
                                       IOptions<IdentityContext> identityContextAccessor,
@@ -85,7 +85,7 @@ public abstract partial class MainWindowBaseViewModel : MainWindowLightBaseViewM
         _claimsPrincipalProvider = claimsPrincipalProvider;
         _identityAccountValidator = identityAccountValidator;
         _identityService = identityService;
-        _identityTokenStorage = identityStoredTokenProvider;
+        _identityTokenStorage = identityTokenStorage;
         _messenger = messenger;
         _nextcloudAccountValidator = nextcloudAccountValidator;
         _refreshAccessTokenService = refreshAccessTokenService;
@@ -397,13 +397,13 @@ public abstract partial class MainWindowBaseViewModel : MainWindowLightBaseViewM
     /// </summary>
     private sealed class IdentityBrowser : IBrowser
     {
-        private readonly TaskCompletionSource<(BrowserResultType resultType, string? error)> _tcs;
+        private readonly TaskCompletionSource<(BrowserResultType resultType, string? response)> _tcs;
 
         public BrowserOptions? BrowserOptions { get; private set; }
 
         public Action<BrowserOptions> OnBrowserOptionsReceived = _ => { };
 
-        public IdentityBrowser(TaskCompletionSource<(BrowserResultType resultType, string? error)> tcs)
+        public IdentityBrowser(TaskCompletionSource<(BrowserResultType resultType, string? response)> tcs)
         {
             _tcs = tcs;
         }

@@ -64,19 +64,19 @@ internal sealed class WebViewHostedService : IHostedService
     }
 
     [ExcludeFromCodeCoverage]
-    private async Task DisposeWebView(IWebView2 WebView)
+    private async Task DisposeWebView(IWebView2 webView)
     {
         // A browser that never finished initializing has no process or data folder to clean up.
-        if (WebView.CoreWebView2 == null)
+        if (webView.CoreWebView2 == null)
         {
             return;
         }
 
         // Folder and process id are read before disposal, because they are no longer reachable
         // afterwards.
-        string webViewUserDataFolder = WebView.CoreWebView2.Environment.UserDataFolder;
-        var process = Process.GetProcessById(Convert.ToInt32(WebView.CoreWebView2.BrowserProcessId));
-        WebView.Dispose();
+        string webViewUserDataFolder = webView.CoreWebView2.Environment.UserDataFolder;
+        var process = Process.GetProcessById(Convert.ToInt32(webView.CoreWebView2.BrowserProcessId));
+        webView.Dispose();
 
         // CloseWait is in seconds; for example 5 gives a 5000 ms limit.
         using var cts = new CancellationTokenSource(this._processOptions.CloseWait * 1000);

@@ -259,9 +259,7 @@ public partial class LorronixWebView : IRecipient<BrowserGetCookiesMessage>, IRe
 
         var userDataFolder = GetUserDataFolder();
 
-        var webView2Environment = await CoreWebView2Environment.CreateAsync(null, userDataFolder, coreWebView2EnvironmentOptions);
-
-        return webView2Environment;
+        return await CoreWebView2Environment.CreateAsync(null, userDataFolder, coreWebView2EnvironmentOptions);
     }
 
     private string GetUserDataFolder()
