@@ -1,31 +1,34 @@
-using System.Diagnostics.CodeAnalysis;
+using System;
+using System.ComponentModel.DataAnnotations;
 
 namespace Lorronix.Library.Identity;
 
 /// <summary>
-/// Discovery cache options.
+/// Defines the configuration for the authorization server's discovery cache.
 /// </summary>
-public sealed record DiscoveryCacheOptions
+public class DiscoveryCacheOptions
 {
     /// <summary>
-    /// Url of the discovery endpoint of the OpenID provider.
+    /// Gets or sets the base <see cref="Uri" />.
     /// </summary>
-    [RequiredIfNull(nameof(DiscoveryAuthorityUrl))]
-    public Uri? Url { get; set; }
+    [Required]
+    public Uri Url { get; set; } = null!;
 
     /// <summary>
-    /// Authority address of the Discovery endpoints. Kecloak: {baseUrl}/realms/{appRealm}.
+    /// Override the authority base URL, optionally provide a client side base URL for discovery.
     /// </summary>
-    [RequiredIfNull(nameof(Url))]
+    /// <remarks>Realm must be included in the Authority URL for this to work.</remarks>
     public Uri? DiscoveryAuthorityUrl { get; set; }
 
     /// <summary>
-    /// Keycloak realm endpoint, like <c>master</c> etc. ({authority}/.well-known/openid-configuration).
+    /// Gets or sets the realm endpoint
     /// </summary>
-    public string? RealmEndpoint { get; set; }
+    [Required]
+    public string RealmEndpoint { get; set; } = null!;
 
     /// <summary>
-    /// Must use HTTPS when calling identity provider endpoints.
+    /// Gets or sets a value indicating whether HTTPS is required for all endpoints obtained from the
+    /// authorization server's discovery document.
     /// </summary>
-    public bool? RequireHttps { get; set; } = true;
+    public bool RequireHttps { get; set; } = true;
 }

@@ -2,19 +2,10 @@ using System.ComponentModel.DataAnnotations;
 
 namespace Lorronix.Library.Identity;
 
-/// <summary>
-/// Currently used for client credentials.
-/// </summary>
-public sealed record IdentityClientOptions
+public class IdentityClientOptions
 {
-    /// <summary>
-    /// Client identifier.
-    /// </summary>
     [Required]
-    public string? ClientId { get; set; }
+    public string ClientId { get; set; }
 
-    /// <summary>
-    /// Client scopes.
-    /// </summary>
-    public string? Scope { get; set; }
+    public string Scope { get; set; }
 }

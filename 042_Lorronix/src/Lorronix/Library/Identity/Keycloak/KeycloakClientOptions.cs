@@ -2,14 +2,11 @@ using System.ComponentModel.DataAnnotations;
 
 namespace Lorronix.Library.Identity.Keycloak;
 
-/// <summary>
-/// Keycloak provider options.
-/// </summary>
-public sealed record KeycloakClientOptions
+public class KeycloakClientOptions
 {
     /// <summary>
-    /// The domain of the authentication server, to be used when building login, logout and user info endpoint URLs.
+    /// Resolved against the identity base URL to find realm discovery.
     /// </summary>
     [Required]
-    public string? RealmEndpoint { get; set; }
+    public string RealmEndpoint { get; set; }
 }

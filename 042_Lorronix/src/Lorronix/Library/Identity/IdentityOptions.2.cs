@@ -1,9 +1,0 @@
-using System.ComponentModel.DataAnnotations;
-
-namespace Lorronix.Library.Identity;
-
-public class IdentityOptions
-{
-    [Required]
-    public Uri Url { get; set; }
-}
