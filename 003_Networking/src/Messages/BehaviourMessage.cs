@@ -24,12 +24,12 @@ public static class BehaviourMessageExtensions
 {
     public static int GetBehaviourId(this BehaviourMessage message)
     {
-        // Key 10 is shared by the getter and setter; the value is expected to be an int.
-        return message.Metadata.TryGetValue(new MessageParam<int> { Value = 10 }, out MessageParam? id) ? (int)id.UntypedValue : BehaviourMessage.InvalidBehaviourId;
+        // The key is shared by the getter and setter; the value is expected to be an int.
+        return message.Metadata.TryGetValue(new MessageParam<int> { Value = BehaviourMessageConstants.BehaviourIdKey }, out MessageParam? id) ? (int)id.UntypedValue : BehaviourMessage.InvalidBehaviourId;
     }
 
     public static void SetBehaviourId(this BehaviourMessage message, int id)
     {
-        message.Metadata[new MessageParam<int> { Value = 10 }] = new MessageParam<int> { Value = id };
+        message.Metadata[new MessageParam<int> { Value = BehaviourMessageConstants.BehaviourIdKey }] = new MessageParam<int> { Value = id };
     }
 }

@@ -18,22 +18,22 @@ public static class MessageExtensions
 {
     public static IEnumerable<string> GetTargetClientIds(this Message message)
     {
-        return message.GetClientIds(2);
+        return message.GetClientIds(MessageConstants.TargetClientIdsKey);
     }
 
     public static void SetTargetClientIds(this Message message, IEnumerable<string> targetClientIds)
     {
-        message.SetClientIds(2, targetClientIds);
+        message.SetClientIds(MessageConstants.TargetClientIdsKey, targetClientIds);
     }
 
     public static IEnumerable<string> GetExcludedClientIds(this Message message)
     {
-        return message.GetClientIds(3);
+        return message.GetClientIds(MessageConstants.ExcludedClientIdsKey);
     }
 
     public static void SetExcludedClientIds(this Message message, IEnumerable<string> excludedClientIds)
     {
-        message.SetClientIds(3, excludedClientIds);
+        message.SetClientIds(MessageConstants.ExcludedClientIdsKey, excludedClientIds);
     }
 
     /// <summary>
@@ -41,12 +41,12 @@ public static class MessageExtensions
     /// </summary>
     public static string GetMessageId(this Message message)
     {
-        return message.GetMessageId(4)!;
+        return message.GetMessageId(MessageConstants.MessageIdKey)!;
     }
 
     public static void SetMessageId(this Message message, string messageId)
     {
-        message.SetMessageId(4, messageId);
+        message.SetMessageId(MessageConstants.MessageIdKey, messageId);
     }
 
     private static string[] GetClientIds(this Message message, int key)

@@ -42,8 +42,7 @@ public abstract class TypeProvider
 
     public int GetValueForType(Type type)
     {
-        // Unknown types return -1.
-        return _reverseMap.TryGetValue(type, out int value) ? value : -1;
+        return _reverseMap.TryGetValue(type, out int value) ? value : MessageTypeProviderConstants.NotFoundValue;
     }
 
     /// <summary>

@@ -54,9 +54,9 @@ public class ForwardMessageSender : BaseMessageSender, IForwardMessageSender
         SetCallbacks(tcs);
         configureMessage(message);
 
-        // A BehaviourId of -1 means it was never set. The message is rejected before sending, and
+        // An invalid BehaviourId means it was never set. The message is rejected before sending, and
         // the error lists the metadata.
-        if (message is BehaviourMessage behaviourMessage && behaviourMessage.GetBehaviourId() == -1)
+        if (message is BehaviourMessage behaviourMessage && behaviourMessage.GetBehaviourId() == BehaviourMessage.InvalidBehaviourId)
         {
             var sb = new StringBuilder();
             foreach (var (key, value) in behaviourMessage.Metadata)

@@ -45,17 +45,17 @@ internal sealed class SessionMessageSender : BaseMessageSender, ISessionMessageS
     public async Task<SessionPropertyOperationResponse> GetSessionProperties(IEnumerable<string> propertyKeys)
     {
         // An empty key list still sends one message with no operations.
-        var setData = new List<SessionPropertyOperationData>();
+        var operations = new List<SessionPropertyOperationData>();
 
         foreach (var propertyKey in propertyKeys)
         {
-            setData.Add(new SessionPropertyOperationData
+            operations.Add(new SessionPropertyOperationData
             {
                 Operation = SessionPropertyOperation.Query, PropertyKey = propertyKey
             });
         }
 
-        return await SendSessionPropertyMessage(setData);
+        return await SendSessionPropertyMessage(operations);
     }
 
     public async Task<SessionPropertyOperationResponse> SetSessionProperties<T>(
@@ -74,18 +74,18 @@ internal sealed class SessionMessageSender : BaseMessageSender, ISessionMessageS
 
     public async Task<SessionPropertyOperationResponse> ClearSessionProperties(IEnumerable<string> propertyKeys)
     {
-        var setData = new List<SessionPropertyOperationData>();
+        var operations = new List<SessionPropertyOperationData>();
 
         foreach (var propertyKey in propertyKeys)
         {
-            setData.Add(new SessionPropertyOperationData
+            operations.Add(new SessionPropertyOperationData
             {
                 Operation = SessionPropertyOperation.Delete,
                 PropertyKey = propertyKey,
             });
         }
 
-        return await SendSessionPropertyMessage(setData);
+        return await SendSessionPropertyMessage(operations);
     }
 
     public async Task<JoinSessionResponse> JoinSession(string sessionId, string clientId)

@@ -136,7 +136,7 @@ public abstract class ProtobufMessageSerializationBaseProvider : IMessageSeriali
     /// Packet layout: field 1 is the message type as a varint, field 2 is the metadata text, and
     /// the message body follows. Readers depend on this order.
     /// </summary>
-    protected void InternalGetBytes<TMessage>(ProtoWriter.State writer, TMessage message, int messageTypeValue)
+    protected void WriteHeaderAndMessage<TMessage>(ProtoWriter.State writer, TMessage message, int messageTypeValue)
         where TMessage : IMessage
     {
         writer.WriteFieldHeader(1, WireType.Variant);
@@ -158,7 +158,7 @@ public abstract class ProtobufMessageSerializationBaseProvider : IMessageSeriali
         var metadataSerializer = _metadataSerializerObjectPool.Get();
         // Forwarding marker values are joined with '$', so "3$5" stands for two markers, and an
         // empty string means none.
-        metadataSerializer.Add(1, string.Join(AttributesSeparator, metadata));
+        metadataSerializer.Add(MessageConstants.AttributesKey, string.Join(AttributesSeparator, metadata));
         if (message is Message m)
         {
             foreach (var pair in m.Metadata)

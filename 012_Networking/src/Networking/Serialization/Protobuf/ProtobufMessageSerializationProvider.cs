@@ -48,13 +48,13 @@ public class ProtobufMessageSerializationProvider : ProtobufMessageSerialization
     protected override void WriteMessage<TMessage>(Stream stream, ProtoWriter.State writer, TMessage message)
     {
         var messageTypeValue = messageTypeProvider.GetValueForType(message.GetType());
-        // -1 is the value for a type that is not registered; the check fails before any bytes are
+        // A type that is not registered has no value; the check fails before any bytes are
         // written.
-        if (messageTypeValue == -1)
+        if (messageTypeValue == MessageTypeProviderConstants.NotFoundValue)
         {
             throw new InvalidOperationException($"Message type not registered: {message.GetType()}");
         }
 
-        InternalGetBytes(writer, message, messageTypeValue);
+        WriteHeaderAndMessage(writer, message, messageTypeValue);
     }
 }

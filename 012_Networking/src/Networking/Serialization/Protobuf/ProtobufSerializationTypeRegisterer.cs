@@ -85,8 +85,8 @@ internal sealed class ProtobufSerializationTypeRegisterer : IProtobufSerializati
         // registration order, so both ends must register types in the same order.
         if (!Array.Exists(subtypes, e => e.DerivedType.Type == messageParamType))
         {
-            var maxFieldNumber = subtypes.Length != 0 ? subtypes[^1].FieldNumber + 1 : 1;
-            metaType.AddSubType(maxFieldNumber, messageParamType);
+            var nextFieldNumber = subtypes.Length != 0 ? subtypes[^1].FieldNumber + 1 : 1;
+            metaType.AddSubType(nextFieldNumber, messageParamType);
             
             _logger.LogTrace("Registered message param subType: {Type}", messageParamType);
         }

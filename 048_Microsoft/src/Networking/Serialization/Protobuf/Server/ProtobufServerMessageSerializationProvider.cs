@@ -100,7 +100,7 @@ public class ProtobufServerMessageSerializationProvider : ProtobufMessageSeriali
 			return;
 		}
 
-		InternalGetBytes(writer, message, messageTypeValue);
+		WriteHeaderAndMessage(writer, message, messageTypeValue);
 	}
 
 	private Dictionary<object, object> ReadMetadata(string value)
