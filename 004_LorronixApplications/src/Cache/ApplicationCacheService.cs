@@ -57,7 +57,7 @@ public class ApplicationCacheService(
         }
         else
         {
-            cacheData = mapper.ApplicationCacheDataToApplicationData(applicationData);
+            cacheData = mapper.ApplicationCacheDataToCacheData(applicationData);
             _cache.Add(cacheData);
         }
 

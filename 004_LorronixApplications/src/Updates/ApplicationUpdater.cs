@@ -71,7 +71,7 @@ internal sealed class ApplicationUpdater : IApplicationUpdater
     /// </summary>
     public async Task<string?> Download(IProgress<float> progress, CancellationToken cancellationToken)
     {
-        var cts = new TaskCompletionSource<string?>();
+        var tcs = new TaskCompletionSource<string?>();
         
         var updateItem = this._updateInfo?.Updates[0];
         
@@ -89,7 +89,7 @@ internal sealed class ApplicationUpdater : IApplicationUpdater
             this._sparkleUpdater!.DownloadFinished -= downloadFinished;
             this._sparkleUpdater!.DownloadHadError -= downloadHadError;
             
-            cts.SetResult(null);
+            tcs.SetResult(null);
         };
         
         // Reports 0 at the start, so the progress bar resets before the first progress event.
@@ -104,7 +104,7 @@ internal sealed class ApplicationUpdater : IApplicationUpdater
             this._sparkleUpdater!.DownloadFinished -= downloadFinished;
             this._sparkleUpdater!.DownloadHadError -= downloadHadError;
             
-            cts.SetResult(path);
+            tcs.SetResult(path);
         };
         
         this._sparkleUpdater!.DownloadStarted += downloadStarted;
@@ -115,7 +115,7 @@ internal sealed class ApplicationUpdater : IApplicationUpdater
         // The awaited call only starts the download; the result comes from the event handlers.
         await this._sparkleUpdater.InitAndBeginDownload(updateItem!);
         
-        return await cts.Task;
+        return await tcs.Task;
     }
 
     /// <summary>

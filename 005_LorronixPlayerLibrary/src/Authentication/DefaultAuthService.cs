@@ -4,24 +4,24 @@ internal sealed class DefaultAuthService : IAuthService
 {
     public string GetLogoWord()
     {
-        return GetFirstWordInCapitals(Data.User);
+        return GetUpperCaseInitial(Data.User);
     }
 
     /// <summary>
     /// Returns only the first character uppercased, not a whole word; null or empty text yields
     /// "U".
     /// </summary>
-    private static string GetFirstWordInCapitals(string text)
+    private static string GetUpperCaseInitial(string text)
     {
-        string firstWord = "U";
+        string initial = "U";
 
         if (!string.IsNullOrEmpty(text) && text.Length > 0)
         {
-            firstWord = text[..1];
-            firstWord = firstWord.ToUpperInvariant();
+            initial = text[..1];
+            initial = initial.ToUpperInvariant();
         }
 
-        return firstWord;
+        return initial;
     }
 
     public AuthData Data { get; } = new();

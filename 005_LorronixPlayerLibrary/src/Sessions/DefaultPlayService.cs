@@ -96,18 +96,18 @@ internal sealed class DefaultPlayService : IPlayService, IRecipient<SessionStatu
         _applicationSessionData = _sessionService.Session?.Application;
                 
         // The download is executed using a TCS to avoid the task is executed on UI thread
-        var uiTcs = new TaskCompletionSource<ResultBase>();
+        var prepareTcs = new TaskCompletionSource<ResultBase>();
         // Preparation runs on the thread pool, and its result is handed back through the
         // TaskCompletionSource. A failed preparation returns early, before anything is launched.
         await Task.Run(async () =>
         {
             var result = await _applicationProcessor.Prepare(_applicationSessionData.Identifier, _applicationSessionData.Version, cancellationToken);
-            uiTcs.SetResult(result);
+            prepareTcs.SetResult(result);
         }, cancellationToken);
-        var uiKo = await uiTcs.Task;
-        if (!uiKo.IsSuccess)
+        var prepareResult = await prepareTcs.Task;
+        if (!prepareResult.IsSuccess)
         {
-            return uiKo;
+            return prepareResult;
         }
 
         var launchDirectory = _applicationsFileService.GetDirectoryPath(_applicationSessionData.Identifier,

@@ -32,8 +32,6 @@ public class AccountController : ControllerBase
             new Claim("machineName", model.MachineName)
         ];
 
-        string token = _tokenProvider.Generate(claims);
-
-        return token;
+        return _tokenProvider.Generate(claims);
     }
 }

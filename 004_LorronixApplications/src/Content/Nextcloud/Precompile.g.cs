@@ -62,7 +62,7 @@ namespace Lorronix.Applications.Content.Cache
     [Riok.Mapperly.Abstractions.Mapper]
     public sealed partial class ApplicationCacheDataMapper
     {
-        public partial global::Lorronix.Applications.Cache.CacheData ApplicationCacheDataToApplicationData(global::Lorronix.Applications.Cache.ApplicationCacheData applicationData);
+        public partial global::Lorronix.Applications.Cache.CacheData ApplicationCacheDataToCacheData(global::Lorronix.Applications.Cache.ApplicationCacheData applicationData);
 
         public partial void ApplyUpdate(global::Lorronix.Applications.Cache.ApplicationCacheData applicationData, [Riok.Mapperly.Abstractions.MappingTarget] global::Lorronix.Applications.Cache.CacheData applicationCacheData);
     }
@@ -459,7 +459,7 @@ namespace Lorronix.Applications.Application
             }
 
             var filteredIdentifiers = availableIdentifiers.Distinct(StringComparer.Ordinal).ToArray();
-            var remove = data.Where((data) => !filteredIdentifiers.Contains(data.Identifier, StringComparer.Ordinal)).ToArray();
+            var remove = data.Where(application => !filteredIdentifiers.Contains(application.Identifier, StringComparer.Ordinal)).ToArray();
 
             foreach (var item in remove)
             {

@@ -321,8 +321,8 @@ public static class ServiceCollectionExtensions
         services.AddSingleton<IStringLocalizer>(serviceProvider =>
         {
             var factory = serviceProvider.GetRequiredService<IApplicationStringLocalizerFactory>();
-            var localOptions = serviceProvider.GetRequiredService<IOptions<ApplicationLocaleOptions>>();
-            return factory.Create(localOptions.Value.AvailableLocales);
+            var localeOptions = serviceProvider.GetRequiredService<IOptions<ApplicationLocaleOptions>>();
+            return factory.Create(localeOptions.Value.AvailableLocales);
         });
         services.Configure<StringLocalizerOptions>(configuration.GetSection("Configuration"));
         services.AddSingleton<ILocalizationService, LocalizationService>();

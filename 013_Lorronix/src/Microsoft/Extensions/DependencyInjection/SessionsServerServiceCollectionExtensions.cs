@@ -437,9 +437,9 @@ public static class SessionsServerServiceCollectionExtensions
         // configured Issuer goes to the local token scheme; anything else, including an unreadable
         // token or a missing header, stays on the default "Bearer" scheme. The token is only read
         // here, not validated.
-        options.ForwardDefaultSelector = problem =>
+        options.ForwardDefaultSelector = httpContext =>
         {
-            string? authorization = problem.Request.Headers[HeaderNames.Authorization];
+            string? authorization = httpContext.Request.Headers[HeaderNames.Authorization];
 
             if (!string.IsNullOrEmpty(authorization))
             {

@@ -61,7 +61,7 @@ namespace Lorronix.Sessions.Server.Communication
         /// </summary>
         /// <param name="connectionId">The identifier of the connection.</param>
         /// <returns>The connection if exists, null otherwise.</returns>
-        (UserConnection, string organizationId, string userId) GetConnection(string connectionId);
+        (UserConnection, string organizationId, string sessionId) GetConnection(string connectionId);
 
         /// <summary>
         /// Remove a connection from the map.

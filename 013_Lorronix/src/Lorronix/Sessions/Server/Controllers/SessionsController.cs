@@ -233,7 +233,7 @@ public class SessionsController : ControllerBase
     private Session CreateSessionModel(string sessionId, SessionCreateRequestModel sessionModel, string userId,
         string organizationId, string clientVersionAsString)
     {
-        var networkSeverId = User?.GetNetworkServerId();
+        var networkServerId = User?.GetNetworkServerId();
         var maxSessionConnections = User?.GetMaxSessionConnections();
         var region = User?.GetRegion();
 
@@ -245,7 +245,7 @@ public class SessionsController : ControllerBase
             UserId = userId,
             OrganizationId = organizationId,
             NetworkingHostUrl = null,
-            NetworkingServerId = networkSeverId,
+            NetworkingServerId = networkServerId,
             MaxConnections = maxSessionConnections,
             Region = region,
             Version = clientVersionAsString,

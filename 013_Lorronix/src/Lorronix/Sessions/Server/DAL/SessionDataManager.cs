@@ -75,7 +75,7 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 
 		session.Id = sessionEntry.Entity.Id;
 
-		return (FluentResults.Result<Model.Session>)session;
+		return session;
 	}
 
 	public async Task<FluentResults.Result<Model.Session>> Update(string id, Model.Session session)

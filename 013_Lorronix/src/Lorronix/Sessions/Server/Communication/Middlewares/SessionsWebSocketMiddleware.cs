@@ -26,7 +26,7 @@ public class SessionsWebSocketMiddleware
 
         if (!context.WebSockets.IsWebSocketRequest)
         {
-            context.Response.StatusCode = 400;
+            context.Response.StatusCode = StatusCodes.Status400BadRequest;
             return;
         }
 
