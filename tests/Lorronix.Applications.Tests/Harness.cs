@@ -200,7 +200,7 @@ public sealed class StandIns : IAsyncLifetime
 [CollectionDefinition(nameof(StandIns))]
 public sealed class StandInsCollection : ICollectionFixture<StandIns>;
 
-/// <summary>The Player's catalogue (005 PlayerApplicationProvider): the local provider first, then the cloud one.</summary>
+/// <summary>The Player's catalogue (Lorronix.Player.Library PlayerApplicationProvider): the local provider first, then the cloud one.</summary>
 internal sealed class Catalogue(ApplicationDataMapper mapper, IApplicationCacheService cache, IApplicationHistoryService history,
     IApplicationThumbnailService thumbnails, LocalApplicationProvider local, CloudApplicationProvider cloud)
     : HybridApplicationProvider(mapper, cache, history, thumbnails, local, cloud);

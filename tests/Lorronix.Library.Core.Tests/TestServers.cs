@@ -24,7 +24,7 @@ internal static class TestServers
     public static IConfiguration Configuration(params (string Key, string Value)[] values)
         => new ConfigurationBuilder().AddInMemoryCollection(values.Select(v => new KeyValuePair<string, string?>(v.Key, v.Value))).Build();
 
-    /// <summary>The 044 core services, as the apps register them.</summary>
+    /// <summary>The Lorronix.Library.Core core services, as the apps register them.</summary>
     public static IServiceCollection CoreServices(IConfiguration configuration)
     {
         var services = new ServiceCollection();

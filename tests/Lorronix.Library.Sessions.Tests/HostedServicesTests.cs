@@ -17,7 +17,7 @@ using Lorronix.Library.Sessions.Messages;
 
 namespace Lorronix.Library.Sessions.Tests;
 
-/// <summary>The session content hosted services (010, 026) in a host composed as the Player composes them.</summary>
+/// <summary>The session content hosted services (Lorronix.Library.Sessions.Applications, Lorronix.Library.Sessions.Scenes) in a host composed as the Player composes them.</summary>
 public sealed class HostedServicesTests : IAsyncDisposable
 {
     private readonly string _data = Directory.CreateTempSubdirectory("lx-client-").FullName;

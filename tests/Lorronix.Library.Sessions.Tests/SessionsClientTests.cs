@@ -19,7 +19,7 @@ using Lorronix.Library.Sessions.Services;
 
 namespace Lorronix.Library.Sessions.Tests;
 
-/// <summary>The real sessions server (013's Program) on Kestrel, a free local port and its own SQLite file.</summary>
+/// <summary>The real sessions server (Lorronix.Sessions.Server's Program) on Kestrel, a free local port and its own SQLite file.</summary>
 public sealed class SessionsServer : WebApplicationFactory<Program>
 {
     private readonly string _database = Path.Combine(Path.GetTempPath(), $"lx-client-{Guid.NewGuid():N}.db");

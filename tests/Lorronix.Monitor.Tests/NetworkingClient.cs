@@ -12,7 +12,7 @@ using Networking.Server;
 namespace Lorronix.Monitor.Tests;
 
 /// <summary>
-/// A networking client from the project's own client code (003 connection, 012 serialization, 041 TCP), as a
+/// A networking client from the project's own client code (Networking connection, Networking.Serialization.Protobuf serialization, Networking.Protocols.Socket TCP), as a
 /// Unity client uses it: it connects and waits for the server's ready response.
 /// </summary>
 internal static class NetworkingClient

@@ -23,7 +23,7 @@ using Microsoft.Extensions.Options;
 
 namespace Lorronix.Player.Tests;
 
-/// <summary>The real sessions server (013's Program) on Kestrel, a free local port and its own SQLite file.</summary>
+/// <summary>The real sessions server (Lorronix.Sessions.Server's Program) on Kestrel, a free local port and its own SQLite file.</summary>
 public sealed class SessionsServer : WebApplicationFactory<Program>
 {
     private readonly string _database = Path.Combine(Path.GetTempPath(), $"lx-player-{Guid.NewGuid():N}.db");
@@ -123,7 +123,7 @@ public static class PlayerHost
         services.AddPlayerServer(configuration);
         var port = FreePort();
         services.PostConfigure<ServerCommunicationOptions>(options => options.Port = port);
-        // What the Player's WPF part (017, 030) hands in.
+        // What the Player's WPF part (Lorronix.Applications.Wpf, Lorronix.Player.Library.Wpf) hands in.
         services.AddSingleton<IExceptionService, Unused>();
         services.AddSingleton<IScenesService, Unused>();
         services.AddSingleton<IApplicationsService, Unused>();

@@ -247,7 +247,7 @@ public class SocketServerTests
         await d.Sessions.CreateSession("d");
         await d.Sessions.JoinSession("d", "d");
         Assert.Empty((await d.Sessions.LeaveSession("s").WaitAsync(TimeSpan.FromSeconds(10))).ClientId);
-        // The console keys (S, L, I) log at Debug, which 022's settings show.
+        // The console keys (S, L, I) log at Debug, which Lorronix.Networking.Server's settings show.
         Assert.True(server.Get<ILogger<ServerConsoleDebug>>().IsEnabled(LogLevel.Debug));
     }
 

@@ -64,7 +64,7 @@ internal sealed class TestServer : IAsyncDisposable
 }
 
 /// <summary>
-/// A client built from the project's client code (003 senders, 012 serialization, 041 TCP connection).
+/// A client built from the project's client code (Networking senders, Networking.Serialization.Protobuf serialization, Networking.Protocols.Socket TCP connection).
 /// </summary>
 internal sealed class TestClient : IAsyncDisposable
 {
