@@ -38,10 +38,13 @@ public class AccountTests(StandIns standIns)
         Assert.False(await validator.HasToValidate(default));
         var webDav = host.Services.GetRequiredService<IWebDavService>();
         Assert.True((await webDav.Upload("n.zip", new MemoryStream(await StandIns.Package(host, "com.n", "3.2")), null, default)).IsSuccess);
-        Assert.True((await webDav.WriteMetadata("n.zip", new Dictionary<WebDavProperty, string> { [IdentifierProperty] = "com.n", [NameProperty] = "N", [LorronixVersionProperty] = "3.2" }, default)).IsSuccess);
+        Assert.True((await webDav.WriteMetadata("n.zip", new Dictionary<WebDavProperty, string> { [IdentifierProperty] = "com.n", [NameProperty] = "N", [LorronixVersionProperty] = "3.2",
+            [ApplicationVersionProperty] = "1.4", [EngineProperty] = "Unity", [EngineVersionProperty] = "2022.3" }, default)).IsSuccess);
         var catalogue = host.Services.GetRequiredService<IApplicationProvider>();
         await catalogue.Update(default);
-        Assert.Equal(("N", "3.2"), (catalogue.Get("com.n").Name[""], catalogue.Get("com.n").CloudData!.LorronixVersion));
+        var cloudData = catalogue.Get("com.n").CloudData!;
+        Assert.Equal(("N", "3.2", "1.4", (Lorronix.Metadata.Applications.ApplicationMetadata.EngineType?)Lorronix.Metadata.Applications.ApplicationMetadata.EngineType.Unity, "2022.3"),
+            (catalogue.Get("com.n").Name[""], cloudData.LorronixVersion, cloudData.ApplicationVersion, cloudData.Engine, cloudData.EngineVersion));
 
         Assert.True((await host.Services.GetRequiredService<IPlayerApplicationDownloaderService>().Download("com.n", new Progress<float>(), default)).IsSuccess);
         Assert.True(host.Services.GetRequiredService<IApplicationsFileService>().FileExists("com.n", "3.2"));

@@ -69,6 +69,13 @@ public class MonitorTests
         await setup.Drop();
         await MonitorSetup.Until(() => setup.Statuses("Monitor", "Loaded") == 2);
         Assert.True(communication.Connected);
+
+        // Stopped while it waits to reconnect, it stays stopped.
+        await setup.Drop();
+        await MonitorSetup.Until(() => !communication.Connected);
+        await communication.Stop(CancellationToken.None);
+        await Task.Delay(3000);
+        Assert.Equal((2, false), (setup.Statuses("Monitor", "Loaded"), communication.Connected));
     }
 
     [Fact]

@@ -15,6 +15,7 @@ using Lorronix.Communication.Data;
 using Lorronix.Communication.Messages;
 using Lorronix.Library.Core.Environments;
 using Lorronix.Library.Errors;
+using Lorronix.Library.Services.Communication.WebSockets;
 using Lorronix.Library.Services.Scenes.Communication;
 using Lorronix.Library.Services.Scenes.Data;
 using Lorronix.Metadata.Scenes;
@@ -159,6 +160,10 @@ public sealed class PlayerServerTests : IAsyncLifetime
             }
             Assert.True(WaitFor(lines, "Message: ClientDisconnected"));
 
+            // A socket that closed but is still registered does not keep the message from the others.
+            var closed = WebSocket.CreateFromStream(new MemoryStream(), new WebSocketCreationOptions { IsServer = true });
+            closed.Abort();
+            _player.GetRequiredService<IServerServiceProviderAccessor>().ServiceProvider.GetRequiredService<IWebSocketsConnectionService>().Add("closed", closed);
             await ExitSession("pc-a");
             Assert.True(standIn.WaitForExit(10000));
             Assert.Equal(0, standIn.ExitCode);

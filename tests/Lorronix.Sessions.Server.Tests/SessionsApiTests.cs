@@ -109,6 +109,12 @@ public class SessionsApiTests : IDisposable
         Assert.Equal("changed", session!["description"]!.GetValue<string>());
         Assert.Equal("2.0", session["application"]!["version"]!.GetValue<string>());
         Assert.Null(session["scenes"]);
+
+        // An update that fails to store (a default scene past the scenes) keeps the session as it was.
+        var failed = await owner.PutAsJsonAsync($"/api/sessions/{sessionId}", new { description = "lost", application = update.application,
+            scenes = new[] { new { identifier = "s1", fileName = "s1.scene", name = "One", version = "1" } }, defaultSceneIndex = 3 });
+        Assert.False(failed.IsSuccessStatusCode);
+        Assert.Equal("changed", (await owner.GetFromJsonAsync<JsonObject>($"/api/sessions/{sessionId}"))!["description"]!.GetValue<string>());
     }
 
     [Fact]

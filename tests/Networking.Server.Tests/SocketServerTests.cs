@@ -42,6 +42,10 @@ public class SocketServerTests
         await using var a = await TestClient.Connect(server);
 
         Assert.True((await a.Auth.Authenticate("a", [1, 2, 3])).Success);
+
+        // Once closed, a request fails instead of waiting for a reply that never comes.
+        a.Connection.Close();
+        await Assert.ThrowsAsync<InvalidOperationException>(() => a.Auth.Authenticate("a", [1, 2, 3]).WaitAsync(TimeSpan.FromSeconds(5)));
     }
 
     [Fact]

@@ -21,9 +21,13 @@ internal sealed class LorronixSparkleSignatureVerifier : ISignatureVerifier
         return true;
     }
 
+    /// <summary>
+    /// Only installers are checked, by their Authenticode signature; other data is left unchecked
+    /// where the security mode allows it, and refused otherwise.
+    /// </summary>
     public ValidationResult VerifySignature(string signature, byte[] dataToVerify)
     {
-        return ValidationResult.Valid;
+        return SecurityMode is SecurityMode.Unsafe or SecurityMode.OnlyVerifySoftwareDownloads ? ValidationResult.Unchecked : ValidationResult.Invalid;
     }
 
     public ValidationResult VerifySignatureOfFile(string signature, string binaryPath)
@@ -48,7 +52,9 @@ internal sealed class LorronixSparkleSignatureVerifier : ISignatureVerifier
                     chain.ChainElements[i].Certificate.Dispose();
                 }
 
-                return isValid ? ValidationResult.Valid : ValidationResult.Invalid;
+                // The chain only vouches for the signer; the file's hash is checked against the
+                // signature as well.
+                return isValid && CertificateValidator.VerifyFile(binaryPath) ? ValidationResult.Valid : ValidationResult.Invalid;
             }
         }
         catch (Exception exception)
@@ -60,6 +66,6 @@ internal sealed class LorronixSparkleSignatureVerifier : ISignatureVerifier
 
     public ValidationResult VerifySignatureOfString(string signature, string data)
     {
-        return ValidationResult.Valid;
+        return SecurityMode is SecurityMode.Unsafe or SecurityMode.OnlyVerifySoftwareDownloads ? ValidationResult.Unchecked : ValidationResult.Invalid;
     }
 }

@@ -47,6 +47,12 @@ namespace Lorronix.Monitor.Library.Communication
         /// </summary>
         private bool _connectionRefused;
 
+        /// <summary>
+        /// Set by Stop and cleared at each Start, so a reconnect still waiting when Stop is called
+        /// does not start the service again.
+        /// </summary>
+        private bool _stopped;
+
         public event EventHandler<ConnectionStatusChangedEventArgs> OnConnectionStatusChanged = (sender, e) => { };
 
         public bool Connected
@@ -184,6 +190,11 @@ namespace Lorronix.Monitor.Library.Communication
                 await Task.Delay(TimeSpan.FromSeconds(_communicationOptions.InitialReconnectDelay.Value), CancellationToken.None);
             }
 
+            if (_stopped)
+            {
+                return;
+            }
+
             // Start runs through the application dispatcher rather than on the connector's
             // callback thread.
             _applicationDispatcherService.Dispatch(Dispatch);
@@ -212,6 +223,7 @@ namespace Lorronix.Monitor.Library.Communication
 
             // Cleared first so a refusal during this attempt is the only one that counts.
             _connectionRefused = false;
+            _stopped = false;
 
             if (string.IsNullOrEmpty(_communicationOptions.ServerHost))
             {
@@ -295,9 +307,10 @@ namespace Lorronix.Monitor.Library.Communication
         public async Task Stop(CancellationToken cancellationToken)
         {
             _logger.LogInformation("Stop");
+            _stopped = true;
 
-            // Nothing is sent or unsubscribed when not connected, so a later disconnect can still
-            // trigger a reconnect.
+            // Nothing is sent or unsubscribed when not connected; a reconnect still waiting then
+            // finds the service stopped.
             if (Connected)
             {
                 await NotifyExited("NetworkingServer", cancellationToken);

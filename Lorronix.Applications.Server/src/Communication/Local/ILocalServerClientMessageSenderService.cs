@@ -11,7 +11,7 @@ namespace Lorronix.Applications.Server.Communication.Local
 	{
 		Task Send<T>(T data, CancellationToken cancellationToken) where T : Message;
 		/// <summary>
-		/// Overload that sends to the connection named by connectionId.
+		/// Overload that sends to every connection except the one named by connectionId.
 		/// </summary>
 		Task Send<T>(string connectionId, T data, CancellationToken cancellationToken) where T : Message;
 	}

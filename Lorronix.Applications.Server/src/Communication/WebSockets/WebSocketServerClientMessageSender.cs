@@ -24,7 +24,7 @@ internal sealed class WebSocketServerClientMessageSender : WebSocketServerMessag
     {
         var dataAsArray = await base.GetDataAsArray(args, cancellationToken);
 
-        foreach (var webSocket in _webSocketsConnectionService.Get(excludedConnectionIds))
+        foreach (var webSocket in _webSocketsConnectionService.Get(excludedConnectionIds).Where(webSocket => webSocket.State == WebSocketState.Open))
         {
             await Send(webSocket, dataAsArray, cancellationToken);
         }

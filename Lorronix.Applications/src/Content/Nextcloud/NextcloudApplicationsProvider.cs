@@ -29,6 +29,9 @@ internal sealed class NextcloudApplicationsProvider : INextcloudApplicationsProv
         Constants.Metadata.GetContentLengthProperty,
         Constants.Metadata.IdentifierProperty,
         Constants.Metadata.NameProperty,
+        Constants.Metadata.ApplicationVersionProperty,
+        Constants.Metadata.EngineProperty,
+        Constants.Metadata.EngineVersionProperty,
         Constants.Metadata.LorronixVersionProperty
     ];
 

@@ -103,6 +103,12 @@ public abstract class BaseMessageSender
     protected void SendMessage<TMessage>(TMessage message)
         where TMessage : IMessage
     {
+        // The processor drops a message sent while disconnected, and no reply would ever come.
+        if (!_currentConnectionProvider.CurrentConnection!.Connection.Connected)
+        {
+            throw new InvalidOperationException("Not connected.");
+        }
+
         _messageProcessor.SendMessage(_currentConnectionProvider.CurrentConnection!, message);
     }
 }

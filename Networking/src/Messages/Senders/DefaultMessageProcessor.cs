@@ -24,8 +24,8 @@ public class DefaultMessageProcessor : IMessageProcessor
     protected virtual void SendMessage<TMessage>(IClientConnection clientConnection, TMessage message,
         ArraySegment<byte> messageBytes) where TMessage : IMessage
     {
-        // Sending while disconnected is silently dropped. Any awaiting sender then waits until an
-        // error or a later reply.
+        // Sending while disconnected is silently dropped; the request senders check the connection
+        // before they send.
         if (!clientConnection.Connection.Connected)
         {
             return;

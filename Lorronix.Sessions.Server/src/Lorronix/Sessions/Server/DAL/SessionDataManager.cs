@@ -81,12 +81,16 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 	public async Task<FluentResults.Result<Model.Session>> Update(string id, Model.Session session)
 	{
 		// Throws when no session has this identifier. The old row is removed and a fresh one
-		// created, so the stored Id changes on every update.
+		// created, so the stored Id changes on every update. Both run in one transaction, so a failed
+		// create keeps the old row.
+		await using var transaction = await dbContext.Database.BeginTransactionAsync();
 		var existSession = await dbContext.Sessions.FirstAsync(s => s.SessionId.Equals(id));
 		dbContext.Sessions.Remove(existSession);
 		await dbContext.SaveChangesAsync();
 
-		return await Create(session);
+		var result = await Create(session);
+		await transaction.CommitAsync();
+		return result;
 	}
 
 	public async Task<FluentResults.ResultBase> DeleteAll(IEnumerable<int> ids)

@@ -16,14 +16,14 @@ public class WebSocketServerMessageSender : IServerMessageSender
     }
 
     /// <summary>
-    /// Serializes once and sends the same bytes to every socket in order; one failing socket stops
-    /// the rest.
+    /// Serializes once and sends the same bytes to every open socket in order; a socket that
+    /// closed but is still registered is skipped.
     /// </summary>
     public async Task Send(object[] args, IDictionary<string, object?> properties, CancellationToken cancellationToken)
     {
         var dataAsArray = await GetDataAsArray(args, cancellationToken);
 
-        foreach (var webSocket in _webSocketsConnectionService.Get())
+        foreach (var webSocket in _webSocketsConnectionService.Get().Where(webSocket => webSocket.State == WebSocketState.Open))
         {
             await Send(webSocket, dataAsArray, cancellationToken);
         }
