@@ -91,6 +91,11 @@ public class SessionsApiTests : IDisposable
         Assert.Matches("^[A-Za-z]+The[A-Za-z]+[0-9]{2}$", generated);
         Assert.Equal(HttpStatusCode.BadRequest, duplicate.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("/api/sessions", new StringContent("{", System.Text.Encoding.UTF8, "application/json"))).StatusCode);
+
+        // A create that fails to store (a default scene past the scenes) leaves nothing behind.
+        Assert.False((await client.PostAsJsonAsync("/api/sessions", new { sessionId = "Bad", application = new { identifier = "a", name = "b", version = "c" },
+            scenes = new[] { new { identifier = "s1", fileName = "s1.scene", name = "One", version = "1" } }, defaultSceneIndex = 3 })).IsSuccessStatusCode);
+        Assert.Single((await client.GetFromJsonAsync<JsonArray>("/api/sessions"))!);
     }
 
     [Fact]

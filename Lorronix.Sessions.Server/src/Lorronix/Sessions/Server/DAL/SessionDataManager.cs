@@ -21,6 +21,9 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 
 	public async Task<FluentResults.Result<Model.Session>> Create(Model.Session session)
 	{
+		// One transaction (or the caller's) for all the saves below, so a failed create stores
+		// nothing.
+		await using var transaction = dbContext.Database.CurrentTransaction is null ? await dbContext.Database.BeginTransactionAsync() : null;
 		var sessionEntry = await dbContext.Sessions.AddAsync(new global::Lorronix.Sessions.Persistence.Model.Session
 		{
 			SessionId = session.SessionId,
@@ -72,6 +75,10 @@ internal sealed class SessionDataManager(SessionsDbContext dbContext) : ISession
 		}
 
 		await dbContext.SaveChangesAsync();
+		if (transaction is not null)
+		{
+			await transaction.CommitAsync();
+		}
 
 		session.Id = sessionEntry.Entity.Id;
 
